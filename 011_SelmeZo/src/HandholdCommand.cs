@@ -1,0 +1,20 @@
+using Autodesk.Revit;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.Attributes;
+
+namespace SelmeZo
+{
+    [RegenerationAttribute(RegenerationOption.Automatic)]
+    [TransactionAttribute(TransactionMode.Manual)]
+    public class HandholdCommand : IExternalCommand
+    {
+        public Result Execute(ExternalCommandData cmdData, ref string msg, ElementSet elems)
+        {
+            // Starts the built-in railing tool through the user's shortcut. Returns Succeeded even
+            // when no shortcut is set.
+            WeltaTorGlobleVar.PostRevitCutsMessage(cmdData.Application.Application.VersionNumber, "ID_OBJECTS_RAILING");
+            return Result.Succeeded;
+        }
+    }
+}

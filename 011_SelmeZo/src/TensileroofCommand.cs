@@ -1,0 +1,20 @@
+using Autodesk.Revit;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.Attributes;
+
+namespace SelmeZo
+{
+    [TransactionAttribute(TransactionMode.Manual)]
+    [RegenerationAttribute(RegenerationOption.Automatic)]
+    public class TensileroofCommand : IExternalCommand
+    {
+        public Result Execute(ExternalCommandData cmdData, ref string msg, ElementSet elems)
+        {
+            // Starts the built-in extrusion roof tool through the user's shortcut. Returns
+            // Succeeded even when no shortcut is set.
+            WeltaTorGlobleVar.PostRevitCutsMessage(cmdData.Application.Application.VersionNumber, "ID_ROOF_EXTRUSION");
+            return Result.Succeeded;
+        }
+    }
+}

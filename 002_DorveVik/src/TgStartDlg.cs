@@ -86,7 +86,7 @@ namespace DorveVik
 
             //获取天正建筑版本号
             string name = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            string Mainname = name.Substring(name.LastIndexOf("\\") + 1, name.Length - name.LastIndexOf("\\") - 1);
+            string Mainname = name.Substring(name.LastIndexOf(Path.DirectorySeparatorChar) + 1, name.Length - name.LastIndexOf(Path.DirectorySeparatorChar) - 1);
             string tempname = Mainname.Substring(0, Mainname.LastIndexOf("."));
             m_sVersion = "1.0";
             this.Text = tempname + " 启动平台选择";
@@ -412,6 +412,7 @@ namespace DorveVik
                     string oldip = this.ipbox.text1+"."+this.ipbox.text2
                         +"."+ this.ipbox.text3 +"."+this.ipbox.text4;
                     SetRegeditData(Microsoft.Win32.Registry.LocalMachine, "Server", m_sLicensePath, oldip);
+                    m_sIpAddress = oldip;
                     SetRegeditData(Microsoft.Win32.Registry.LocalMachine, "Mode", m_sLicensePath, (uint)2);
                 }
             }

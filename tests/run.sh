@@ -1,0 +1,15 @@
+#!/usr/bin/env bash
+# 构建全部并运行测试 (README 与 .ci/run 调用); 最后一行: N passed, N failed
+set -uo pipefail
+cd "$(dirname "$0")/.."
+dotnet build Tg.slnx -nologo -v q -clp:ErrorsOnly || exit 1
+rm -rf out/run && mkdir -p out/run
+export MONO_IOMAP=all MONO_REGISTRY_PATH="$PWD/out/run/registry" WINDIR=/Windows
+xvfb-run -a mono out/tests/runner/xunit.console.exe out/tests/Tg.Tests.dll -noshadow -xml out/run/results.xml "$@"
+rc=$?
+python3 - out/run/results.xml <<'PY' || exit 1
+import sys, xml.etree.ElementTree as ET
+a = ET.parse(sys.argv[1]).getroot().find('assembly')
+print(f"{int(a.get('passed'))} passed, {int(a.get('failed')) + int(a.get('errors', 0))} failed, {int(a.get('skipped'))} skipped")
+PY
+exit $rc

@@ -1118,7 +1118,7 @@ namespace DorveVik
         #region TimerEvent
         private void TimerTheading(Object stateInfo)
         {
-            TimerProcess();
+            BeginInvoke((MethodInvoker)TimerProcess);
         }
 
         void TimerProcess()
@@ -1130,10 +1130,9 @@ namespace DorveVik
             if (m_iSecondNum == 0)
             {
                 KillbtnTimer();
-                // This runs on a thread-pool thread, so the form and list box are touched off the
-                // UI thread. That works only because the constructor turned off the cross-thread
-                // check. The timer is killed before the launch so that a second tick cannot start
-                // the host twice.
+                // The tick is handed to the UI thread, so the form and list box are touched there.
+                // The timer is killed before the launch so that a second tick cannot start the host
+                // twice.
                 clickOkOperation();
                 return;
             }

@@ -3,6 +3,7 @@ using revithook;
 
 namespace ValdeFen
 {
+	public static partial class TgUtility {
 	/// <summary>
 	/// Windows message codes for key and left-mouse input.
 	/// </summary>
@@ -15,11 +16,12 @@ namespace ValdeFen
         WM_LBUTTONDOWN = 0x201,
         WM_LBUTTONUP = 0x202
     }
+	}
 
 
 }
 
-namespace revithook
+namespace ValdeFen
 {
 	/// <summary>
 	/// Edge coordinates in the layout of a native RECT; field order matters for interop.

@@ -826,12 +826,11 @@ namespace ValdeFen
 
             string sFolderPath = TgUtility.GetTgFamilyPath();
             // Drops the last two path segments, e.g. "D:\Root\Data\Family" gives
-            // "D:\Root\TgDlgPos.ini". A trailing backslash counts as a segment boundary. A path
-            // with no backslash makes Substring throw.
+            // "D:\Root\TgDlgPos.ini". A trailing backslash counts as a segment boundary.
             int idx1 = sFolderPath.LastIndexOf(@"\");
             sFolderPath = sFolderPath.Substring(0, idx1);//去掉Family这一层
 
-            idx1 = sFolderPath.LastIndexOf(@"\");
+            idx1 = sFolderPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
             string sGbPath;
             sGbPath = sFolderPath.Substring(0, idx1);//去掉Family上一层这一层
             string sWordFilePath = sGbPath + "\\" + name;

@@ -17,7 +17,7 @@ using System.Text.RegularExpressions;
 
 namespace ValdeFen
 {
-    public static class TgUtility
+    public static partial class TgUtility
     {
 
         public const float DOUBLE_PRECISION = 1E-6f;                                                                                  //  双浮点型精度
@@ -277,7 +277,7 @@ namespace ValdeFen
             // parent folder.
             string path = Assembly.GetExecutingAssembly().Location;
             path = Path.GetDirectoryName(path);
-            int last = path.LastIndexOf("\\");
+            int last = path.LastIndexOf(Path.DirectorySeparatorChar);
             path = path.Substring(0, last);
             return path;
         }
@@ -2364,7 +2364,7 @@ namespace ValdeFen
             string PathName = TgUtility.GetTgFamilyPath();//Family 
             int last = PathName.LastIndexOf("\\");
             PathName = PathName.Substring(0, last);
-            last = PathName.LastIndexOf("\\");
+            last = PathName.LastIndexOf(Path.DirectorySeparatorChar);
             string FilePath1 = PathName.Substring(0, last);//Add-In
             string FilePath = FilePath1 + "\\OpeningLabel.ini";
             // A missing ini file leaves the dictionary empty, and ModifyColor then returns without

@@ -233,8 +233,8 @@ namespace ValdeFen
                 Point p = new Point();
                 // Windows packs the client x in the low word of lParam and y in the high word, so
                 // 0x00C80064 gives x 100, y 200.
-                p.X = RevitHook.LOWORD(lParam.ToInt32());
-                p.Y = RevitHook.HIWORD(lParam.ToInt32());
+                p.X = RevitHook.LOWORD((int)lParam);
+                p.Y = RevitHook.HIWORD((int)lParam);
               
                 if(m_bMousePt2Screen)
                 {
@@ -250,7 +250,7 @@ namespace ValdeFen
             {
                 // For WM_KEYDOWN, wParam holds the virtual-key code, so the Keys value has no
                 // Shift, Control or Alt flags.
-                Keys k = (Keys)(wParam.ToInt32());
+                Keys k = (Keys)((int)wParam);
                 KeyEventArgs e = new KeyEventArgs(k);
                 OnKeyDownEvent(this, e);
             }

@@ -12,7 +12,7 @@ using Microsoft.Win32;
 namespace Tg.Tests
 {
     /// <summary>
-    /// 测试运行环境: 安装目录 out/, 运行目录 out/run/ (Mono 注册表在 MONO_REGISTRY_PATH),
+    /// 测试运行环境: 安装目录 out/, 运行目录 TG_RUN_DIR (默认 out/run/; Mono 注册表在 MONO_REGISTRY_PATH),
     /// Windows 根目录即 "/" (WINDIR=/Windows)
     /// </summary>
     public static class TgTestEnv
@@ -20,7 +20,7 @@ namespace Tg.Tests
         public const string LicenseKey = @"SOFTWARE\Tangent\TRArch\1.0\License";
         public const string HostKey = @"SOFTWARE\Autodesk\Revit\Autodesk Revit 2019\REVIT-05:0804";
         public static readonly string OutDir = Path.GetDirectoryName(Path.GetDirectoryName(typeof(TgTestEnv).Assembly.Location));
-        public static readonly string RunDir = Path.Combine(OutDir, "run");
+        public static readonly string RunDir = Environment.GetEnvironmentVariable("TG_RUN_DIR") ?? Path.Combine(OutDir, "run");
         public static readonly string CommonAppData = Path.Combine(RunDir, "ProgramData");
         public static readonly string AddinDir = Path.Combine(CommonAppData, "Autodesk", "Revit", "Addins", "2019");
 

@@ -3,11 +3,13 @@
 set -uo pipefail
 cd "$(dirname "$0")/.."
 dotnet build Tg.slnx -nologo -v q -clp:ErrorsOnly || exit 1
-rm -rf out/run && mkdir -p out/run
-export MONO_IOMAP=all MONO_REGISTRY_PATH="$PWD/out/run/registry" WINDIR=/Windows
-xvfb-run -a mono out/tests/runner/xunit.console.exe out/tests/Tg.Tests.dll -noshadow -xml out/run/results.xml "$@"
+# 运行目录 (注册表、公共数据目录): 默认 out/run, TG_RUN_DIR 可另指
+export TG_RUN_DIR="${TG_RUN_DIR:-$PWD/out/run}"
+rm -rf "$TG_RUN_DIR" && mkdir -p "$TG_RUN_DIR"
+export MONO_IOMAP=all MONO_REGISTRY_PATH="$TG_RUN_DIR/registry" WINDIR=/Windows
+xvfb-run -a mono out/tests/runner/xunit.console.exe out/tests/Tg.Tests.dll -noshadow -xml "$TG_RUN_DIR/results.xml" "$@"
 rc=$?
-python3 - out/run/results.xml <<'PY' || exit 1
+python3 - "$TG_RUN_DIR/results.xml" <<'PY' || exit 1
 import sys, xml.etree.ElementTree as ET
 a = ET.parse(sys.argv[1]).getroot().find('assembly')
 print(f"{int(a.get('passed'))} passed, {int(a.get('failed')) + int(a.get('errors', 0))} failed, {int(a.get('skipped'))} skipped")

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace Tg.Tests
+{
+    /// <summary>
+    /// 测试里的 Revit: 与宿主替身一样新建项目文档, 排好拾取, 像宿主那样运行外部命令
+    /// </summary>
+    public static class TgRevit
+    {
+        /// <summary>新的 Revit 会话与项目文档 (标高 1/标高 2, 活动视图为标高 1 楼层平面 1:100)</summary>
+        public static UIApplication NewProject()
+        {
+            Autodesk.Revit.ApplicationServices.Application app = new Autodesk.Revit.ApplicationServices.Application();
+            UIApplication uiapp = new UIApplication(app);
+            RevitStandIn.UIApplication = uiapp;
+            RevitStandIn.ClearQueues();
+            RevitStandIn.Posted.Clear();
+            RevitStandIn.NewProjectDocument(app);
+            return uiapp;
+        }
+
+        /// <summary>像宿主那样运行命令: 命令结束时仍开着的事务回滚</summary>
+        public static Result Run(IExternalCommand cmd, UIApplication uiapp)
+        {
+            string msg = "";
+            Result r = cmd.Execute(new ExternalCommandData(uiapp), ref msg, new ElementSet());
+            RevitStandIn.RollBackOpenTransaction(uiapp.ActiveUIDocument.Document);
+            return r;
+        }
+
+        /// <summary>排一个拾取点 (毫米)</summary>
+        public static void Pick(double x, double y)
+        {
+            RevitStandIn.QueuePoint(new XYZ(x / 304.8, y / 304.8, 0));
+        }
+
+        public static List<T> All<T>(Document doc) where T : Element
+        {
+            return new FilteredElementCollector(doc).OfClass(typeof(T)).Cast<T>().ToList();
+        }
+    }
+}

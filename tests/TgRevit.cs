@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit;
@@ -29,6 +30,9 @@ namespace Tg.Tests
             string msg = "";
             Result r = cmd.Execute(new ExternalCommandData(uiapp), ref msg, new ElementSet());
             RevitStandIn.RollBackOpenTransaction(uiapp.ActiveUIDocument.Document);
+            // 拖拽的窗口过程在终结器里还原: 在下一个命令前做完, 免得还原成已回收的过程
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             return r;
         }
 

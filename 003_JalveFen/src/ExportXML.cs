@@ -127,7 +127,7 @@ namespace JalveFen
             //转化为type类型
             if (bFindPath)
             {
-                sPath = ExportXml.FindFamilySymbolFile(sOpeningFamilyName + ".rfa", ValdeFen.TgUtility.GetTgFamilyPath() + "\\建筑\\门窗");
+                sPath = ExportXml.FindFamilySymbolFile(sOpeningFamilyName + ".rfa", ValdeFen.TgUtility.GetTgFamilyPath() + "\\建筑\\门窗")?.Replace(Path.DirectorySeparatorChar, '\\');
                 if (sPath != null)
                 {
                     if (sPath.IndexOf("\\建筑\\门窗\\门\\") != -1)

@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using Autodesk.Revit;
 using Autodesk.Revit.DB;
+using View = Autodesk.Revit.DB.View;
 using Autodesk.Revit.UI;
 using System.Xml;
 

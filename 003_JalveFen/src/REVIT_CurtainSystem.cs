@@ -109,7 +109,7 @@ namespace JalveFen
                 Curve curveMain = nearCurve.FullCurve;
                 // Each segment of the grid line between vertical lines becomes one column width.
                 // They follow the order of the segment curves.
-                IList<Curve> curves = nearCurve.AllSegmentCurves;
+                CurveArray curves = nearCurve.AllSegmentCurves;
                 foreach (Curve curve in curves)
                 {
                     lstV.Add(curve.Length);

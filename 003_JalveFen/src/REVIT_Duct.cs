@@ -2,14 +2,11 @@ using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
-using TangentCADUtilityGeneric;
 using ValdeFen;
 using ElementId = Autodesk.Revit.DB.ElementId;
 using XYZ = Autodesk.Revit.DB.XYZ;
 using System.Collections.Generic;
 using System.Xml;
-using TgUtility;
-using JalveFen.Class;
 
 namespace JalveFen
 {

@@ -87,7 +87,7 @@ namespace JalveFen
         private static string GetDLLPath()
         {
             string assemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            int iPos = assemblyPath.LastIndexOf("\\");
+            int iPos = assemblyPath.LastIndexOf(Path.DirectorySeparatorChar);
             string sPath = assemblyPath.Substring(0, iPos + 1);
             return sPath;
         }
@@ -939,7 +939,7 @@ namespace JalveFen
         {
             string path = Assembly.GetExecutingAssembly().Location;
             path = Path.GetDirectoryName(path);
-            int iPos = path.LastIndexOf("\\");
+            int iPos = path.LastIndexOf(Path.DirectorySeparatorChar);
             string sPath = path.Substring(0, iPos);
             return sPath;
         }

@@ -56,7 +56,7 @@ namespace SelmeZo
             string strAssemblyLocation = Assembly.GetExecutingAssembly().Location;
             // Cuts the file name off the assembly path to get its folder, e.g. C:\addins\x.dll
             // gives C:\addins.
-            int i = strAssemblyLocation.LastIndexOf("\\");
+            int i = strAssemblyLocation.LastIndexOf(Path.DirectorySeparatorChar);
             string strIconLocation = strAssemblyLocation.Substring(0, i);
             // The button added to this panel runs the class named by its fourth argument. Revit
             // resolves that name in this assembly when the button is clicked.

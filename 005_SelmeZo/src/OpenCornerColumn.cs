@@ -14,7 +14,6 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.Attributes;
 using System.Windows.Forms;
 
-using SelmeZo.Document;
 using ValdeFen;
 #endregion
 

@@ -697,6 +697,7 @@ namespace SelmeZo
                         // Sizes are read in display units from the named type parameters. Families
                         // not matched by name fall through to the loaded-type page, using the
                         // family and type names as the two values.
+                        string sFamName = familySymbol.Family.Name.Replace("建筑_", "").Replace("结构_", "");
                         if (familySymbol.Family.Name == "Tg结构_矩形柱" || familySymbol.Family.Name == "Tg建筑_矩形柱")
                         {
                             bInterNot = true;
@@ -717,7 +718,7 @@ namespace SelmeZo
                             sWidth = width.ToString();
                             sHeight = depth.ToString();
                         }
-                        else if (familySymbol.Family.Name == "Tg圆柱")
+                        else if (sFamName == "Tg圆柱")
                         {
                             double diameter = 0;
                             foreach (Parameter param in familySymbol.Parameters)
@@ -731,52 +732,52 @@ namespace SelmeZo
                             GlobleVar.GbvCurInterface = 2;
                             bInterNot = true;
                         }
-                        else if (familySymbol.Family.Name == "Tg正三角形")
+                        else if (sFamName == "Tg正三角形")
                         {
                             sWidth = "3";
                             bRbInter = true;
                         }
-                        else if (familySymbol.Family.Name == "Tg正四边形")
+                        else if (sFamName == "Tg正四边形")
                         {
                             sWidth = "4";
                             bRbInter = true;
                         }
-                        else if (familySymbol.Family.Name == "Tg正五边形")
+                        else if (sFamName == "Tg正五边形")
                         {
                             sWidth = "5";
                             bRbInter = true;
                         }
-                        else if (familySymbol.Family.Name == "Tg正六边形")
+                        else if (sFamName == "Tg正六边形")
                         {
                             sWidth = "6";
                             bRbInter = true;
                         }
-                        else if (familySymbol.Family.Name == "Tg正七边形")
+                        else if (sFamName == "Tg正七边形")
                         {
                             sWidth = "7";
                             bRbInter = true;
                         }
-                        else if (familySymbol.Family.Name == "Tg正八边形")
+                        else if (sFamName == "Tg正八边形")
                         {
                             sWidth = "8";
                             bRbInter = true;
                         }
-                        else if (familySymbol.Family.Name == "Tg正九边形")
+                        else if (sFamName == "Tg正九边形")
                         {
                             sWidth = "9";
                             bRbInter = true;
                         }
-                        else if (familySymbol.Family.Name == "Tg正十边形")
+                        else if (sFamName == "Tg正十边形")
                         {
                             sWidth = "10";
                             bRbInter = true;
                         }
-                        else if (familySymbol.Family.Name == "Tg正十一边形")
+                        else if (sFamName == "Tg正十一边形")
                         {
                             sWidth = "11";
                             bRbInter = true;
                         }
-                        else if (familySymbol.Family.Name == "Tg正十二边形")
+                        else if (sFamName == "Tg正十二边形")
                         {
                             sWidth = "12";
                             bRbInter = true;
@@ -1744,7 +1745,7 @@ namespace SelmeZo
         /// <summary>
         /// dTopOS and dBaseOS come in display units and are converted here. Callers pass 0 when the
         /// column should end exactly at its levels. The column is a structural column unless the
-        /// rectangle option is architectural. That option is read for every shape.
+        /// option of the current shape is architectural.
         /// </summary>
         private bool PlaceColumn(XYZ pointOffSet, FamilySymbol columnType, Level baseLevel, Level topLevel,double dTopOS = 0, double dBaseOS = 0,bool bTestInterSect = false)
         {
@@ -1753,7 +1754,7 @@ namespace SelmeZo
             dBaseOS = TgUnit.CovertToAPI(dBaseOS, GlobleVar.GbvDoc);
 
             StructuralType structuralType = StructuralType.NonStructural;
-            if (!GlobleVar.GbvRectRadio)
+            if (GlobleVar.GbvCurInterface == 2 ? !GlobleVar.GbvCircleRadio : GlobleVar.GbvCurInterface == 3 ? !GlobleVar.GbvMultiRadio : !GlobleVar.GbvRectRadio)
             {
                 structuralType = StructuralType.Column;
             }

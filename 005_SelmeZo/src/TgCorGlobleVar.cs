@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using SelmeZo.Document;
 using ValdeFen;
 using System.Collections;
 using Autodesk.Revit.UI;

@@ -1467,7 +1467,7 @@ namespace SelmeZo
         /// box. The values sit above USER (0x500), so they do not overlap system messages. All
         /// other messages go to the base handler.
         /// </summary>
-        protected override void DefWndProc(ref Message m)
+        protected override void DefWndProc(ref System.Windows.Forms.Message m)
         {
             switch (m.Msg)
             {

@@ -397,8 +397,7 @@ namespace BelriZo
         public static string GetDLLPath()
         {
             string sdllName = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            // With no backslash in the path, the index is -1 and the result is an empty string.
-            int isubStr = sdllName.LastIndexOf("\\");
+            int isubStr = sdllName.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
             string sDllPath = sdllName.Substring(0, isubStr + 1);
             return sDllPath;
 

@@ -94,8 +94,7 @@ namespace BelriZo
                     return Result.Failed;
                 }
 
-                // A new dialog is built on each pass. Later steps still read the settings from the
-                // first form, not from form2.
+                // A new dialog is built on each pass; later steps read the last one.
                 LinearSingleStairForm form2 = new LinearSingleStairForm();
                 form2.UIDoc = commandData.Application.ActiveUIDocument;
                 form2.Doc = commandData.Application.ActiveUIDocument.Document;
@@ -123,6 +122,7 @@ namespace BelriZo
                     return Result.Cancelled;
                 }
                 clickButton = form2.clickButton;
+                form = form2;
             }
             XYZ origin = XYZ.Zero;
             BoundingBoxXYZ extents = new BoundingBoxXYZ();

@@ -74,8 +74,7 @@ namespace BelriZo
                     return Result.Failed;
                 }
 
-                // A fresh dialog is shown on each pass, but the stair is later built from
-                // addForm's values.
+                // A fresh dialog is shown on each pass; the stair is built from the last one.
                 RectStairForm form = new RectStairForm();
                 form.Doc = doc;
                 form.InitRailType();
@@ -91,6 +90,7 @@ namespace BelriZo
                 if (form.DialogResult != DialogResult.OK)
                     return Result.Cancelled;
                 btnHandle = form.btnClick;
+                addForm = form;
 
 
             }

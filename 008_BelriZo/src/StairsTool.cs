@@ -9,9 +9,10 @@ using Autodesk.Revit.DB.Architecture;
 
 namespace BelriZo {
     public enum ClickButton {
-        enumWidth,
+        enumWidthButton,
         enumLength,
-        enumOK
+        enumOK,
+        BtnCalWell
     }
 
     public class StairsTool {

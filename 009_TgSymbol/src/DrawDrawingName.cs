@@ -81,7 +81,7 @@ namespace TgSymbol
 
                 //画图纸
                 createTransac.Start("新增图名标注");
-                View curView = GLOBAL_DRAWINGNAME.m_UiDoc.Document.ActiveView;
+                Autodesk.Revit.DB.View curView = GLOBAL_DRAWINGNAME.m_UiDoc.Document.ActiveView;
 
                 TextNoteType nameTextType = null;
                 TextNoteType scaleTextType = null;
@@ -100,9 +100,9 @@ namespace TgSymbol
                 double textNameSize = nameTextType.get_Parameter(BuiltInParameter.TEXT_SIZE).AsDouble() * curView.Scale;
                 double textNameWidthScale = nameTextType.get_Parameter(BuiltInParameter.TEXT_WIDTH_SCALE).AsDouble();
                 double heightNameScale = textNameSize * textNameWidthScale; 
-                // Byte count rather than character count, so under a multibyte system code page
-                // each Chinese character counts twice and the wider glyphs get more room.
-                int nameTextLen = System.Text.Encoding.Default.GetBytes(tDlgData.m_strName).Length; 
+                // Byte count rather than character count, so in the GBK code page each Chinese
+                // character counts twice and the wider glyphs get more room.
+                int nameTextLen = System.Text.Encoding.GetEncoding(936).GetBytes(tDlgData.m_strName).Length; 
                 // Example: 8 bytes at a height-times-width of 3 gives 8 * 3 / 1.7 ≈ 14.1 units of
                 // title length.
                 double nameTextLength = nameTextLen*heightNameScale / 1.7; //图名的长度，其中1.7为Romans文字倾斜度的校正系数
@@ -110,7 +110,7 @@ namespace TgSymbol
                 double textScaleSize = scaleTextType.get_Parameter(BuiltInParameter.TEXT_SIZE).AsDouble() * curView.Scale;
                 double textScaleWidthScale = scaleTextType.get_Parameter(BuiltInParameter.TEXT_WIDTH_SCALE).AsDouble();
                 double heightScaleScale = textScaleSize * textScaleWidthScale; 
-                int scaleTextLen =  System.Text.Encoding.Default.GetBytes(tDlgData.m_strScale).Length;
+                int scaleTextLen =  System.Text.Encoding.GetEncoding(936).GetBytes(tDlgData.m_strScale).Length;
                 double scaleTextLength = scaleTextLen * heightScaleScale / 1.7; //比例的长度，其中1.7为Romans文字倾斜度的校正系数
 
 
@@ -185,11 +185,13 @@ namespace TgSymbol
                 // set on the next line is the one that remains.
                 curNameText = GLOBAL_DRAWINGNAME.m_UiDoc.Document.Create.NewTextNote(curView, namePosPoint, horizontalVector, verticalvector, nameTextLength * 2, TextAlignFlags.TEF_ALIGN_TOP, tDlgData.m_strName);
                 curNameText.Width = nameTextLength * widthScale;
+                curNameText.TextNoteType = nameTextType;
                 //创建图纸比例
                 if (!tDlgData.m_bNoScale)
                 {
                     curScaleText = GLOBAL_DRAWINGNAME.m_UiDoc.Document.Create.NewTextNote(curView, scalePosPoint, horizontalVector, verticalvector, scaleTextLength * 2, TextAlignFlags.TEF_ALIGN_TOP, tDlgData.m_strScale);
                     curScaleText.Width = scaleTextLength * widthScale;
+                    curScaleText.TextNoteType = scaleTextType;
                 }
 
                 // The GB style draws a single underline; the other style adds a second line below

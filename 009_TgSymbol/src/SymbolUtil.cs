@@ -21,6 +21,7 @@ namespace TgSymbol
             EBeginAlign = 0,
             ECenterAlign = 1,
             EEndAlign = 2,
+            EAutoAlign = 3,
         }
 
         /// <summary>
@@ -34,10 +35,9 @@ namespace TgSymbol
         {
             // Converts millimetres to feet: 1 foot is 304.8 mm.
             double drawingCoeff = 1 / 304.8;
-            // Byte count in the system ANSI code page. Under a double-byte code page each CJK
-            // character adds one extra byte, so the difference from Length counts wide characters.
-            // Under a single-byte code page the count is zero.
-            int strWordCount = Encoding.Default.GetByteCount(strString); //字符串的字节数
+            // Byte count in the GBK code page: each CJK character adds one extra byte, so the
+            // difference from Length counts wide characters.
+            int strWordCount = Encoding.GetEncoding(936).GetByteCount(strString); //字符串的字节数
             int strWordActCount = strString.Length; //实际字符长度
             int strWordActCountCh = strWordCount - strWordActCount; //中文数
             int strWordActCountEnNum  = strWordActCount - strWordActCountCh; //英文数
@@ -71,6 +71,7 @@ namespace TgSymbol
             double dEncodePara2 = 150.0; //编码算法的参数二
             switch (textAlign)
             {
+                case SymbolTextAlign.EAutoAlign:
                 case SymbolTextAlign.EBeginAlign:
                     if (bIsTop)
                     {
@@ -106,7 +107,7 @@ namespace TgSymbol
                     }
                     break;
             }
-            // Returns null for an alignment value outside the three enum members.
+            // Returns null for an alignment value outside the four enum members.
             return ptLoc;
         }
 
@@ -342,10 +343,7 @@ namespace TgSymbol
                     {
                         //尝试修改
                         arrowType = arrowType.Duplicate(strNameString);
-                        // Millimetres are converted to internal units through the multileader
-                        // global document, not the doc parameter, so that global must already be
-                        // set.
-                        double dArrowSize = TgUnit.CovertToAPI(Convert.ToDouble(strArrowSize), GLOBAL_MULTILEADER.m_DlgData.m_UiDoc.Document);
+                        double dArrowSize = TgUnit.CovertToAPI(Convert.ToDouble(strArrowSize), doc);
                         arrowType.get_Parameter(BuiltInParameter.ARROW_SIZE).Set(dArrowSize);
                     }
                     catch (Autodesk.Revit.Exceptions.ArgumentException) { }

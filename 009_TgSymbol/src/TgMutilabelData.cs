@@ -11,7 +11,7 @@ namespace TgSymbol
         /// <summary>
         /// Starting dialog position in screen pixels, used until a later value is stored.
         /// </summary>
-        public Point m_DlgLocation = new Point(160, 40);
+        public System.Drawing.Point m_DlgLocation = new System.Drawing.Point(160, 40);
 
         public string m_strTextTop = "";
         public List<string> m_listTextTop = new List<string>();

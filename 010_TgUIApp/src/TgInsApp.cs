@@ -514,7 +514,7 @@ namespace TgUIApp
             string tcadTabPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
             string dllPath = Path.GetDirectoryName(tcadTabPath);
 
-            int index = dllPath.LastIndexOf(@"\");                                              //移除最后一级目录
+            int index = dllPath.LastIndexOf(Path.DirectorySeparatorChar);                                              //移除最后一级目录
 
             string baseLocation = dllPath.Substring(0, index);
             

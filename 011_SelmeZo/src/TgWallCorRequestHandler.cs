@@ -555,7 +555,7 @@ namespace SelmeZo
                         IndependentTag pIndependentTag = null;
                         // Only the tag text is kept. A new tag with that text is created for the
                         // new instance.
-                        getData.bHaveTag = CutWallGlobleVar.GetWinDoorTag(doc, instance, ref pIndependentTag);
+                        getData.bHaveTag = TgWinDoor.WinDoorUtility.GetWinDoorTag(doc, instance, ref pIndependentTag);
                         if (getData.bHaveTag)
                         {
                             getData.sIndependentTag = pIndependentTag.TagText;

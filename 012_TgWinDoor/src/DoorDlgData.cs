@@ -1,4 +1,5 @@
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Windows.Forms;
 using JalveFen;
 using Autodesk.Revit.UI;

@@ -2,7 +2,8 @@
 namespace Autodesk.Revit.Attributes
 {
     public enum TransactionMode { Automatic, Manual, ReadOnly }
-    public enum RegenerationOption { Manual }
+    public enum RegenerationOption { Manual, Automatic }
+    public enum JournalingMode { NoCommandData, UsingCommandData }
 
     [System.AttributeUsage(System.AttributeTargets.Class)]
     public class TransactionAttribute : System.Attribute
@@ -16,6 +17,13 @@ namespace Autodesk.Revit.Attributes
     {
         public RegenerationAttribute(RegenerationOption option) { Option = option; }
         public RegenerationOption Option { get; }
+    }
+
+    [System.AttributeUsage(System.AttributeTargets.Class)]
+    public class JournalingAttribute : System.Attribute
+    {
+        public JournalingAttribute(JournalingMode mode) { Mode = mode; }
+        public JournalingMode Mode { get; }
     }
 }
 

@@ -1,6 +1,8 @@
 // 替身: Revit 程序本身 (Revit.exe, 启动平台所启动的). 读 <Common AppData>\Autodesk\Revit\Addins\2019\*.addin,
 // 启动其中的 Application 插件 (OnStartup, 打印结果与功能区), 新建项目文档, 然后按标准输入逐行工作:
 //   pick x y z | pick <id> | box x1 y1 x2 y2 | answer N      放进拾取/对话框答案队列 (毫米), 写在用它的命令之前
+//   dlg <控件> [值|@x,y]                                      对话框输入: 设值 (文本框随后离开), 无值则单击, @x,y 点控件内一点; 已开着的对话框
+//                                                             当即按顺序收到, 否则写在命令之前, 依次交给弹出的对话框; 带空格的控件名加引号
 //   click <按钮文字> | run <dll> <命名空间.类>                  运行外部命令
 //   key <文字> (Enter, Esc 等按名称)                           触发代码注册的键盘钩子
 //   list | quit                                                列出图元 | OnShutdown 后退出
@@ -51,7 +53,7 @@ namespace RevitHost
             s_ctrl = new UIControlledApplication(s_app);
             // 插件弹出的消息框 (模态): 打印其文字, 如用户按下默认按钮那样关掉
             System.Windows.Forms.Timer boxes = new System.Windows.Forms.Timer { Interval = 100 };
-            boxes.Tick += (o, e) => CloseMessageBoxes();
+            boxes.Tick += (o, e) => { CloseMessageBoxes(); RevitStandIn.FillDialogs(); };
             boxes.Start();
             LoadAddins();
             PrintRibbon();
@@ -178,6 +180,14 @@ namespace RevitHost
                             WaitIdle();
                             double[] b = Numbers(w);
                             RevitStandIn.QueueBox(new XYZ(b[0] / 304.8, b[1] / 304.8, 0), new XYZ(b[2] / 304.8, b[3] / 304.8, 0));
+                            break;
+                        case "dlg":
+                            WaitIdle();
+                            int q = rest.StartsWith("\"") ? rest.IndexOf('"', 1) : -1;
+                            string[] dv = q > 0 ? (rest.Substring(q + 1).Trim().Length > 0 ? new[] { rest.Substring(1, q - 1), rest.Substring(q + 1) } : new[] { rest.Substring(1, q - 1) }) : rest.Split(new[] { ' ', '\t' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                            RevitStandIn.QueueDialog(dv[0], dv.Length > 1 ? dv[1].Trim() : null);
+                            // 已开着的对话框当即按顺序收到; 否则留给命令弹出的下一个对话框
+                            Post(RevitStandIn.FillDialogs);
                             break;
                         case "answer":
                             WaitIdle();

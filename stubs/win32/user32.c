@@ -3,8 +3,9 @@
  * and called in Windows' order: newest hook first, CallNextHookEx goes on to the next older one.
  * The host fires them through the Tg* exports at the end. Other window calls are plain: every
  * window is the view, whose screen rectangle the host sets (TgSetViewRect); there is no child
- * window, no focus and no message queue. */
+ * window, no focus and no message queue (key messages posted to the main window are printed and kept). */
 #include <stdint.h>
+#include <stdio.h>
 #include <string.h>
 #include <limits.h>
 
@@ -150,7 +151,27 @@ intptr_t SendMessage(intptr_t hWnd, unsigned int msg, unsigned int wParam, intpt
     return 0;
 }
 
-int PostMessage(intptr_t hWnd, unsigned int msg, unsigned int wParam, unsigned int lParam) { return 1; }
+/* Key messages posted to the main window (0) are printed and kept; TgPostedKeys hands them out and clears them. */
+static char s_posted[256];
+static int s_nposted;
+int PostMessage(intptr_t hWnd, unsigned int msg, unsigned int wParam, unsigned int lParam)
+{
+    if (hWnd == 0 && msg == 0x100)
+    {
+        printf(wParam > 32 && wParam < 127 ? "PostMessage 主窗口 WM_KEYDOWN %c\n" : "PostMessage 主窗口 WM_KEYDOWN 0x%X\n", wParam);
+        fflush(stdout);
+        if (s_nposted < (int)sizeof(s_posted)) { s_posted[s_nposted++] = (char)wParam; }
+    }
+    return 1;
+}
+
+int TgPostedKeys(char *buf, int max)
+{
+    int n = s_nposted < max ? s_nposted : max;
+    memcpy(buf, s_posted, n);
+    s_nposted = 0;
+    return n;
+}
 
 int GetWindowRect(intptr_t hWnd, RECT *rc)
 {

@@ -45,12 +45,13 @@ namespace Autodesk.Revit.ApplicationServices
 {
     using Autodesk.Revit.DB.Events;
 
-    public class Application
+    public partial class Application
     {
         internal readonly List<Document> m_docs = new List<Document>();
         internal UI.UIDocument m_activeUIDoc;
 
         public string VersionNumber => "2019";
+        public Creation.Application Create { get; } = new Creation.Application();
 
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged;
         public event EventHandler<DocumentCreatedEventArgs> DocumentCreated;
@@ -73,6 +74,11 @@ namespace Autodesk.Revit.ApplicationServices
             ViewFamilyType vt = (ViewFamilyType)doc.AddElement(new ViewFamilyType { m_name = "楼层平面", m_familyName = "楼层平面", ViewFamily = ViewFamily.FloorPlan });
             Level lv = (Level)doc.AddElement(new Level { m_name = "参照标高", m_cat = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Levels) });
             doc.m_activeView = (View)doc.AddElement(new ViewPlan { m_name = "参照标高", m_viewType = ViewType.FloorPlan, m_genLevel = lv, m_typeId = vt.Id });
+            // 样板里另列的视图 (view=<ViewType>)
+            foreach (string l in f.Lines.Where(x => x.StartsWith("view=")))
+            {
+                doc.AddElement(new View { m_name = l.Substring(5), m_viewType = (ViewType)Enum.Parse(typeof(ViewType), l.Substring(5)) });
+            }
             doc.m_bFree = false;
             m_docs.Add(doc);
             return doc;

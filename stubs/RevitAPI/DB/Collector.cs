@@ -51,17 +51,52 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    public class ElementIsElementTypeFilter : ElementFilter
+    {
+        internal bool m_inverted;
+        public ElementIsElementTypeFilter(bool inverted) { m_inverted = inverted; }
+        internal override bool Passes(Element e) => (e is ElementType) != m_inverted;
+    }
+
+    public class LogicalOrFilter : ElementFilter
+    {
+        internal ElementFilter m_a, m_b;
+        public LogicalOrFilter(ElementFilter filter1, ElementFilter filter2) { m_a = filter1; m_b = filter2; }
+        internal override bool Passes(Element e) => m_a.Passes(e) || m_b.Passes(e);
+    }
+
+    public class Outline
+    {
+        public Outline(XYZ minimumPoint, XYZ maximumPoint) { MinimumPoint = minimumPoint; MaximumPoint = maximumPoint; }
+        public XYZ MinimumPoint { get; }
+        public XYZ MaximumPoint { get; }
+        public bool IsEmpty => MinimumPoint.X > MaximumPoint.X || MinimumPoint.Y > MaximumPoint.Y || MinimumPoint.Z > MaximumPoint.Z;
+    }
+
+    // 包围盒与 Outline 相交 (含边界)
+    public class BoundingBoxIntersectsFilter : ElementFilter
+    {
+        internal Outline m_ol;
+        public BoundingBoxIntersectsFilter(Outline outline) { m_ol = outline; }
+        internal override bool Passes(Element e)
+        {
+            BoundingBoxXYZ b = e.get_BoundingBox(null);
+            return b != null && b.Min.X <= m_ol.MaximumPoint.X && b.Max.X >= m_ol.MinimumPoint.X && b.Min.Y <= m_ol.MaximumPoint.Y
+                && b.Max.Y >= m_ol.MinimumPoint.Y && b.Min.Z <= m_ol.MaximumPoint.Z && b.Max.Z >= m_ol.MinimumPoint.Z;
+        }
+    }
+
     public class FilteredElementCollector : IEnumerable<Element>
     {
         List<Element> m_list;
 
         public FilteredElementCollector(Document document) { m_list = document.m_elems.Values.ToList(); }
 
-        // 视图里可见的: 非视图专有的模型图元与该视图拥有的图元
+        // 视图里可见的: 非视图专有的模型图元与该视图拥有的图元, 不含在该视图里隐藏的
         public FilteredElementCollector(Document document, ElementId viewId)
         {
             m_list = document.m_elems.Values.Where(e => !(e is ElementType) && !(e is View) && e.Category != null
-                && (e.m_ownerViewId.IntegerValue < 0 || e.m_ownerViewId == viewId)).ToList();
+                && (e.m_ownerViewId.IntegerValue < 0 || e.m_ownerViewId == viewId) && !((document.GetElement(viewId) as View)?.m_hidden.Contains(e.m_id) ?? false)).ToList();
         }
 
         FilteredElementCollector Keep(Func<Element, bool> pred) { m_list = m_list.Where(pred).ToList(); return this; }

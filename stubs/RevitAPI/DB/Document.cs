@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class Document
+    public partial class Document
     {
         internal readonly SortedDictionary<int, Element> m_elems = new SortedDictionary<int, Element>();
         internal int m_nextId = 1;
@@ -23,6 +23,7 @@ namespace Autodesk.Revit.DB
         internal Family m_ownerFamily;
         internal FamilyFile m_famFile;
         internal bool m_bClosed;
+        internal StairsEditScope m_stairsScope;   // 楼梯编辑中: 提交的事务记入其撤销表
 
         internal Document(ApplicationServices.Application app, string title, bool isFamily)
         {
@@ -52,6 +53,7 @@ namespace Autodesk.Revit.DB
         public Creation.FamilyItemFactory FamilyCreate { get; }
         public View ActiveView => m_activeView;
         public Units GetUnits() => m_units;
+        public PlanTopology get_PlanTopology(Level level) => new PlanTopology(this, level);
         public void Regenerate() { }
 
         public Element GetElement(ElementId id) => !(id is null) && m_elems.TryGetValue(id.IntegerValue, out Element e) ? e : null;
@@ -128,6 +130,19 @@ namespace Autodesk.Revit.DB
 
         public bool LoadFamily(string filename) => LoadFamily(filename, out Family f);
 
+        // 族文档载入项目 (自带事务): 族名为族文档标题, 类型按样板; 同名族已载入时抛异常
+        public Family LoadFamily(Document targetDocument)
+        {
+            if (!IsFamilyDocument || targetDocument.m_trans != null) { throw new Exceptions.InvalidOperationException("The family cannot be loaded."); }
+            if (targetDocument.m_elems.Values.OfType<Family>().Any(x => x.Name == Title)) { throw new Exceptions.ArgumentException("The family is already loaded."); }
+            FamilyFile f = new FamilyFile { Name = Title, Category = m_ownerFamily?.m_cat?.Name, Lines = m_famFile?.Lines ?? new List<string>(), TypeNames = m_famFile?.TypeNames ?? new List<string>() };
+            Transaction t = new Transaction(targetDocument, "载入族");
+            t.Start();
+            Family fam = f.LoadInto(targetDocument, null);
+            t.Commit();
+            return fam;
+        }
+
         // 只载入名为 name 的类型; 族已载入时把类型加进去; 类型已有或文件里没有时返回 false
         public bool LoadFamilySymbol(string filename, string name, out FamilySymbol symbol)
         {
@@ -170,6 +185,7 @@ namespace Autodesk.Revit.DB
             foreach (FailureDefinitionId w in warnings) { Console.WriteLine("警告: " + w.m_name); }
             Events.DocumentChangedEventArgs args = new Events.DocumentChangedEventArgs(this, m_added);
             bool changed = m_added.Count + m_modified.Count + m_deleted.Count > 0;
+            m_stairsScope?.m_undo.AddRange(m_undo);
             EndTransaction();
             if (changed) { Application.RaiseDocumentChanged(args); }
         }
@@ -213,7 +229,8 @@ namespace Autodesk.Revit.DB
 
         public TransactionStatus Start()
         {
-            if (m_status != TransactionStatus.Uninitialized) { throw new Exceptions.InvalidOperationException("The transaction has already been started."); }
+            // 提交或回滚后可再开始
+            if (m_status == TransactionStatus.Started) { throw new Exceptions.InvalidOperationException("The transaction has already been started."); }
             if (m_doc.m_trans != null) { throw new Exceptions.InvalidOperationException("Starting a new transaction is not permitted. It could be because another transaction already started and has not been completed yet."); }
             if (m_doc.m_bClosed) { throw new Exceptions.InvalidOperationException("The document is closed."); }
             m_doc.m_trans = this;
@@ -238,9 +255,36 @@ namespace Autodesk.Revit.DB
         public void Dispose() { if (m_status == TransactionStatus.Started) { RollBack(); } }
     }
 
+    // 已开事务里的一段: RollBack 只撤销这一段的改动
+    public class SubTransaction : IDisposable
+    {
+        readonly Document m_doc;
+        int m_mark = -1;
+        public SubTransaction(Document document) { m_doc = document; }
+
+        public TransactionStatus Start()
+        {
+            if (m_doc.m_trans == null || m_mark >= 0) { throw new Exceptions.InvalidOperationException("A sub-transaction can only be started inside an open transaction."); }
+            m_mark = m_doc.m_undo.Count;
+            return TransactionStatus.Started;
+        }
+
+        public TransactionStatus Commit() { m_mark = -1; return TransactionStatus.Committed; }
+
+        public TransactionStatus RollBack()
+        {
+            if (m_mark < 0) { throw new Exceptions.InvalidOperationException("The sub-transaction has not been started."); }
+            for (int i = m_doc.m_undo.Count - 1; i >= m_mark; i--) { m_doc.m_undo[i](); m_doc.m_undo.RemoveAt(i); }
+            m_mark = -1;
+            return TransactionStatus.RolledBack;
+        }
+
+        public void Dispose() { if (m_mark >= 0) { RollBack(); } }
+    }
+
     public enum FailureProcessingResult { Continue, ProceedWithCommit, ProceedWithRollBack, WaitForUserInput }
 
-    public class FailureDefinitionId
+    public partial class FailureDefinitionId
     {
         internal string m_name;
         internal FailureDefinitionId(string name) { m_name = name; }
@@ -255,17 +299,18 @@ namespace Autodesk.Revit.DB
         public static class InaccurateFailures
         {
             public static FailureDefinitionId InaccurateSketchLine { get; } = new FailureDefinitionId("线略微偏离轴, 可能会导致不准确.");
+            public static FailureDefinitionId InaccurateWall { get; } = new FailureDefinitionId("墙略微偏离轴, 可能会导致不准确.");
         }
     }
 
-    public class FailureMessageAccessor
+    public partial class FailureMessageAccessor
     {
         internal FailureDefinitionId m_id;
         public FailureDefinitionId GetFailureDefinitionId() => m_id;
         public string GetDescriptionText() => m_id.m_name;
     }
 
-    public class FailuresAccessor
+    public partial class FailuresAccessor
     {
         internal List<FailureMessageAccessor> m_list;
         public IList<FailureMessageAccessor> GetFailureMessages() => m_list.ToList();
@@ -283,7 +328,7 @@ namespace Autodesk.Revit.DB
         public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor) { m_pre = preprocessor; return this; }
     }
 
-    public static class ElementTransformUtils
+    public static partial class ElementTransformUtils
     {
         public static void RotateElement(Document document, ElementId elementToRotate, Line axis, double angle) =>
             Loc(document, elementToRotate).Rotate(axis, angle);
@@ -317,7 +362,7 @@ namespace Autodesk.Revit.Creation
 {
     using Autodesk.Revit.DB;
 
-    public class Document
+    public partial class Document
     {
         internal DB.Document m_doc;
 
@@ -334,8 +379,15 @@ namespace Autodesk.Revit.Creation
         }
     }
 
-    public class FamilyItemFactory
+    public partial class FamilyItemFactory
     {
         internal DB.Document m_doc;
+
+        public DetailCurveArray NewDetailCurveArray(View view, CurveArray curves)
+        {
+            DetailCurveArray a = new DetailCurveArray();
+            foreach (Curve c in curves) { a.m_list.Add(m_doc.Create.NewDetailCurve(view, c)); }
+            return a;
+        }
     }
 }

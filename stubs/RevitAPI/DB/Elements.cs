@@ -74,7 +74,7 @@ namespace Autodesk.Revit.DB
         public Transform GetTotalTransform() => GetTransform();
     }
 
-    public class FamilyInstance : Instance
+    public partial class FamilyInstance : Instance
     {
         internal Element m_host;
         internal bool m_facingFlipped, m_handFlipped;
@@ -84,6 +84,8 @@ namespace Autodesk.Revit.DB
         public Element Host => m_host;
         public bool FacingFlipped => m_facingFlipped;
         public bool HandFlipped => m_handFlipped;
+        public bool flipHand() { m_doc.Changed(this, () => m_handFlipped = !m_handFlipped); m_handFlipped = !m_handFlipped; return true; }
+        public bool flipFacing() { m_doc.Changed(this, () => m_facingFlipped = !m_facingFlipped); m_facingFlipped = !m_facingFlipped; return true; }
 
         // 位置点处绕 Z 转 Rotation
         public override Transform GetTransform()
@@ -111,20 +113,24 @@ namespace Autodesk.Revit.DB
 
     public class HostObjAttributes : ElementType { }
 
-    public class WallType : HostObjAttributes
+    public partial class WallType : HostObjAttributes
     {
         public WallKind Kind { get; internal set; }
         public double Width => get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM)?.AsDouble() ?? 0;
     }
 
-    public class FloorType : HostObjAttributes { }
+    public partial class FloorType : HostObjAttributes { }
 
     public class HostObject : Element { }
 
-    public class Wall : HostObject
+    public partial class Wall : HostObject
     {
         internal bool m_flipped;
-        public WallType WallType => m_doc.GetElement(m_typeId) as WallType;
+        public WallType WallType
+        {
+            get => m_doc.GetElement(m_typeId) as WallType;
+            set { ElementId old = m_typeId; m_doc.Changed(this, () => m_typeId = old); m_typeId = value.Id; }
+        }
         public override string Name { get => WallType?.Name ?? ""; set { } }
         public double Width => WallType?.Width ?? 0;
         public bool Flipped => m_flipped;
@@ -152,7 +158,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Level : Element
+    public partial class Level : Element
     {
         internal double m_elev;
         public double Elevation
@@ -162,9 +168,17 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Grid : Element
+    public partial class Grid : Element
     {
         public Curve Curve => (m_loc as LocationCurve)?.Curve;
+    }
+
+    // 多段轴网: 由若干段轴网组成
+    public partial class MultiSegmentGrid : Element
+    {
+        internal List<ElementId> m_grids = new List<ElementId>();
+        public static ElementId GetMultiSegementGridId(Grid grid) =>
+            grid.m_doc.m_elems.Values.OfType<MultiSegmentGrid>().FirstOrDefault(m => m.m_grids.Contains(grid.Id))?.Id ?? ElementId.InvalidElementId;
     }
 
     public class GridType : ElementType { }
@@ -180,9 +194,15 @@ namespace Autodesk.Revit.DB
         public ViewFamily ViewFamily { get; internal set; }
     }
 
-    public class SketchPlane : Element { internal double m_elev; }
+    public partial class SketchPlane : Element
+    {
+        internal double m_elev;
+        internal Plane m_plane;
+        public static SketchPlane Create(Document document, Plane plane) =>
+            (SketchPlane)document.AddElement(new SketchPlane { m_plane = plane, m_elev = plane.Origin.Z });
+    }
 
-    public class View : Element
+    public partial class View : Element
     {
         internal ViewType m_viewType;
         internal Level m_genLevel;
@@ -192,6 +212,22 @@ namespace Autodesk.Revit.DB
         public Level GenLevel => m_genLevel;
         public SketchPlane SketchPlane => m_sketchPlane;
         public bool IsTemplate { get; internal set; }
+        // 在本视图里隐藏的图元
+        internal readonly HashSet<int> m_hidden = new HashSet<int>();
+        public void HideElements(ICollection<ElementId> elementIdSet) => Hide(elementIdSet, true);
+        public void UnhideElements(ICollection<ElementId> elementIdSet) => Hide(elementIdSet, false);
+        void Hide(ICollection<ElementId> ids, bool hide)
+        {
+            foreach (int id in ids.Select(i => i.IntegerValue).Where(i => m_hidden.Contains(i) != hide).ToList())
+            {
+                m_doc.Changed(this, () => { if (hide) { m_hidden.Remove(id); } else { m_hidden.Add(id); } });
+                if (hide) { m_hidden.Add(id); } else { m_hidden.Remove(id); }
+            }
+        }
+        // 平面视图: 右为 X, 上为 Y, 视线朝 -Z (ViewDirection 指向观察者)
+        public XYZ RightDirection => XYZ.BasisX;
+        public XYZ UpDirection => XYZ.BasisY;
+        public XYZ ViewDirection => XYZ.BasisZ;
         public int Scale
         {
             get => m_scale;
@@ -199,7 +235,28 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class ViewPlan : View { }
+    public partial class ViewPlan : View { }
+
+    public class ViewDrafting : View
+    {
+        // 类型须为绘图视图类型; 名称 "绘图视图 N"
+        public static ViewDrafting Create(Document document, ElementId viewFamilyTypeId)
+        {
+            if (!(document.GetElement(viewFamilyTypeId) is ViewFamilyType t) || t.ViewFamily != ViewFamily.Drafting) { throw new Exceptions.ArgumentException("The type is not a drafting view type."); }
+            int n = document.m_elems.Values.OfType<ViewDrafting>().Count() + 1;
+            return (ViewDrafting)document.AddElement(new ViewDrafting
+            {
+                m_name = "绘图视图 " + n, m_viewType = ViewType.Drafting, m_typeId = viewFamilyTypeId, m_cat = document.Settings.Categories.get_Item(BuiltInCategory.OST_Views)
+            });
+        }
+    }
+
+    public class DetailCurveArray : System.Collections.IEnumerable
+    {
+        internal readonly List<DetailCurve> m_list = new List<DetailCurve>();
+        public int Size => m_list.Count;
+        public System.Collections.IEnumerator GetEnumerator() => m_list.GetEnumerator();
+    }
 
     public class Material : Element
     {
@@ -261,13 +318,15 @@ namespace Autodesk.Revit.DB
     public enum TagMode { TM_ADDBY_CATEGORY, TM_ADDBY_MULTICATEGORY, TM_ADDBY_MATERIAL }
     public enum TagOrientation { Horizontal, Vertical }
 
-    public class IndependentTag : Element
+    public partial class IndependentTag : Element
     {
         internal ElementId m_tagged;
         internal XYZ m_head;
         public XYZ TagHeadPosition => m_head;
         internal bool m_leader;
         public TagOrientation TagOrientation { get; internal set; }
+        // 标记文字: 被标记图元的 "标记"
+        public string TagText => m_doc.GetElement(m_tagged)?.get_Parameter(BuiltInParameter.ALL_MODEL_MARK)?.AsString() ?? "";
     }
 
     public enum UnitType { UT_Undefined = -2, UT_Custom = -1, UT_Length = 0, UT_Area, UT_Volume, UT_Angle }

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class XYZ
+    public partial class XYZ
     {
         private readonly double m_x, m_y, m_z;
         public XYZ() { }
@@ -44,6 +44,13 @@ namespace Autodesk.Revit.DB
         }
 
         // 0 到 π, 不带符号
+        // 绕 normal 从本向量逆时针转到 right 的角度, [0, 2π)
+        public double AngleOnPlaneTo(XYZ right, XYZ normal)
+        {
+            double a = Math.Atan2(normal.Normalize().DotProduct(CrossProduct(right)), DotProduct(right));
+            return a < 0 ? a + 2 * Math.PI : a;
+        }
+
         public double AngleTo(XYZ b)
         {
             double l = GetLength() * b.GetLength();
@@ -421,6 +428,8 @@ namespace Autodesk.Revit.DB
         public int Size => m_list.Count;
         public bool IsEmpty => m_list.Count == 0;
         public Curve get_Item(int i) => m_list[i];
+        [System.Runtime.CompilerServices.IndexerName("ItemAt")]
+        public Curve this[int i] => m_list[i];
         public IEnumerator GetEnumerator() => m_list.GetEnumerator();
     }
 
@@ -475,8 +484,77 @@ namespace Autodesk.Revit.DB
         public View View { get; set; }
     }
 
-    public class FaceArray { internal int m_n; public int Size => m_n; public bool IsEmpty => m_n == 0; }
-    public class EdgeArray { internal int m_n; public int Size => m_n; public bool IsEmpty => m_n == 0; }
+    public class FaceArray : IEnumerable
+    {
+        internal List<Face> m_list = new List<Face>();
+        public void Append(Face face) => m_list.Add(face);
+        public int Size => m_list.Count;
+        public bool IsEmpty => m_list.Count == 0;
+        public Face get_Item(int i) => m_list[i];
+        public IEnumerator GetEnumerator() => m_list.GetEnumerator();
+    }
+
+    public class EdgeArray : IEnumerable
+    {
+        internal List<Edge> m_list = new List<Edge>();
+        public int Size => m_list.Count;
+        public bool IsEmpty => m_list.Count == 0;
+        public Edge get_Item(int i) => m_list[i];
+        [System.Runtime.CompilerServices.IndexerName("ItemAt")]
+        public Edge this[int i] => m_list[i];
+        public IEnumerator GetEnumerator() => m_list.GetEnumerator();
+    }
+
+    public class EdgeArrayArray : IEnumerable
+    {
+        internal List<EdgeArray> m_list = new List<EdgeArray>();
+        public int Size => m_list.Count;
+        public bool IsEmpty => m_list.Count == 0;
+        public EdgeArray get_Item(int i) => m_list[i];
+        [System.Runtime.CompilerServices.IndexerName("ItemAt")]
+        public EdgeArray this[int i] => m_list[i];
+        public IEnumerator GetEnumerator() => m_list.GetEnumerator();
+    }
+
+    public class Edge : GeometryObject
+    {
+        internal Curve m_curve;
+        public Curve AsCurve() => m_curve;
+        public double ApproximateLength => m_curve.Length;
+    }
+
+    public abstract class Face : GeometryObject
+    {
+        internal List<List<Curve>> m_loops = new List<List<Curve>>();
+        public EdgeArrayArray EdgeLoops => new EdgeArrayArray { m_list = m_loops.Select(l => new EdgeArray { m_list = l.Select(c => new Edge { m_curve = c }).ToList() }).ToList() };
+        public virtual double Area => 0;
+        public virtual IntersectionResult Project(XYZ point) => null;
+    }
+
+    /// <summary>平面: 原点与法向, 边界为闭合多边形</summary>
+    public class PlanarFace : Face
+    {
+        internal XYZ m_origin, m_normal;
+        public XYZ Origin => m_origin;
+        public XYZ FaceNormal => m_normal;
+        public XYZ Normal => m_normal;
+        public override double Area => Math.Abs(m_loops[0].Sum(c => { XYZ a = c.GetEndPoint(0), b = c.GetEndPoint(1); return a.CrossProduct(b).DotProduct(m_normal); }) / 2);
+        public override IntersectionResult Project(XYZ point)
+        {
+            double d = (point - m_origin).DotProduct(m_normal);
+            XYZ q = point - m_normal * d;
+            return new IntersectionResult { XYZPoint = q, Distance = Math.Abs(d) };
+        }
+    }
+
+    public class CylindricalFace : Face { }
+
+    public class RevolvedFace : Face
+    {
+        public XYZ Origin => XYZ.Zero;
+        public XYZ Axis => XYZ.BasisZ;
+        public Curve Curve => null;
+    }
 
     /// <summary>
     /// 直柱体实体: 闭合轮廓沿方向拉伸一段距离 (替身只记轮廓, 面与边按棱柱计数).
@@ -486,8 +564,36 @@ namespace Autodesk.Revit.DB
         internal List<CurveLoop> m_loops = new List<CurveLoop>();
         internal XYZ m_dir = XYZ.BasisZ;
         internal double m_dist;
-        public FaceArray Faces => new FaceArray { m_n = m_loops.Count == 0 ? 0 : m_loops.Sum(l => l.NumberOfCurves()) + 2 };
-        public EdgeArray Edges => new EdgeArray { m_n = m_loops.Sum(l => 3 * l.NumberOfCurves()) };
+        // 棱柱的面: 底面 (法向逆拉伸方向), 顶面, 每段轮廓一个侧面 (直线段为平面)
+        public FaceArray Faces
+        {
+            get
+            {
+                FaceArray fa = new FaceArray();
+                if (m_loops.Count == 0) { return fa; }
+                XYZ d = m_dir.Normalize(), v = d * m_dist;
+                Transform up = Transform.CreateTranslation(v);
+                fa.m_list.Add(new PlanarFace { m_origin = m_loops[0].m_list[0].GetEndPoint(0), m_normal = -d, m_loops = m_loops.Select(l => l.m_list.ToList()).ToList() });
+                fa.m_list.Add(new PlanarFace { m_origin = m_loops[0].m_list[0].GetEndPoint(0) + v, m_normal = d, m_loops = m_loops.Select(l => l.m_list.Select(c => c.CreateTransformed(up)).ToList()).ToList() });
+                foreach (Curve c in m_loops.SelectMany(l => l.m_list))
+                {
+                    XYZ a = c.GetEndPoint(0), b = c.GetEndPoint(1);
+                    List<Curve> side = new List<Curve> { c, Line.CreateBound(b, b + v), c.CreateTransformed(up), Line.CreateBound(a + v, a) };
+                    fa.m_list.Add(c is Line ? new PlanarFace { m_origin = a, m_normal = (b - a).CrossProduct(d).Normalize(), m_loops = { side } } : (Face)new CylindricalFace { m_loops = { side } });
+                }
+                return fa;
+            }
+        }
+        public EdgeArray Edges
+        {
+            get
+            {
+                Transform up = Transform.CreateTranslation(m_dir.Normalize() * m_dist);
+                List<Curve> cs = m_loops.SelectMany(l => l.m_list).ToList();
+                return new EdgeArray { m_list = cs.Select(c => new Edge { m_curve = c }).Concat(cs.Select(c => new Edge { m_curve = c.CreateTransformed(up) }))
+                    .Concat(cs.Select(c => new Edge { m_curve = Line.CreateBound(c.GetEndPoint(0), c.GetEndPoint(0) + m_dir.Normalize() * m_dist) })).ToList() };
+            }
+        }
         public double Volume => m_loops.Count == 0 ? 0 : Math.Abs(Area(m_loops[0].Polygon())) * m_dist * Math.Abs(m_dir.Normalize().Z);
 
         internal static double Area(List<XYZ> p)
@@ -551,6 +657,7 @@ namespace Autodesk.Revit.DB
     {
         internal GeometryElement m_geo;
         public GeometryElement GetInstanceGeometry() => m_geo;
+        public GeometryElement SymbolGeometry => m_geo;
     }
 
     public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
@@ -565,5 +672,36 @@ namespace Autodesk.Revit.DB
         public Reference(Element element) { ElementId = element.Id; }
         public ElementId ElementId { get; }
         public XYZ GlobalPoint { get; internal set; }
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>样条: 替身按控制点折线取点</summary>
+    public class HermiteSpline : Curve
+    {
+        internal List<XYZ> m_pts = new List<XYZ>();
+        public IList<XYZ> ControlPoints => m_pts.ToList();
+        public override bool IsCyclic => false;
+        public override double Length => Enumerable.Range(1, m_pts.Count - 1).Sum(i => m_pts[i].DistanceTo(m_pts[i - 1]));
+        internal override XYZ RawPoint(double t)
+        {
+            int i = Math.Max(0, Math.Min(m_pts.Count - 2, (int)Math.Floor(t)));
+            return m_pts[i] + (m_pts[i + 1] - m_pts[i]) * (t - i);
+        }
+        internal override XYZ RawProject(XYZ p, out double t)
+        {
+            t = 0; XYZ best = m_pts[0];
+            for (int i = 0; i + 1 < m_pts.Count; i++)
+            {
+                XYZ d = m_pts[i + 1] - m_pts[i];
+                double u = Math.Max(0, Math.Min(1, (p - m_pts[i]).DotProduct(d) / Math.Max(1e-18, d.DotProduct(d))));
+                XYZ q = m_pts[i] + d * u;
+                if (q.DistanceTo(p) < best.DistanceTo(p)) { best = q; t = i + u; }
+            }
+            return best;
+        }
+        internal override Curve Copy() => new HermiteSpline { m_pts = m_pts.ToList(), m_t0 = m_t0, m_t1 = m_t1, m_bBound = m_bBound };
+        internal override Curve Transformed(Transform t) => new HermiteSpline { m_pts = m_pts.Select(t.OfPoint).ToList(), m_t0 = m_t0, m_t1 = m_t1, m_bBound = m_bBound };
     }
 }

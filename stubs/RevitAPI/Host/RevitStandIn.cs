@@ -8,6 +8,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 
 namespace Autodesk.Revit
@@ -33,7 +34,55 @@ namespace Autodesk.Revit
         public static void QueueElement(ElementId id) { lock (s_picks) { s_picks.Enqueue(new Pick { Id = id.IntegerValue }); } }
         public static void QueueBox(XYZ corner1, XYZ corner2) { lock (s_picks) { s_picks.Enqueue(new Pick { Box = new[] { corner1, corner2 } }); } }
         public static void QueueAnswer(int answer) { lock (s_answers) { s_answers.Enqueue(answer); } }
-        public static void ClearQueues() { lock (s_picks) { s_picks.Clear(); } lock (s_answers) { s_answers.Clear(); } }
+        public static void ClearQueues() { lock (s_picks) { s_picks.Clear(); } lock (s_answers) { s_answers.Clear(); } lock (s_dlg) { s_dlg.Clear(); } }
+
+        // 对话框输入 (宿主的 dlg 行或测试放入): 控件与值则设值, 只有控件则单击. 控件按名称, 文字, 或其前面标签的文字找
+        static readonly Queue<string[]> s_dlg = new Queue<string[]>();
+        static readonly List<System.Windows.Forms.Form> s_dlgDone = new List<System.Windows.Forms.Form>();
+        public static void QueueDialog(string control, string value) { lock (s_dlg) { s_dlg.Enqueue(new[] { control, value }); } }
+
+        // 把排着的输入依次交给最上面的可见对话框 (按标签找时取标签同一行右边的控件, 没有则取其后一个); 按钮关掉对话框后, 余下的等下一个对话框 (宿主的计时器, 测试, 每次拾取前调用)
+        public static void FillDialogs()
+        {
+            while (true)
+            {
+                string[] d;
+                lock (s_dlg) { if (s_dlg.Count == 0) { return; } d = s_dlg.Peek(); }
+                System.Windows.Forms.Form f = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(x => x.Visible && !s_dlgDone.Contains(x)
+                    && x.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance) == null);
+                if (f == null) { return; }
+                lock (s_dlg) { s_dlg.Dequeue(); }
+                List<System.Windows.Forms.Control> all = new List<System.Windows.Forms.Control>();
+                Action<System.Windows.Forms.Control> walk = null;
+                walk = p => { foreach (System.Windows.Forms.Control c in p.Controls) { all.Add(c); walk(c); } };
+                walk(f);
+                int li = all.FindIndex(c => c is System.Windows.Forms.Label && c.Text == d[0]);
+                System.Windows.Forms.Control ctl = all.FirstOrDefault(c => c.Name == d[0]) ?? all.FirstOrDefault(c => !(c is System.Windows.Forms.Label) && c.Text == d[0])
+                    ?? (li < 0 ? null : all.Skip(li + 1).FirstOrDefault(c => !(c is System.Windows.Forms.Label) && c.Parent == all[li].Parent && c.Top < all[li].Bottom && c.Bottom > all[li].Top && c.Left > all[li].Left)
+                        ?? (li + 1 < all.Count ? all[li + 1] : null));
+                Console.WriteLine("对话框 " + f.Text + ": " + d[0] + (d[1] == null ? "" : " = " + d[1]) + (ctl == null ? " (没有这个控件)" : ""));
+                if (ctl is System.Windows.Forms.CheckBox k) { k.Checked = d[1] == null ? !k.Checked : d[1] == "1"; }
+                else if (ctl is System.Windows.Forms.RadioButton r) { r.Checked = true; }
+                else if (ctl is System.Windows.Forms.ComboBox cb && cb.DropDownStyle == System.Windows.Forms.ComboBoxStyle.DropDownList) { cb.SelectedIndex = cb.Items.IndexOf(d[1]); }
+                else if (ctl is System.Windows.Forms.Button b && d[1] == null) { b.PerformClick(); }
+                else if (ctl != null && (d[1] == null || d[1].StartsWith("@")))
+                {
+                    // 单击控件, 或点控件内一点 (@x,y)
+                    string[] xy = d[1] == null ? new[] { "0", "0" } : d[1].Substring(1).Split(',');
+                    Raise(ctl, d[1] == null ? "OnClick" : "OnMouseClick", d[1] == null ? EventArgs.Empty
+                        : new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, int.Parse(xy[0]), int.Parse(xy[1]), 0));
+                }
+                else if (ctl != null)
+                {
+                    ctl.Text = d[1];
+                    Raise(ctl, "OnLeave", EventArgs.Empty);
+                }
+                if (f.DialogResult != System.Windows.Forms.DialogResult.None || !f.Visible) { s_dlgDone.Add(f); return; }
+            }
+        }
+
+        static void Raise(System.Windows.Forms.Control c, string method, EventArgs e) =>
+            typeof(System.Windows.Forms.Control).GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
 
         internal static int? NextAnswer() { lock (s_answers) { return s_answers.Count > 0 ? s_answers.Dequeue() : (int?)null; } }
 
@@ -63,6 +112,7 @@ namespace Autodesk.Revit
 
         internal static XYZ NextPoint(UIDocument uidoc, string what)
         {
+            FillDialogs();
             XYZ p = Next(what, k => k.Point != null).Point;
             MoveMouse(uidoc, p);
             Console.WriteLine(what + " -> " + Mm(p));
@@ -146,6 +196,8 @@ namespace Autodesk.Revit
 
             WallType wt = (WallType)add(new WallType { m_name = "常规 - 200mm", m_familyName = "基本墙", Kind = WallKind.Basic, m_cat = cat(BuiltInCategory.OST_Walls) });
             wt.AddParam(BuiltInParameter.WALL_ATTR_WIDTH_PARAM, 200 * mm, true);
+            wt.AddParam("防火等级", StorageType.String, false, "");
+            wt.m_cs = new CompoundStructure { m_layers = { new CompoundStructureLayer(200 * mm, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) }, StructuralMaterialIndex = 0 };
             FloorType ft = (FloorType)add(new FloorType { m_name = "常规 - 150mm", m_familyName = "楼板", m_cat = cat(BuiltInCategory.OST_Floors) });
             ft.AddParam(BuiltInParameter.FLOOR_ATTR_DEFAULT_THICKNESS_PARAM, 150 * mm, true);
 
@@ -175,6 +227,7 @@ namespace Autodesk.Revit
             tt.AddParam(BuiltInParameter.TEXT_FONT, "仿宋"); tt.AddParam(BuiltInParameter.TEXT_SIZE, 3.5 * mm);
             tt.AddParam(BuiltInParameter.TEXT_WIDTH_SCALE, 0.7); tt.AddParam(BuiltInParameter.TEXT_BACKGROUND, 1);
             tt.AddParam(BuiltInParameter.TEXT_BOX_VISIBILITY, ElementId.InvalidElementId);
+            tt.AddParam(BuiltInParameter.LINE_COLOR, 0); tt.AddParam(BuiltInParameter.LEADER_ARROWHEAD, arrow.Id);
 
             foreach (string n in new[] { "实体填充", "砖 80x240mm", "砌体-耐火砖", "砌体-普通砖剖面", "砌体-空心砖剖面", "砌体-加气砼", "松散-多孔材料", "混凝土-钢砼", "混凝土-素砼", "砌体-毛石", "砌块 225x450mm", "石材-剖面纹理" })
             {
@@ -184,6 +237,10 @@ namespace Autodesk.Revit
             foreach (string n in new[] { "划线", "中心线", "虚线" }) { add(new LinePatternElement { m_name = n, m_pattern = new LinePattern(n) }); }
             add(new Material { m_name = "默认墙" });
             add(new Material { m_name = "混凝土" });
+            StairsType st = (StairsType)add(new StairsType { m_name = "整体浇筑楼梯", m_familyName = "现场浇注楼梯", m_cat = cat(BuiltInCategory.OST_Stairs) });
+            st.AddParam(BuiltInParameter.STAIRS_ATTR_MAX_RISER_HEIGHT, 180 * mm); st.AddParam(BuiltInParameter.STAIRS_ATTR_TREAD_DEPTH_PARAM, 280 * mm);
+            st.AddParam(BuiltInParameter.STAIRS_ATTR_MINIMUM_RUN_WIDTH, 1000 * mm);
+            foreach (string n in new[] { "900mm 圆管", "1100mm" }) { add(new RailingType { m_name = n, m_familyName = "栏杆扶手", m_cat = cat(BuiltInCategory.OST_Railings) }); }
 
             doc.m_bFree = false;
             app.m_docs.Add(doc);

@@ -90,7 +90,7 @@ namespace Autodesk.Revit.UI
         public string ClassName { get; internal set; }
     }
 
-    public class RibbonPanel
+    public partial class RibbonPanel
     {
         internal readonly List<RibbonItem> m_items = new List<RibbonItem>();
         public string Name { get; internal set; }

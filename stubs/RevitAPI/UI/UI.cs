@@ -114,6 +114,8 @@ namespace Autodesk.Revit.UI
         public IList<UIView> GetOpenUIViews() => m_views.ToList();
         internal UIView ActiveUIView => m_views.FirstOrDefault(v => v.ViewId == ActiveView?.Id) ?? m_views.FirstOrDefault();
 
+        public bool CanPlaceElementType(ElementType elementType) => elementType.Category != null;
+
         public void PostRequestForElementTypePlacement(ElementType elementType) =>
             RevitStandIn.Post("PostRequestForElementTypePlacement " + elementType.Id + " " + elementType.FamilyName + ": " + elementType.Name);
 
@@ -147,7 +149,7 @@ namespace Autodesk.Revit.UI
     }
 
     // 视图窗口: 屏幕矩形与缩放角点 (左下, 右上) 由 RevitStandIn 给定
-    public class UIView
+    public partial class UIView
     {
         internal UIView(ElementId viewId) { ViewId = viewId; m_corners = RevitStandIn.ZoomCorners.ToList(); }
         internal List<XYZ> m_corners;
@@ -162,8 +164,21 @@ namespace Autodesk.Revit.UI
     public enum TaskDialogCommonButtons { None = 0, Ok = 1, Yes = 2, No = 4, Cancel = 8, Retry = 16, Close = 32 }
 
     // 文字写到标准输出, 答案取队列 (answer N), 否则取默认
+    public enum TaskDialogCommandLinkId { CommandLink1 = 1001, CommandLink2, CommandLink3, CommandLink4 }
+
     public class TaskDialog
     {
+        readonly string m_title;
+        readonly List<string> m_links = new List<string>();
+        public TaskDialog(string title) { m_title = title; }
+        public string MainInstruction { get; set; }
+        public string MainContent { get; set; }
+        public TaskDialogResult DefaultButton { get; set; }
+        public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) => m_links.Add((int)id - 1000 + "." + mainContent);
+        // 默认答案: DefaultButton, 否则第一个命令链接, 否则关闭
+        public TaskDialogResult Show() => Ask(m_title, MainInstruction + (m_links.Count > 0 ? " [" + string.Join(" ", m_links) + "]" : ""),
+            DefaultButton != TaskDialogResult.None ? DefaultButton : m_links.Count > 0 ? TaskDialogResult.CommandLink1 : TaskDialogResult.Close);
+
         public static TaskDialogResult Show(string title, string mainInstruction) => Ask(title, mainInstruction, TaskDialogResult.Close);
 
         public static TaskDialogResult Show(string title, string mainInstruction, TaskDialogCommonButtons buttons) =>

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+namespace BelriZo
+{
+    /// <summary>
+    /// 阳台编组时的警告不提示
+    /// </summary>
+    public class BalconyFailsSwallower : IFailuresPreprocessor
+    {
+        public FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor)
+        {
+            IList<FailureMessageAccessor> fail = failuresAccessor.GetFailureMessages();
+            foreach (FailureMessageAccessor f in fail)
+            {
+                failuresAccessor.DeleteWarning(f);
+            }
+            return FailureProcessingResult.Continue;
+        }
+    }
+}

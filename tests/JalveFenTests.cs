@@ -1,0 +1,163 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml;
+using Autodesk.Revit;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
+using JalveFen;
+using Xunit;
+
+namespace Tg.Tests
+{
+    /// <summary>
+    /// 导出用的模型 (也可在宿主里运行: run out/tests/Tg.Tests.dll Tg.Tests.JalveFenModel): 标高 1 上 6000x4000 的四面墙 (高 3000),
+    /// 下墙 x=1500 一樘门, 上墙 x=3000 一樘窗 (窗台 900), 中间一个房间; 标高 2 上 (1000,1000) 一根柱; 轴线 x=-1000, y -15000~20000
+    /// </summary>
+    public class JalveFenModel : IExternalCommand
+    {
+        const double mm = 1 / 304.8;
+
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            Document doc = commandData.Application.ActiveUIDocument.Document;
+            string fam = Path.Combine(TgTestEnv.OutDir, "2019", "family");
+            Level[] lv = TgRevit.All<Level>(doc).OrderBy(l => l.Elevation).ToArray();
+            using (Transaction t = new Transaction(doc, "导出用的模型"))
+            {
+                t.Start();
+                XYZ[] p = { new XYZ(0, 0, 0), new XYZ(6000 * mm, 0, 0), new XYZ(6000 * mm, 4000 * mm, 0), new XYZ(0, 4000 * mm, 0) };
+                ElementId wt = TgRevit.All<WallType>(doc).First().Id;
+                Wall[] w = Enumerable.Range(0, 4).Select(i => Wall.Create(doc, Line.CreateBound(p[i], p[(i + 1) % 4]), wt, lv[0].Id, 3000 * mm, 0, false, false)).ToArray();
+                doc.LoadFamily(Path.Combine(fam, "建筑", "门窗", "门", "平开门", "单扇", "单扇平开木门1.rfa"), out Family door);
+                doc.LoadFamily(Path.Combine(fam, "建筑", "门窗", "窗", "平开窗", "单扇平开窗1-带贴面.rfa"), out Family win);
+                doc.LoadFamily(Path.Combine(fam, "建筑", "Tg建筑_矩形柱.rfa"), out Family col);
+                Func<Family, FamilySymbol> sym = f => { FamilySymbol s = (FamilySymbol)doc.GetElement(f.GetFamilySymbolIds().First()); s.Activate(); return s; };
+                doc.Create.NewFamilyInstance(new XYZ(1500 * mm, 0, 0), sym(door), w[0], lv[0], StructuralType.NonStructural);
+                FamilyInstance wi = doc.Create.NewFamilyInstance(new XYZ(3000 * mm, 4000 * mm, 0), sym(win), w[2], lv[0], StructuralType.NonStructural);
+                wi.get_Parameter(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM).Set(900 * mm);
+                doc.Create.NewFamilyInstance(new XYZ(1000 * mm, 1000 * mm, lv[1].Elevation), sym(col), lv[1], StructuralType.NonStructural);
+                doc.Create.NewGrid(Line.CreateBound(new XYZ(-1000 * mm, -15000 * mm, 0), new XYZ(-1000 * mm, 20000 * mm, 0)));
+                doc.Create.NewRoom(lv[0], new UV(3000 * mm, 2000 * mm));
+                t.Commit();
+            }
+            return Result.Succeeded;
+        }
+    }
+
+    /// <summary>003 JalveFen: 模型导出为 .tgl, 再导入新项目</summary>
+    public class JalveFenTests
+    {
+        // 命令运行期间, 排好的对话框输入 (RevitStandIn.QueueDialog) 交给弹出的对话框
+        static Result RunFilled(IExternalCommand cmd, UIApplication app, params string[] dlg)
+        {
+            foreach (string d in dlg)
+            {
+                int i = d.IndexOf('=');
+                RevitStandIn.QueueDialog(i < 0 ? d : d.Substring(0, i), i < 0 ? null : d.Substring(i + 1));
+            }
+            Timer t = new Timer { Interval = 50 };
+            t.Tick += (s, e) => RevitStandIn.FillDialogs();
+            t.Start();
+            try { return TgRevit.Run(cmd, app); }
+            finally { t.Stop(); t.Dispose(); }
+        }
+
+        // .tgl: 每个字节 (RSA 替身照抄的文本按 Encoding.Default) 存为一个 Int16
+        static XmlDocument ReadTgl(string path)
+        {
+            byte[] b = File.ReadAllBytes(path);
+            byte[] t = Enumerable.Range(0, b.Length / 2).Select(i => b[2 * i]).ToArray();
+            XmlDocument x = new XmlDocument();
+            x.LoadXml(Encoding.Default.GetString(t));
+            return x;
+        }
+
+        static string Export(UIApplication app)
+        {
+            TgRevit.Run(new JalveFenModel(), app);
+            string tgl = Path.Combine(TgTestEnv.RunDir, "model.tgl");
+            File.Delete(tgl);
+            Assert.Equal(Result.Succeeded, RunFilled(new JalveFenCommad(), app, "确定", "File name:=" + tgl, "Save"));
+            return tgl;
+        }
+
+        static double[] Pt(XmlNode n, string path) => n.SelectSingleNode(path).InnerText.Split(',').Select(double.Parse).ToArray();
+
+        [Fact]
+        public void Export_WallsDoorWindowColumnGridRoom_FloorTableAndEntitiesPerLevel()
+        {
+            UIApplication app = TgRevit.NewProject();
+            XmlDocument x = ReadTgl(Export(app));
+
+            XmlNodeList floors = x.SelectNodes("/Tangent_obj_data/Floor_Table/Floor");
+            Assert.Equal(2, floors.Count);
+            Assert.Equal(new[] { "1", "2" }, floors.Cast<XmlNode>().Select(f => f["Floor_Num"].InnerText));
+            Assert.Equal(new[] { "0", "3000" }, floors.Cast<XmlNode>().Select(f => f["Floor_Elevation"].InnerText));
+            Assert.Equal(new[] { "1", "2" }, floors.Cast<XmlNode>().Select(f => f["Entities_Index"].InnerText));
+            XmlNode[] coll = x.SelectNodes("/Tangent_obj_data/Entity_Table/Entity_Collection").Cast<XmlNode>().ToArray();
+            Assert.Equal(2, coll.Length);
+
+            XmlNode arch1 = coll[0].SelectSingleNode("Content"), arch2 = coll[1].SelectSingleNode("Content");
+            XmlNode[] walls = arch1.SelectNodes("TCH_WALL").Cast<XmlNode>().ToArray();
+            Assert.Equal(4, walls.Length);
+            Assert.Equal(new double[] { 6000, 0, 0 }, Pt(walls[0], "Baseline/End_point"));
+            Assert.All(walls, w => { Assert.Equal("3000", w.SelectSingleNode("Height/Net_height").InnerText); Assert.Equal("100", w.SelectSingleNode("Width/Left_Width").InnerText); });
+            XmlNode[] op = arch1.SelectNodes("TCH_OPENING").Cast<XmlNode>().ToArray();
+            Assert.Equal(2, op.Length);
+            XmlNode door = op.Single(o => o.SelectSingleNode("Block_2d").InnerText.StartsWith("$DorLib2D$"));
+            XmlNode win = op.Single(o => o.SelectSingleNode("Block_2d").InnerText.StartsWith("$WinLib2D$"));
+            Assert.Equal(new double[] { 1500, 0, 0 }, Pt(door, "Position"));
+            Assert.Equal("800", door["Width"].InnerText); Assert.Equal("2000", door["Height"].InnerText);
+            Assert.Equal(new double[] { 3000, 4000, 0 }, Pt(win, "Position"));
+            Assert.Equal("900", win["Sill_height"].InnerText);
+            Assert.Equal(new double[] { 3000, 2000, 0 }, Pt(arch1.SelectSingleNode("TCH_SPACE"), "Position"));
+            // 轴线两端各缩回 (导入时延伸的) 1:100 下 5000/38.1 mm 图面长度
+            XmlNode axis = arch1.SelectSingleNode("TCH_AXIS_CURVE");
+            Assert.Equal(-15000 + 100 * 5000 / 38.1, Pt(axis, "Position/Start_Point")[1], 3);
+            Assert.Equal(20000 - 100 * 5000 / 38.1, Pt(axis, "Position/End_Point")[1], 3);
+            XmlNode column = arch2.SelectSingleNode("TCH_COLUMN");
+            Assert.Equal(new double[] { 1000, 1000, 0 }, Pt(column, "Position"));
+            Assert.Equal("500", column["Width"].InnerText); Assert.Equal("400", column["Depth"].InnerText);
+            Assert.Null(arch2.SelectSingleNode("TCH_WALL"));
+        }
+
+        [Fact]
+        public void Import_ExportedTgl_SameElementsOnSameLevelsAtSamePlaces()
+        {
+            // RSA 替身照抄明文, 中文经逐字节 Int16 的 .tgl 读回成乱码 (真密文是 ASCII): 以同一内容的 .xml 导入
+            string xml = Path.ChangeExtension(Export(TgRevit.NewProject()), ".xml");
+            ReadTgl(Path.ChangeExtension(xml, ".tgl")).Save(xml);
+            UIApplication app = TgRevit.NewProject();
+            Document doc = app.ActiveUIDocument.Document;
+            Assert.Equal(Result.Succeeded, RunFilled(new TangentImportCommad(), app, "File name:=" + xml, "Open"));
+            Level[] lv = TgRevit.All<Level>(doc).OrderBy(l => l.Elevation).ToArray();
+            Func<XYZ, double[]> mm = p => new[] { Math.Round(p.X * 304.8, 3), Math.Round(p.Y * 304.8, 3), Math.Round(p.Z * 304.8, 3) };
+            Wall[] walls = TgRevit.All<Wall>(doc).ToArray();
+            Assert.Equal(4, walls.Length);
+            Assert.All(walls, w => { Assert.Equal(lv[0].Id, w.LevelId); Assert.Equal(200, Math.Round(w.Width * 304.8, 3)); });
+            Assert.Equal(new double[] { 6000, 4000, 0 }, mm(((LocationCurve)walls[1].Location).Curve.GetEndPoint(1)));
+            FamilyInstance[] fi = TgRevit.All<FamilyInstance>(doc).ToArray();
+            FamilyInstance door = fi.Single(f => f.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors);
+            FamilyInstance win = fi.Single(f => f.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows);
+            FamilyInstance col = fi.Single(f => f.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Columns);
+            Assert.Equal(new double[] { 1500, 0, 0 }, mm(((LocationPoint)door.Location).Point));
+            Assert.Equal("800 x 2000 mm", door.Name); Assert.Equal(walls[0].Id, door.Host.Id);
+            Assert.Equal(new double[] { 3000, 4000, 0 }, mm(((LocationPoint)win.Location).Point));
+            Assert.Equal(900, Math.Round(win.get_Parameter(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM).AsDouble() * 304.8, 3));
+            Assert.Equal(new[] { lv[0].Id, lv[0].Id, lv[1].Id }, new[] { door.LevelId, win.LevelId, col.LevelId });
+            Assert.Equal(new double[] { 1000, 1000, 3000 }, mm(((LocationPoint)col.Location).Point));
+            Assert.Equal("400 x 500 mm", col.Name);
+            Room room = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_Rooms).Cast<Room>().Single();
+            Assert.Equal(lv[0].Id, room.LevelId);
+            Assert.Equal(new double[] { 3000, 2000, 0 }, mm(((LocationPoint)room.Location).Point));
+            Curve axis = TgRevit.All<Grid>(doc).Single().Curve;
+            Assert.Equal(new double[] { -1000, -15000, 0 }, mm(axis.GetEndPoint(0)));
+            Assert.Equal(new double[] { -1000, 20000, 0 }, mm(axis.GetEndPoint(1)));
+        }
+    }
+}

@@ -90,15 +90,12 @@ namespace Tg.Tests
         public void ServerLockIp_FollowsLicenceMode_AndLoginIsRefused()
         {
             TgTestEnv.Reset();
-            Assert.Equal("", HaspFactory.GetServerLockIp());
-            // HaspFactory 以 "License\\" 打开; Mono 按写法缓存键, 这里用同一写法
-            string key = TgTestEnv.LicenseKey + "\\";
-            TgTestEnv.SetValue(key, "Server", "127.0.0.2");
-            TgTestEnv.SetValue(key, "Mode", 1);
+            TgTestEnv.SetLicence("Server", "127.0.0.2");
+            TgTestEnv.SetLicence("Mode", 1);
             Assert.Equal("localhost", HaspFactory.GetServerLockIp());
-            TgTestEnv.SetValue(key, "Mode", 2);
+            TgTestEnv.SetLicence("Mode", 2);
             Assert.Equal("127.0.0.2", HaspFactory.GetServerLockIp());
-            TgTestEnv.SetValue(key, "Mode", 0);
+            TgTestEnv.SetLicence("Mode", 0);
             Assert.Equal("", HaspFactory.GetServerLockIp());
 
             int status = 0;

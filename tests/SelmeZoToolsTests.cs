@@ -138,8 +138,8 @@ namespace Tg.Tests
         public void About_ShowsModeAndVersion_StartOptionWritesPMode()
         {
             TgTestEnv.Reset();
-            TgTestEnv.SetValue(TgTestEnv.LicenseKey, "pMode", 1);
-            TgTestEnv.SetValue(TgTestEnv.LicenseKey, "Mode", 1);
+            TgTestEnv.SetLicence("pMode", 1);
+            TgTestEnv.SetLicence("Mode", 1);
             UIApplication uiapp = TgRevit.NewProject();
             string[] shown = null;
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };

@@ -55,6 +55,17 @@ namespace Tg.Tests
             }
         }
 
+        /// <summary>
+        /// 授权值: 启动平台以 "License", HaspFactory 与 TgInsApp 以 "License\\" 打开; Mono 在进程内按写法缓存键
+        /// (删掉的键也留在缓存里), 所以两种写法都写, 并补回目录
+        /// </summary>
+        public static void SetLicence(string name, object value)
+        {
+            Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "LocalMachine", "software", "tangent", "trarch", "1.0", "license"));
+            SetValue(LicenseKey, name, value);
+            SetValue(LicenseKey + "\\", name, value);
+        }
+
         public static object GetValue(string key, string name)
         {
             using (RegistryKey k = Registry.LocalMachine.OpenSubKey(key))

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -34,17 +35,29 @@ namespace Tg.Tests
         [Fact]
         public void Launcher_StartsHost_WhereTrialEndedLicenceRefuses()
         {
-            // 启动平台 (试用版) -> 宿主替身 -> TgInsApp.OnStartup: 试用已过期, 清单被删
+            // 用户启动启动平台 (试用版), 倒计时后自动确定 -> 宿主替身 -> TgInsApp.OnStartup: 试用已过期, 清单被删
             TgTestEnv.Reset();
             TgTestEnv.RegisterHost(Path.Combine(TgTestEnv.OutDir, "Revit 2019"));
-            TgStartDlg dlg = new TgStartDlg();
-            TgTestEnv.Call(dlg, "KillbtnProcess");
-            dlg.Show();
-            Assert.True(TgTestEnv.WaitFor(() => TgTestEnv.GetValue(TgTestEnv.LicenseKey, "Mode") != null));
-            TgTestEnv.Field<RadioButton>(dlg, "rbTry").Checked = true;
-            TgTestEnv.Field<Button>(dlg, "btnOK").PerformClick();
-            Assert.True(File.Exists(Addin));
-            Assert.True(TgTestEnv.WaitFor(() => !File.Exists(Addin), 30000), "the host's TgInsApp did not delete its manifest");
+            foreach (string v in new[] { "pMode", "Mode" }) TgTestEnv.SetLicence(v, 0);
+            foreach (string v in new[] { "Product", "Server" }) TgTestEnv.SetLicence(v, "");
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(TgTestEnv.OutDir, "DorveVik.exe") + "\"")
+            {
+                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
+                StandardOutputEncoding = System.Text.Encoding.UTF8,
+            };
+            string output;
+            using (Process launcher = Process.Start(psi))
+            {
+                // 宿主继承启动平台的标准输入输出
+                launcher.StandardInput.Write("list\nquit\n");
+                launcher.StandardInput.Close();
+                output = launcher.StandardOutput.ReadToEnd();
+                Assert.True(launcher.WaitForExit(5000));
+            }
+            Assert.Contains("TgUIApp.TgInsApp OnStartup: Failed", output);
+            Assert.Contains("新建项目: 项目1", output);
+            Assert.False(File.Exists(Addin));
+            Assert.Equal(0, TgTestEnv.GetValue(TgTestEnv.LicenseKey, "Mode"));
         }
 
         [Fact]
@@ -54,18 +67,19 @@ namespace Tg.Tests
             Autodesk.Revit.ApplicationServices.Application revit = new Autodesk.Revit.ApplicationServices.Application();
             UIControlledApplication ctrl = new UIControlledApplication(revit);
             File.WriteAllText(Addin, "<RevitAddIns/>");
+            int panels = ctrl.GetRibbonPanels("天正建筑").Count;
             Assert.Equal(Result.Failed, StartUp(new TgInsApp(), ctrl, out string printed));
             TgAskSerialDlg ask = Application.OpenForms.OfType<TgAskSerialDlg>().Single();
             Assert.Contains("试用期已结束", TgTestEnv.Field<TgLabel>(ask, "label").Text);
             ask.Close();
             Assert.False(File.Exists(Addin));
-            Assert.Empty(ctrl.GetRibbonPanels("天正建筑"));
+            Assert.Equal(panels, ctrl.GetRibbonPanels("天正建筑").Count);
 
-            TgTestEnv.SetValue(TgTestEnv.LicenseKey, "Mode", 2);
-            TgTestEnv.SetValue(TgTestEnv.LicenseKey, "Server", "127.0.0.1");
+            TgTestEnv.SetLicence("Mode", 2);
+            TgTestEnv.SetLicence("Server", "127.0.0.1");
             Assert.Equal(Result.Failed, StartUp(new TgInsApp(), ctrl, out printed));
             Assert.Contains("网络锁未找到. 错误码：7", printed);
-            Assert.Empty(ctrl.GetRibbonPanels("天正建筑"));
+            Assert.Equal(panels, ctrl.GetRibbonPanels("天正建筑").Count);
         }
 
         [Fact]

@@ -109,7 +109,7 @@ namespace Tg.Tests
             TgFloatPromptDlg prompt = new TgFloatPromptDlg(IntPtr.Zero);
             prompt.SetFloatState("起始轴号:", true, "", true);
             Pump(200);
-            revit.Activate();
+            revit.Focus();
             new Thread(() => { Thread.Sleep(300); foreach (int vk in new[] { 0x31, 0x32, 0xBE, 0x35, 0x0D }) TgFireKey(vk); }).Start();
             prompt.WaitInput();
             Assert.False(prompt.IsCanceled());

@@ -489,9 +489,9 @@ namespace DorveVik
                 if (File.Exists(strPath))
                 {
                     this.Hide();
-                    // The form is hidden first. A timer then closes it from a pool thread right
-                    // away (after a 1 ms delay) rather than from this call stack, which may still
-                    // be inside the constructor when pMode is 1.
+                    // The form is hidden first. A timer then hands the close to the UI thread right
+                    // away (after a 1 ms delay) rather than closing from this call stack, which may
+                    // still be inside the constructor when pMode is 1.
                     Process.Start(strPath);
                     stateTimer2 = new System.Threading.Timer(new System.Threading.TimerCallback(dlgCloseTheading),
                                      null, 1, 2000);
@@ -508,7 +508,7 @@ namespace DorveVik
             // This stops the 2-second repeat before disposing, so the close happens only once.
             stateTimer2.Change(-1, -1); //stop the timer
             stateTimer2.Dispose();
-            this.Close();
+            BeginInvoke((MethodInvoker)Close);
         }
 
         #region 创建快捷方式

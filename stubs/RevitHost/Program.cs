@@ -47,6 +47,10 @@ namespace RevitHost
             s_main = Thread.CurrentThread;
             s_ui = new Control();
             IntPtr h = s_ui.Handle;
+            // 视图窗口: 拾取后键盘焦点回到它 (RevitStandIn.ViewWindow)
+            Form view = new Form { Text = "Revit " + Year, ShowInTaskbar = false };
+            view.Show();
+            RevitStandIn.ViewWindow = view;
             s_app = new RevitApp();
             s_uiapp = new UIApplication(s_app);
             RevitStandIn.UIApplication = s_uiapp;
@@ -335,6 +339,7 @@ namespace RevitHost
                 if (e.Location is LocationPoint lp) { loc = Mm(lp.Point) + (Math.Abs(lp.Rotation) > 1e-9 ? " 转角" + Math.Round(lp.Rotation * 180 / Math.PI, 2) + "°" : ""); }
                 else if (e.Location is LocationCurve lc && lc.Curve is Arc a) { loc = Mm(a.GetEndPoint(0)) + "-" + Mm(a.GetEndPoint(1)) + " 圆心" + Mm(a.Center) + " R" + Math.Round(a.Radius * 304.8, 1); }
                 else if (e.Location is LocationCurve lc2 && lc2.Curve.IsBound) { loc = Mm(lc2.Curve.GetEndPoint(0)) + "-" + Mm(lc2.Curve.GetEndPoint(1)); }
+                else if (e is Dimension dim) { loc = Mm(dim.Curve.GetEndPoint(0)) + "-" + Mm(dim.Curve.GetEndPoint(1)) + " 引用 " + string.Join(",", dim.References.Cast<Reference>().Select(r => r.ElementId)); }
                 string pars = string.Join("; ", e.Parameters.Cast<Parameter>()
                     .Where(p => p.HasValue && p.Definition.Name != "类型名称" && p.Definition.Name != "名称" && p.Definition.Name != "视图名称")
                     .Select(p => p.Definition.Name + "=" + p.AsValueString()));

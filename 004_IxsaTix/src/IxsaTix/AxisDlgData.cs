@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Text.RegularExpressions;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
@@ -76,7 +77,8 @@ namespace IxsaTix
         {
             OnlyAsixNumber = 0, // 只有轴号
             OnlyDimension,      // 只有尺寸
-            AsixDimension       // 既有尺寸又有轴号
+            AsixDimension,      // 既有尺寸又有轴号
+            OnlyLabel = OnlyAsixNumber // 只有轴号 (AxisMain 所用的名称)
         }
 
         public AxisDlgData()

@@ -254,7 +254,7 @@ namespace IxsaTix
                     ts.Start("新增直线轴网");
 
                     GridType hideGrid = null;
-                    if(!TgUtility.PrepareTangentGridType(doc, GLOBAL_AXIS.g_strTgLineAxisHide, out hideGrid))
+                    if(!TgUtility.PrepareTangentGridType(doc, GLOBAL_AXIS.g_strTgLineAxisHide, ref hideGrid))
                     {
                         ts.RollBack();
                         return -1;
@@ -300,7 +300,7 @@ namespace IxsaTix
 
                     GridType hideArcGrid = null;
                     GridType hideLineGrid = null;
-                    if (!TgUtility.PrepareTangentGridType(doc, GLOBAL_AXIS.g_strTgArcAxisHide, out hideArcGrid) || !TgUtility.PrepareTangentGridType(doc, GLOBAL_AXIS.g_strTgLineAxisHide, out hideLineGrid))
+                    if (!TgUtility.PrepareTangentGridType(doc, GLOBAL_AXIS.g_strTgArcAxisHide, ref hideArcGrid) || !TgUtility.PrepareTangentGridType(doc, GLOBAL_AXIS.g_strTgLineAxisHide, ref hideLineGrid))
                     {
                         ts.RollBack();
                         return -1;
@@ -427,7 +427,7 @@ namespace IxsaTix
 
 
             DimensionType dimType = null;
-            TgUtility.PrepareTgDimensionType(doc, GLOBAL_AXIS.g_strTgDimType, out dimType);
+            TgUtility.PrepareTgDimensionType(doc, GLOBAL_AXIS.g_strTgDimType, ref dimType);
 
 
             List<Grid> listOtherSideGrids = new List<Grid>();
@@ -604,7 +604,7 @@ namespace IxsaTix
 
             bHitStart = bHitInStart;
             GridType labelLineType = null;
-            if (!TgUtility.PrepareTangentGridType(doc, GLOBAL_AXIS.g_strTgLineAxisShow, out labelLineType))
+            if (!TgUtility.PrepareTangentGridType(doc, GLOBAL_AXIS.g_strTgLineAxisShow, ref labelLineType))
             {
                 return -1;
             }
@@ -618,7 +618,7 @@ namespace IxsaTix
             }
 
             labelLineType = null;
-            if (!TgUtility.PrepareTangentGridType(doc, GLOBAL_AXIS.g_strTgArcAxisShow, out labelLineType))
+            if (!TgUtility.PrepareTangentGridType(doc, GLOBAL_AXIS.g_strTgArcAxisShow, ref labelLineType))
             {
                 return -1;
             }
@@ -654,7 +654,7 @@ namespace IxsaTix
             Autodesk.Revit.DB.Arc arcEnd = ListGrid[ListGrid.Count - 1].Curve as Autodesk.Revit.DB.Arc;
 
             DimensionType dimType = null;
-            TgUtility.PrepareTgDimensionType(doc, GLOBAL_AXIS.g_strTgDimType, out dimType);
+            TgUtility.PrepareTgDimensionType(doc, GLOBAL_AXIS.g_strTgDimType, ref dimType);
 
 
             // 计算首尾轴网的标注点
@@ -751,7 +751,7 @@ namespace IxsaTix
             }
 
               GridType labelArcLineType = null;
-            if(!TgUtility.PrepareTangentGridType(doc, GLOBAL_AXIS.g_strTgArcAxisShow, out labelArcLineType))
+            if(!TgUtility.PrepareTangentGridType(doc, GLOBAL_AXIS.g_strTgArcAxisShow, ref labelArcLineType))
             {
                 return -1;
             }

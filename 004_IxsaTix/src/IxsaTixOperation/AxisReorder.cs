@@ -79,7 +79,7 @@ namespace IxsaTixOperation
             string BackString = "";
             // If the typed label cannot be split, no transaction is opened and nothing is renamed,
             // yet the command still reports Succeeded.
-            if (GlobleVar.SeparateID(strStartAxisNum, out FrontString, out BackString))
+            if (GlobleVar.SeparateID(strStartAxisNum, ref FrontString, ref BackString))
             {
                 Transaction tgTrans = new Transaction(cmdData.Application.ActiveUIDocument.Document);
                 tgTrans.Start("轴号重排");
@@ -120,7 +120,7 @@ namespace IxsaTixOperation
                             strCurID = NameList[i - 1].Substring(lastIndex + 1, NameList[i - 1].Length - lastIndex - 1);
                         }
                         //处理无法解析ID的情况
-                        if (false == GlobleVar.GetNextID(strCurID, out strCurID, true))
+                        if (false == GlobleVar.GetNextID(strCurID, ref strCurID, true))
                         {
                             tgTrans.RollBack();
                             FrmAxisReorders.Close();
@@ -144,7 +144,7 @@ namespace IxsaTixOperation
                             strCurID = NameList[i - 1].Substring(0, lastIndex);
                             //获取下一个编号
                             //处理无法解析ID的情况
-                            if (false == GlobleVar.GetNextID(strCurID, out strCurID, true))
+                            if (false == GlobleVar.GetNextID(strCurID, ref strCurID, true))
                             {
                                 tgTrans.RollBack();
                                 FrmAxisReorders.Close();

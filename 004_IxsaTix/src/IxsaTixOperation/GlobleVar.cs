@@ -559,7 +559,7 @@ namespace IxsaTixOperation
         /// <summary>
         /// listGrid:the list of grids which repeat other already existing girds;listName:The name of this list;
         /// </summary>
-        public static bool SolveAxisNameRepeat(UIDocument UIDoc, List<Grid> listGrid, List<string> listName, int iSuffix, bool bShowAskDlg)
+        public static bool SolveAxisNameRepeat(UIDocument UIDoc, List<Grid> listGrid, List<string> listName, int iSuffix = 1, bool bShowAskDlg = true)
         {
             if (bShowAskDlg)
             {

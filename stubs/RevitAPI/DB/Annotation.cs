@@ -80,7 +80,11 @@ namespace Autodesk.Revit.DB
         internal List<Reference> m_refs;
         public Curve Curve => m_line;
         public DimensionShape DimensionShape => DimensionShape.Linear;
-        public DimensionType DimensionType => m_doc.GetElement(m_typeId) as DimensionType;
+        public DimensionType DimensionType
+        {
+            get => m_doc.GetElement(m_typeId) as DimensionType;
+            set { ElementId old = m_typeId; m_doc.Changed(this, () => m_typeId = old); m_typeId = value.Id; }
+        }
         public override string Name { get => DimensionType?.Name ?? ""; set { } }
         // 两个引用的标注值为其拾取点在尺寸线方向上的距离; 多于两个时分段
         public double? Value => m_refs.Count == 2 ? (double?)Along(1) - Along(0) : null;

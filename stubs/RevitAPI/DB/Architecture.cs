@@ -280,6 +280,54 @@ namespace Autodesk.Revit.DB
         }
         // 替身的轴网在竖向不设范围, 已贯穿所有标高
         public void ExtendToAllLevels() { }
+        public bool IsCurved => Curve is Arc;
+        public override string Name { get => m_name; set { CheckName(m_doc, this, value); base.Name = value; } }
+
+        // 名称在轴网间唯一 (多段轴网连同其各段算一根), 重名抛 ArgumentException
+        static int Owner(Element e) => e is Grid g && MultiSegmentGrid.GetMultiSegementGridId(g) is ElementId m && m.IntegerValue > 0 ? m.IntegerValue : e.Id.IntegerValue;
+        internal static void CheckName(Document doc, Element self, string name)
+        {
+            if (string.IsNullOrEmpty(name) || doc.m_elems.Values.Any(e => (e is Grid || e is MultiSegmentGrid) && e.m_name == name && Owner(e) != Owner(self)))
+            {
+                throw new Exceptions.ArgumentException("The name \"" + name + "\" is already in use.");
+            }
+        }
+    }
+
+    public partial class MultiSegmentGrid
+    {
+        public override string Name { get => m_name; set { Grid.CheckName(m_doc, this, value); base.Name = value; } }
+
+        // 曲线环的每段成一根轴网, 与多段轴网同名; 类型须为轴网类型, 草图平面须存在
+        public static MultiSegmentGrid Create(Document document, ElementId typeId, CurveLoop curveLoop, ElementId sketchPlaneId)
+        {
+            if (!(document.GetElement(typeId) is GridType) || !(document.GetElement(sketchPlaneId) is SketchPlane))
+            {
+                throw new Exceptions.ArgumentException("The grid type or sketch plane is not valid.");
+            }
+            MultiSegmentGrid m = (MultiSegmentGrid)document.AddElement(new MultiSegmentGrid { m_typeId = typeId, m_cat = document.Settings.Categories.get_Item(BuiltInCategory.OST_Grids) });
+            foreach (Curve c in curveLoop)
+            {
+                CurveArray one = new CurveArray();
+                one.Append(c);
+                Grid g = (Grid)document.Create.NewGrids(one).m_list[0];
+                m.m_name = m.m_grids.Count == 0 ? g.m_name : m.m_name;
+                g.m_name = m.m_name;
+                g.m_typeId = typeId;
+                m.m_grids.Add(g.Id);
+            }
+            return m;
+        }
+
+        public void ChangeTypeId(ElementId typeId)
+        {
+            foreach (Element e in m_grids.Select(id => m_doc.GetElement(id)).Append(this).ToList())
+            {
+                ElementId old = e.m_typeId;
+                m_doc.Changed(e, () => e.m_typeId = old);
+                e.m_typeId = typeId;
+            }
+        }
     }
 
     public class SpatialElementBoundaryOptions { }
@@ -376,6 +424,17 @@ namespace Autodesk.Revit.Creation
 
         public Grid NewGrid(Line line) => NewGridOf(line);
         public Grid NewGrid(Arc arc) => NewGridOf(arc);
+
+        public ElementSet NewGrids(CurveArray curves)
+        {
+            ElementSet set = new ElementSet();
+            foreach (Curve c in curves)
+            {
+                if (!(c is Line || c is Arc)) { throw new Exceptions.ArgumentException("The curve is not valid for a grid."); }
+                set.Insert(NewGridOf(c));
+            }
+            return set;
+        }
 
         // 新轴网名称按已有轴网数编号
         Grid NewGridOf(Curve curve)

@@ -73,6 +73,22 @@ namespace Autodesk.Revit.DB
         public bool IsEmpty => MinimumPoint.X > MaximumPoint.X || MinimumPoint.Y > MaximumPoint.Y || MinimumPoint.Z > MaximumPoint.Z;
     }
 
+    // 包围盒在 Outline 内 (含边界); inverted 时取反. 没有包围盒的图元不通过
+    public class BoundingBoxIsInsideFilter : ElementFilter
+    {
+        internal Outline m_ol;
+        internal bool m_inverted;
+        public BoundingBoxIsInsideFilter(Outline outline, bool inverted) { m_ol = outline; m_inverted = inverted; }
+        internal override bool Passes(Element e)
+        {
+            BoundingBoxXYZ b = e.get_BoundingBox(null);
+            if (b == null) { return false; }
+            bool inside = b.Min.X >= m_ol.MinimumPoint.X && b.Max.X <= m_ol.MaximumPoint.X && b.Min.Y >= m_ol.MinimumPoint.Y
+                && b.Max.Y <= m_ol.MaximumPoint.Y && b.Min.Z >= m_ol.MinimumPoint.Z && b.Max.Z <= m_ol.MaximumPoint.Z;
+            return inside != m_inverted;
+        }
+    }
+
     // 包围盒与 Outline 相交 (含边界)
     public class BoundingBoxIntersectsFilter : ElementFilter
     {

@@ -355,6 +355,27 @@ namespace Autodesk.Revit.DB
         public bool Contains(Element element) => m_list.Contains(element);
         public void Clear() => m_list.Clear();
         public IEnumerator GetEnumerator() => m_list.GetEnumerator();
+        public ElementSetIterator ForwardIterator() => new ElementSetIterator { m_list = m_list.ToList() };
+    }
+
+    public class ElementSetIterator : IEnumerator
+    {
+        internal List<Element> m_list;
+        int m_i = -1;
+        public object Current => m_list[m_i];
+        public bool MoveNext() => ++m_i < m_list.Count;
+        public void Reset() { m_i = -1; }
+    }
+
+    public class ElementArray : IEnumerable
+    {
+        internal readonly List<Element> m_list = new List<Element>();
+        public int Size => m_list.Count;
+        public bool IsEmpty => m_list.Count == 0;
+        [System.Runtime.CompilerServices.IndexerName("ItemAt")]
+        public Element this[int index] => m_list[index];
+        public void Append(Element element) => m_list.Add(element);
+        public IEnumerator GetEnumerator() => m_list.GetEnumerator();
     }
 }
 

@@ -430,6 +430,7 @@ namespace Autodesk.Revit.DB
         public Curve get_Item(int i) => m_list[i];
         [System.Runtime.CompilerServices.IndexerName("ItemAt")]
         public Curve this[int i] => m_list[i];
+        public void Clear() => m_list.Clear();
         public IEnumerator GetEnumerator() => m_list.GetEnumerator();
     }
 

@@ -48,7 +48,7 @@ namespace Autodesk.Revit
             {
                 string[] d;
                 lock (s_dlg) { if (s_dlg.Count == 0) { return; } d = s_dlg.Peek(); }
-                System.Windows.Forms.Form f = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(x => x.Visible && !s_dlgDone.Contains(x)
+                System.Windows.Forms.Form f = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(x => x.Visible && x != ViewWindow && !s_dlgDone.Contains(x)
                     && x.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance) == null);
                 if (f == null) { return; }
                 lock (s_dlg) { s_dlg.Dequeue(); }
@@ -98,8 +98,13 @@ namespace Autodesk.Revit
         static string Mm(XYZ p) => string.Format("({0:0.#}, {1:0.#}, {2:0.#})", p.X * 304.8, p.Y * 304.8, p.Z * 304.8);
 
         // 取队列首项; 类型不符或队列空即如 Esc 取消 (不符的项留在队列)
+        // Revit 的视图窗口 (宿主或测试给的窗体). 拾取即用户在视图里点击: 键盘焦点回到视图窗口 (如 Windows 上那样),
+        // 不留在插件刚显示的浮动窗体里
+        public static System.Windows.Forms.Form ViewWindow { get; set; }
+
         static Pick Next(string what, Func<Pick, bool> kind)
         {
+            if (ViewWindow != null && !ViewWindow.IsDisposed) { ViewWindow.Focus(); }
             lock (s_picks)
             {
                 if (s_picks.Count > 0 && kind(s_picks.Peek())) { return s_picks.Dequeue(); }

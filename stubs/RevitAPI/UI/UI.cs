@@ -174,7 +174,9 @@ namespace Autodesk.Revit.UI
         public string MainInstruction { get; set; }
         public string MainContent { get; set; }
         public TaskDialogResult DefaultButton { get; set; }
+        public TaskDialogCommonButtons CommonButtons { get; set; }
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) => m_links.Add((int)id - 1000 + "." + mainContent);
+        public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent, string supplementalContent) => AddCommandLink(id, mainContent + " (" + supplementalContent + ")");
         // 默认答案: DefaultButton, 否则第一个命令链接, 否则关闭
         public TaskDialogResult Show() => Ask(m_title, MainInstruction + (m_links.Count > 0 ? " [" + string.Join(" ", m_links) + "]" : ""),
             DefaultButton != TaskDialogResult.None ? DefaultButton : m_links.Count > 0 ? TaskDialogResult.CommandLink1 : TaskDialogResult.Close);

@@ -67,14 +67,13 @@ namespace Tg.Tests
             finally { t.Stop(); t.Dispose(); }
         }
 
-        // .tgl: 每个字节 (RSA 替身照抄的文本按 Encoding.Default) 存为一个 Int16
+        // 读 .tgl 如导入那样: 每字节一个 Int16, 再经 RSA 解密成 XML
         static XmlDocument ReadTgl(string path)
         {
-            byte[] b = File.ReadAllBytes(path);
-            byte[] t = Enumerable.Range(0, b.Length / 2).Select(i => b[2 * i]).ToArray();
-            XmlDocument x = new XmlDocument();
-            x.LoadXml(Encoding.Default.GetString(t));
-            return x;
+            Type utility = typeof(JalveFenCommad).Assembly.GetType("JalveFen.Utility");
+            object[] args = { path, "" };
+            utility.GetMethod("LoadFile").Invoke(null, args);
+            return (XmlDocument)utility.GetMethod("Tgl2Xml").Invoke(null, new[] { args[1] });
         }
 
         static string Export(UIApplication app)
@@ -129,12 +128,10 @@ namespace Tg.Tests
         [Fact]
         public void Import_ExportedTgl_SameElementsOnSameLevelsAtSamePlaces()
         {
-            // RSA 替身照抄明文, 中文经逐字节 Int16 的 .tgl 读回成乱码 (真密文是 ASCII): 以同一内容的 .xml 导入
-            string xml = Path.ChangeExtension(Export(TgRevit.NewProject()), ".xml");
-            ReadTgl(Path.ChangeExtension(xml, ".tgl")).Save(xml);
+            string tgl = Export(TgRevit.NewProject());
             UIApplication app = TgRevit.NewProject();
             Document doc = app.ActiveUIDocument.Document;
-            Assert.Equal(Result.Succeeded, RunFilled(new TangentImportCommad(), app, "File name:=" + xml, "Open"));
+            Assert.Equal(Result.Succeeded, RunFilled(new TangentImportCommad(), app, "File name:=" + tgl, "Open"));
             Level[] lv = TgRevit.All<Level>(doc).OrderBy(l => l.Elevation).ToArray();
             Func<XYZ, double[]> mm = p => new[] { Math.Round(p.X * 304.8, 3), Math.Round(p.Y * 304.8, 3), Math.Round(p.Z * 304.8, 3) };
             Wall[] walls = TgRevit.All<Wall>(doc).ToArray();

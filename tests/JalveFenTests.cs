@@ -156,5 +156,27 @@ namespace Tg.Tests
             Assert.Equal(new double[] { -1000, -15000, 0 }, mm(axis.GetEndPoint(0)));
             Assert.Equal(new double[] { -1000, 20000, 0 }, mm(axis.GetEndPoint(1)));
         }
+
+        [Fact]
+        public void TestCommand_BuildsTwoWallsWithWindows()
+        {
+            // 样板里的墙类型与窗类型 (TgWall-200mm, TgWin-1500x1800mm)
+            UIApplication app = TgRevit.NewProject();
+            Document doc = app.ActiveUIDocument.Document;
+            using (Transaction t = new Transaction(doc, "样板类型"))
+            {
+                t.Start();
+                TgRevit.All<WallType>(doc).First().Duplicate("TgWall-200mm");
+                doc.LoadFamily(Path.Combine(TgTestEnv.OutDir, "2019", "family", "建筑", "门窗", "窗", "平开窗", "单扇平开窗1-带贴面.rfa"), out Family win);
+                ((FamilySymbol)((FamilySymbol)doc.GetElement(win.GetFamilySymbolIds().First())).Duplicate("TgWin-1500x1800mm")).Activate();
+                t.Commit();
+            }
+            Assert.Equal(Result.Succeeded, TgRevit.Run(new TangentTest(), app));
+            Wall[] walls = TgRevit.All<Wall>(doc).ToArray();
+            Assert.Equal(2, walls.Length);
+            Assert.All(walls, w => Assert.Equal("TgWall-200mm", w.Name));
+            FamilyInstance[] wins = TgRevit.All<FamilyInstance>(doc).ToArray();
+            Assert.Equal(new[] { walls[0].Id, walls[1].Id }, wins.Select(w => w.Host.Id));
+        }
     }
 }

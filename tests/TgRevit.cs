@@ -24,11 +24,13 @@ namespace Tg.Tests
             return uiapp;
         }
 
-        /// <summary>像宿主那样运行命令: 命令结束时仍开着的事务回滚</summary>
+        /// <summary>像宿主那样运行命令: Automatic 模式的命令在事务里运行, 命令结束时仍开着的事务回滚</summary>
         public static Result Run(IExternalCommand cmd, UIApplication uiapp)
         {
             string msg = "";
+            Transaction auto = RevitStandIn.StartAutomatic(cmd, uiapp.ActiveUIDocument.Document);
             Result r = cmd.Execute(new ExternalCommandData(uiapp), ref msg, new ElementSet());
+            if (auto != null && r == Result.Succeeded) { auto.Commit(); }
             RevitStandIn.RollBackOpenTransaction(uiapp.ActiveUIDocument.Document);
             // 拖拽的窗口过程在终结器里还原: 在下一个命令前做完, 免得还原成已回收的过程
             GC.Collect();

@@ -303,7 +303,7 @@ namespace RevitHost
             RunCommand(rest.Substring(0, Math.Max(0, i)).Trim().Trim('"'), rest.Substring(i + 1));
         }
 
-        // 如 Revit: 命令结束时仍开着的事务被回滚
+        // 如 Revit: Automatic 模式的命令在事务里运行; 命令结束时仍开着的事务被回滚
         static void RunCommand(string dll, string cls)
         {
             s_hookBase = TgHookCount(0);
@@ -312,7 +312,9 @@ namespace RevitHost
                 Assembly asm = Assembly.LoadFrom(Path.GetFullPath(RevitStandIn.LocalPath(dll)));
                 IExternalCommand c = (IExternalCommand)Activator.CreateInstance(asm.GetType(cls, true));
                 string msg = "";
+                Transaction auto = RevitStandIn.StartAutomatic(c, s_uiapp.ActiveUIDocument.Document);
                 Result r = c.Execute(new ExternalCommandData(s_uiapp), ref msg, new ElementSet());
+                if (auto != null && r == Result.Succeeded) { auto.Commit(); }
                 Console.WriteLine(cls + " Execute: " + r + (string.IsNullOrEmpty(msg) ? "" : " 消息: " + msg));
             }
             catch (Exception e)

@@ -259,6 +259,16 @@ namespace Autodesk.Revit
             return uidoc;
         }
 
+        // 事务模式 Automatic 的命令: 如 Revit 那样在命令外开一个事务 (命令成功时由调用者提交)
+        public static Transaction StartAutomatic(IExternalCommand cmd, Document doc)
+        {
+            Autodesk.Revit.Attributes.TransactionAttribute a = (Autodesk.Revit.Attributes.TransactionAttribute)Attribute.GetCustomAttribute(cmd.GetType(), typeof(Autodesk.Revit.Attributes.TransactionAttribute));
+            if (a == null || a.Mode != Autodesk.Revit.Attributes.TransactionMode.Automatic) { return null; }
+            Transaction t = new Transaction(doc, cmd.GetType().Name);
+            t.Start();
+            return t;
+        }
+
         // 命令结束时仍开着的事务: 回滚, 返回 true
         public static bool RollBackOpenTransaction(Document doc)
         {

@@ -85,8 +85,19 @@ namespace Tg.Tests
             Assert.IsType<Wall>(win.Host);
             XYZ p = (win.Location as LocationPoint).Point;
             Assert.Equal(new[] { 3000.0, 0 }, new[] { Mm(p.X), Mm(p.Y) });
+            // 放置时标记 (Revit 的 "放置时标记"): WinDoorUtility 找到它的标记
+            Document doc = app.ActiveUIDocument.Document;
+            using (Transaction t = new Transaction(doc, "标记"))
+            {
+                t.Start();
+                doc.Create.NewTag(doc.ActiveView, win, false, TagMode.TM_ADDBY_CATEGORY, TagOrientation.Horizontal, p);
+                t.Commit();
+            }
+            IndependentTag tag = null;
+            Assert.True(WinDoorUtility.GetWinDoorTag(doc, win, ref tag));
+            Assert.Equal(win.Id, tag.TaggedElementId.HostElementId);
             // 引导的临时族与文件已删除
-            Assert.DoesNotContain(TgRevit.All<Family>(app.ActiveUIDocument.Document), f => f.Name == "TgTemporaryJig");
+            Assert.DoesNotContain(TgRevit.All<Family>(doc), f => f.Name == "TgTemporaryJig");
             Assert.False(File.Exists(Path.Combine(ValdeFen.TgUtility.GetTgFamilyPath().Replace('\\', '/'), "TgTemporaryJig.rfa")));
         }
 

@@ -15,7 +15,7 @@ namespace Tg.Tests
     {
         const double Mm = 1 / 304.8;
 
-        // 新项目, 带天正文字样式 (对话框列出它们)
+        // 新项目, 带 Tg 文字样式 (对话框列出它们)
         static Document Project(out UIApplication app)
         {
             app = TgRevit.NewProject();

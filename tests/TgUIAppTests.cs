@@ -19,6 +19,8 @@ namespace Tg.Tests
     public class TgUIAppTests
     {
         static string Addin => Path.Combine(TgTestEnv.AddinDir, "TgUIApp.addin");
+        // TgInsApp 的页签名
+        static readonly string Tab = (string)typeof(TgInsApp).GetField("TgUITableName", BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
 
         static Result StartUp(TgInsApp app, UIControlledApplication ctrl, out string printed)
         {
@@ -67,19 +69,19 @@ namespace Tg.Tests
             Autodesk.Revit.ApplicationServices.Application revit = new Autodesk.Revit.ApplicationServices.Application();
             UIControlledApplication ctrl = new UIControlledApplication(revit);
             File.WriteAllText(Addin, "<RevitAddIns/>");
-            int panels = ctrl.GetRibbonPanels("天正建筑").Count;
+            int panels = ctrl.GetRibbonPanels(Tab).Count;
             Assert.Equal(Result.Failed, StartUp(new TgInsApp(), ctrl, out string printed));
             TgAskSerialDlg ask = Application.OpenForms.OfType<TgAskSerialDlg>().Single();
             Assert.Contains("试用期已结束", TgTestEnv.Field<TgLabel>(ask, "label").Text);
             ask.Close();
             Assert.False(File.Exists(Addin));
-            Assert.Equal(panels, ctrl.GetRibbonPanels("天正建筑").Count);
+            Assert.Equal(panels, ctrl.GetRibbonPanels(Tab).Count);
 
             TgTestEnv.SetLicence("Mode", 2);
             TgTestEnv.SetLicence("Server", "127.0.0.1");
             Assert.Equal(Result.Failed, StartUp(new TgInsApp(), ctrl, out printed));
             Assert.Contains("网络锁未找到. 错误码：7", printed);
-            Assert.Equal(panels, ctrl.GetRibbonPanels("天正建筑").Count);
+            Assert.Equal(panels, ctrl.GetRibbonPanels(Tab).Count);
         }
 
         [Fact]
@@ -90,13 +92,13 @@ namespace Tg.Tests
             UIControlledApplication ctrl = new UIControlledApplication(revit);
             TgInsApp app = new TgInsApp();
             typeof(TgInsApp).GetField("m_app", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(app, ctrl);
-            ctrl.CreateRibbonTab("天正建筑");
+            ctrl.CreateRibbonTab(Tab);
             TgTestEnv.Call(app, "AddMenu");
 
             // 功能区与 Tch.xml 一一对应, 每个按钮的命令类在其程序集里
             XmlDocument tch = new XmlDocument();
             tch.Load(Path.Combine(TgTestEnv.OutDir, "Tch.xml"));
-            List<RibbonPanel> panels = ctrl.GetRibbonPanels("天正建筑");
+            List<RibbonPanel> panels = ctrl.GetRibbonPanels(Tab);
             Assert.Equal(tch.SelectNodes("//Project").Cast<XmlNode>().Select(p => p.Attributes[1].Value), panels.Select(p => p.Name));
             List<PushButton> buttons = panels.SelectMany(p => p.GetItems()).OfType<PushButton>().ToList();
             Assert.Equal(tch.SelectNodes("//ButnCmdName").Cast<XmlNode>().Select(n => n.InnerText), buttons.Select(b => b.ClassName));

@@ -69,7 +69,7 @@ namespace JalveFen
         }
 
         /// <summary>
-        /// 天正墙类型 (按宽度); 项目里没有天正砖墙样板类型时取同宽的基本墙
+        /// 墙类型 (按宽度); 项目里没有样板的砖墙类型时取同宽的基本墙
         /// </summary>
         private WallType GetWallType(double dWidth)
         {

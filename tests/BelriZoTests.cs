@@ -15,21 +15,6 @@ namespace Tg.Tests
     {
         const double Mm = 1 / 304.8;
 
-        // 命令运行期间, 排好的对话框输入 (RevitStandIn.QueueDialog) 交给弹出的对话框
-        static Result RunFilled(IExternalCommand cmd, UIApplication app, params string[] dlg)
-        {
-            foreach (string d in dlg)
-            {
-                int i = d.IndexOf('=');
-                RevitStandIn.QueueDialog(i < 0 ? d : d.Substring(0, i), i < 0 ? null : d.Substring(i + 1));
-            }
-            Timer t = new Timer { Interval = 50 };
-            t.Tick += (s, e) => RevitStandIn.FillDialogs();
-            t.Start();
-            try { return TgRevit.Run(cmd, app); }
-            finally { t.Stop(); t.Dispose(); }
-        }
-
         static void Near(double mm, double ft) => Assert.Equal(mm, ft / Mm, 1);
 
         [Fact]
@@ -38,7 +23,7 @@ namespace Tg.Tests
             UIApplication app = TgRevit.NewProject();
             Document doc = app.ActiveUIDocument.Document;
             TgRevit.Pick(0, 0); TgRevit.Pick(3000, 0); TgRevit.Pick(1500, -800);
-            Assert.Equal(Result.Succeeded, RunFilled(new DrawBalcony(), app, "阳台类型=半边阳台", "挑出长度=1200", "栏板宽度=120", "栏板高度=1000", "阳台板厚=100", "板面标高=-50"));
+            Assert.Equal(Result.Succeeded, TgRevit.RunFilled(new DrawBalcony(), app, "阳台类型=半边阳台", "挑出长度=1200", "栏板宽度=120", "栏板高度=1000", "阳台板厚=100", "板面标高=-50"));
             Floor floor = TgRevit.All<Floor>(doc).Single();
             Assert.Equal("阳台板-混凝土-100mm", floor.Name);
             BoundingBoxXYZ fb = floor.get_BoundingBox(null);
@@ -63,7 +48,7 @@ namespace Tg.Tests
             Document doc = app.ActiveUIDocument.Document;
             TgRevit.Pick(0, 0); TgRevit.Pick(2800, 0);   // 量梯间宽度
             TgRevit.Pick(1000, 2000);                     // 放置点 (左下角)
-            Assert.Equal(Result.Succeeded, RunFilled(new RectStairCommand(), app, "井宽=200", "踏步高度=150", "踏步宽度=280", "平台宽度=1200", "上楼位置=右边", "平台类型=矩形",
+            Assert.Equal(Result.Succeeded, TgRevit.RunFilled(new RectStairCommand(), app, "井宽=200", "踏步高度=150", "踏步宽度=280", "平台宽度=1200", "上楼位置=右边", "平台类型=矩形",
                 "外侧扶手=1", "内侧扶手=1", "梯间宽度<", "确定"));
             Stairs s = TgRevit.All<Stairs>(doc).Single();
             Assert.Equal("Evdefen-150.0-280.0-1300.0", doc.GetElement(s.GetTypeId()).Name);
@@ -91,7 +76,7 @@ namespace Tg.Tests
             TgRevit.Pick(0, 0); TgRevit.Pick(0, 1100);    // 宽度
             TgRevit.Pick(0, 0); TgRevit.Pick(3900, 0);    // 长度
             TgRevit.Pick(5000, 0);                        // 放置点
-            Assert.Equal(Result.Succeeded, RunFilled(new RectLinearSingleStairCommand(), app, "最大踢面高=175", "插入点=左下", "宽度<", "长度<", "角度=90", "确定"));
+            Assert.Equal(Result.Succeeded, TgRevit.RunFilled(new RectLinearSingleStairCommand(), app, "最大踢面高=175", "插入点=左下", "宽度<", "长度<", "角度=90", "确定"));
             StairsRun run = TgRevit.All<StairsRun>(doc).Single();
             Near(1100, run.ActualRunWidth);
             Assert.Equal(18, run.ActualRisersNumber);
@@ -109,7 +94,7 @@ namespace Tg.Tests
             UIApplication app = TgRevit.NewProject();
             Document doc = app.ActiveUIDocument.Document;
             TgRevit.Pick(0, 0);
-            Assert.Equal(Result.Succeeded, RunFilled(new RectStairCommand(), app, "梯段宽度=1200", "井宽=200", "平台宽度=1200",
+            Assert.Equal(Result.Succeeded, TgRevit.RunFilled(new RectStairCommand(), app, "梯段宽度=1200", "井宽=200", "平台宽度=1200",
                 "上楼位置=左边", "平台类型=弧形", "外侧扶手=0", "内侧扶手=1", "内侧梯梁=1", "外侧梯梁=0", "确定"));
             Stairs s = TgRevit.All<Stairs>(doc).Single();
             List<StairsRun> runs = TgRevit.All<StairsRun>(doc).OrderBy(r => r.BaseElevation).ToList();

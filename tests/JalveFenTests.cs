@@ -7,6 +7,9 @@ using System.Xml;
 using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Electrical;
+using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using JalveFen;
@@ -16,7 +19,8 @@ namespace Tg.Tests
 {
     /// <summary>
     /// 导出用的模型 (也可在宿主里运行: run out/tests/Tg.Tests.dll Tg.Tests.JalveFenModel): 标高 1 上 6000x4000 的四面墙 (高 3000),
-    /// 下墙 x=1500 一樘门, 上墙 x=3000 一樘窗 (窗台 900), 中间一个房间; 标高 2 上 (1000,1000) 一根柱; 轴线 x=-1000, y -15000~20000
+    /// 下墙 x=1500 一樘门, 上墙 x=3000 一樘窗 (窗台 900), 中间一个房间; 标高 2 上 (1000,1000) 一根柱, 高 2500 处
+    /// y=6000/7000/8000 各一根 x 0~5000 的风管 (500x300), 水管 (DN100), 桥架 (200x100); 轴线 x=-1000, y -15000~20000
     /// </summary>
     public class JalveFenModel : IExternalCommand
     {
@@ -43,6 +47,10 @@ namespace Tg.Tests
                 doc.Create.NewFamilyInstance(new XYZ(1000 * mm, 1000 * mm, lv[1].Elevation), sym(col), lv[1], StructuralType.NonStructural);
                 doc.Create.NewGrid(Line.CreateBound(new XYZ(-1000 * mm, -15000 * mm, 0), new XYZ(-1000 * mm, 20000 * mm, 0)));
                 doc.Create.NewRoom(lv[0], new UV(3000 * mm, 2000 * mm));
+                double z = lv[1].Elevation + 2500 * mm;
+                doc.Create.NewDuct(new XYZ(0, 6000 * mm, z), new XYZ(5000 * mm, 6000 * mm, z), TgRevit.All<DuctType>(doc).First(d => d.Shape == ConnectorProfileType.Rectangular));
+                Pipe.Create(doc, TgRevit.All<PipingSystemType>(doc).First().Id, TgRevit.All<PipeType>(doc).First().Id, lv[1].Id, new XYZ(0, 7000 * mm, z), new XYZ(5000 * mm, 7000 * mm, z));
+                CableTray.Create(doc, TgRevit.All<CableTrayType>(doc).First().Id, new XYZ(0, 8000 * mm, z), new XYZ(5000 * mm, 8000 * mm, z), lv[1].Id);
                 t.Commit();
             }
             return Result.Succeeded;
@@ -52,21 +60,6 @@ namespace Tg.Tests
     /// <summary>003 JalveFen: 模型导出为 .tgl, 再导入新项目</summary>
     public class JalveFenTests
     {
-        // 命令运行期间, 排好的对话框输入 (RevitStandIn.QueueDialog) 交给弹出的对话框
-        static Result RunFilled(IExternalCommand cmd, UIApplication app, params string[] dlg)
-        {
-            foreach (string d in dlg)
-            {
-                int i = d.IndexOf('=');
-                RevitStandIn.QueueDialog(i < 0 ? d : d.Substring(0, i), i < 0 ? null : d.Substring(i + 1));
-            }
-            Timer t = new Timer { Interval = 50 };
-            t.Tick += (s, e) => RevitStandIn.FillDialogs();
-            t.Start();
-            try { return TgRevit.Run(cmd, app); }
-            finally { t.Stop(); t.Dispose(); }
-        }
-
         // 读 .tgl 如导入那样: 每字节一个 Int16, 再经 RSA 解密成 XML
         static XmlDocument ReadTgl(string path)
         {
@@ -81,7 +74,7 @@ namespace Tg.Tests
             TgRevit.Run(new JalveFenModel(), app);
             string tgl = Path.Combine(TgTestEnv.RunDir, "model.tgl");
             File.Delete(tgl);
-            Assert.Equal(Result.Succeeded, RunFilled(new JalveFenCommad(), app, "确定", "File name:=" + tgl, "Save"));
+            Assert.Equal(Result.Succeeded, TgRevit.RunFilled(new JalveFenCommad(), app, "确定", "File name:=" + tgl, "Save"));
             return tgl;
         }
 
@@ -123,6 +116,14 @@ namespace Tg.Tests
             Assert.Equal(new double[] { 1000, 1000, 0 }, Pt(column, "Position"));
             Assert.Equal("500", column["Width"].InnerText); Assert.Equal("400", column["Depth"].InnerText);
             Assert.Null(arch2.SelectSingleNode("TCH_WALL"));
+            // 机电: 标高 2 上高 2500
+            XmlNode duct = coll[1].SelectSingleNode("Content/TCH_DBHVACDUCT"), pipe = coll[1].SelectSingleNode("Content/TCH_PIPE"), tray = coll[1].SelectSingleNode("Content/TCH_CABLETRY");
+            Assert.Equal(new double[] { 5000, 6000, 2500 }, Pt(duct, "End_point"));
+            Assert.Equal(new[] { "0", "500", "300" }, new[] { duct["SectionType"].InnerText, duct["Width"].InnerText, duct["Height"].InnerText });
+            Assert.Equal(new double[] { 0, 7000, 2500 }, Pt(pipe, "Position/Start_point1"));
+            Assert.Equal("100", pipe["Diameter"].InnerText);
+            Assert.Equal(new double[] { 5000, 8000, 2500 }, Pt(tray, "End"));
+            Assert.Equal(new[] { "200", "100", "0,0,1" }, new[] { tray["B"].InnerText, tray["H"].InnerText, tray["Normal"].InnerText });
         }
 
         [Fact]
@@ -131,7 +132,7 @@ namespace Tg.Tests
             string tgl = Export(TgRevit.NewProject());
             UIApplication app = TgRevit.NewProject();
             Document doc = app.ActiveUIDocument.Document;
-            Assert.Equal(Result.Succeeded, RunFilled(new TangentImportCommad(), app, "File name:=" + tgl, "Open"));
+            Assert.Equal(Result.Succeeded, TgRevit.RunFilled(new TangentImportCommad(), app, "File name:=" + tgl, "Open", "确定"));
             Level[] lv = TgRevit.All<Level>(doc).OrderBy(l => l.Elevation).ToArray();
             Func<XYZ, double[]> mm = p => new[] { Math.Round(p.X * 304.8, 3), Math.Round(p.Y * 304.8, 3), Math.Round(p.Z * 304.8, 3) };
             Wall[] walls = TgRevit.All<Wall>(doc).ToArray();
@@ -155,6 +156,43 @@ namespace Tg.Tests
             Curve axis = TgRevit.All<Grid>(doc).Single().Curve;
             Assert.Equal(new double[] { -1000, -15000, 0 }, mm(axis.GetEndPoint(0)));
             Assert.Equal(new double[] { -1000, 20000, 0 }, mm(axis.GetEndPoint(1)));
+        }
+
+        // 标高 1 上高 2500: 水管 (y=0), 风管 (y=3000, 留出弯头处), 桥架 (y=6000, 同) 各两段在 x=2000 处拐向 +y, 各一个弯头
+        const string MepXml = @"<Tangent_obj_data><Floor_Table><Floor><Entities_Index>1</Entities_Index><Floor_Num>1</Floor_Num><Floor_Elevation>0</Floor_Elevation></Floor></Floor_Table>
+<Entity_Table><Entity_Collection><Collection_Index>1</Collection_Index><Content>
+<TCH_PIPE><Diameter>100</Diameter><Position><Start_point1>0,0,2500</Start_point1><End_point1>2000,0,2500</End_point1></Position></TCH_PIPE>
+<TCH_PIPE><Diameter>100</Diameter><Position><Start_point1>2000,0,2500</Start_point1><End_point1>2000,2000,2500</End_point1></Position></TCH_PIPE>
+<TCH_PIPEFITTING><Location>2000,0,2500</Location><Interface><Point1>1900,0,2500</Point1><DN1>100</DN1><Point2>2000,100,2500</Point2><DN2>100</DN2></Interface></TCH_PIPEFITTING>
+<TCH_DBHVACDUCT><SectionType>0</SectionType><Width>500</Width><Height>300</Height><Start_point>0,3000,2500</Start_point><End_point>1700,3000,2500</End_point></TCH_DBHVACDUCT>
+<TCH_DBHVACDUCT><SectionType>0</SectionType><Width>500</Width><Height>300</Height><Start_point>2000,3300,2500</Start_point><End_point>2000,5000,2500</End_point></TCH_DBHVACDUCT>
+<TCH_DBHFITTING name=""弯头""><Start_point>1700,3000,2500</Start_point><Inflection_point>2000,3000,2500</Inflection_point><End_point>2000,3300,2500</End_point></TCH_DBHFITTING>
+<TCH_CABLETRY><Style>0</Style><Start>0,6000,2500</Start><End>1800,6000,2500</End><B>200</B><H>100</H></TCH_CABLETRY>
+<TCH_CABLETRY><Style>0</Style><Start>2000,6200,2500</Start><End>2000,8000,2500</End><B>200</B><H>100</H></TCH_CABLETRY>
+<TCH_EFITTING comment=""弯通""><Mid>2000,6000,2500</Mid><MajBr>1,0,0</MajBr><MinBr>0,1,0</MinBr><L>300</L><B>200</B></TCH_EFITTING>
+</Content></Entity_Collection></Entity_Table></Tangent_obj_data>";
+
+        [Fact]
+        public void ImportXml_PipesDuctsTraysWithAutoTypes_RunsAndFittingsConnected()
+        {
+            string xml = Path.Combine(TgTestEnv.RunDir, "mep.xml");
+            File.WriteAllText(xml, MepXml);
+            UIApplication app = TgRevit.NewProject();
+            Document doc = app.ActiveUIDocument.Document;
+            Assert.Equal(Result.Succeeded, TgRevit.RunFilled(new TangentImportCommad(), app, "File name:=" + xml, "Open", "管道类型:=自动类型", "确定"));
+            MEPCurve[] runs = TgRevit.All<MEPCurve>(doc).OrderBy(r => r is Pipe ? 0 : r is Duct ? 1 : 2).ToArray();
+            Assert.Equal(new[] { "TgPipe", "TgPipe", "TgRectDuct", "TgRectDuct", "TgChannelCableTray", "TgChannelCableTray" }, runs.Select(r => doc.GetElement(r.GetTypeId()).Name));
+            FamilyInstance[] fit = TgRevit.All<FamilyInstance>(doc).ToArray();
+            Assert.Equal(new[] { "TG水管弯头-螺纹", "1.0 W", "TG槽式桥架水平弯通" }, fit.Select(f => f.Name));
+            // 每个弯头在拐点, 两端连着拐点处的两段管线
+            for (int i = 0; i < 3; i++)
+            {
+                XYZ corner = new XYZ(2000, 3000 * i, 2500) / 304.8;
+                Assert.True(((LocationPoint)fit[i].Location).Point.IsAlmostEqualTo(corner));
+                Connector[] ends = fit[i].MEPModel.ConnectorManager.Connectors.Cast<Connector>().SelectMany(c => c.AllRefs.Cast<Connector>()).ToArray();
+                Assert.Equal(runs.Skip(2 * i).Take(2).Select(r => r.Id), ends.Select(c => c.Owner.Id).OrderBy(id => id.IntegerValue));
+                Assert.All(ends, c => Assert.True(c.Origin.IsAlmostEqualTo(corner)));
+            }
         }
 
         [Fact]

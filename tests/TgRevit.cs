@@ -38,6 +38,21 @@ namespace Tg.Tests
             return r;
         }
 
+        /// <summary>像宿主的 dlg 行那样: 排好的对话框输入 ("控件=值", 或 "按钮") 在命令运行期间交给弹出的对话框</summary>
+        public static Result RunFilled(IExternalCommand cmd, UIApplication uiapp, params string[] dlg)
+        {
+            foreach (string d in dlg)
+            {
+                int i = d.IndexOf('=');
+                RevitStandIn.QueueDialog(i < 0 ? d : d.Substring(0, i), i < 0 ? null : d.Substring(i + 1));
+            }
+            System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 50 };
+            t.Tick += (s, e) => RevitStandIn.FillDialogs();
+            t.Start();
+            try { return Run(cmd, uiapp); }
+            finally { t.Stop(); t.Dispose(); }
+        }
+
         /// <summary>排一个拾取点 (毫米)</summary>
         public static void Pick(double x, double y)
         {

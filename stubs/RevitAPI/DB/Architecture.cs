@@ -485,10 +485,30 @@ namespace Autodesk.Revit.Creation
             return MEPCurve.Make(m_doc, d, ductType.Id, lv?.Id ?? ElementId.InvalidElementId, point1, point2);
         }
 
-        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) => throw new Exceptions.InvalidOperationException("No fitting family is set in the routing preferences.");
-        public FamilyInstance NewUnionFitting(Connector connector1, Connector connector2) => throw new Exceptions.InvalidOperationException("No fitting family is set in the routing preferences.");
-        public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) => throw new Exceptions.InvalidOperationException("No fitting family is set in the routing preferences.");
-        public FamilyInstance NewCrossFitting(Connector connector1, Connector connector2, Connector connector3, Connector connector4) => throw new Exceptions.InvalidOperationException("No fitting family is set in the routing preferences.");
+        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) => NewFitting(RoutingPreferenceRuleGroupType.Elbows, BuiltInParameter.RBS_CURVETYPE_DEFAULT_HORIZONTAL_BEND_PARAM, connector1, connector2);
+        public FamilyInstance NewUnionFitting(Connector connector1, Connector connector2) => NewFitting(RoutingPreferenceRuleGroupType.Unions, BuiltInParameter.RBS_CURVETYPE_DEFAULT_TRANSITION_PARAM, connector1, connector2);
+        public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) => NewFitting(RoutingPreferenceRuleGroupType.Junctions, BuiltInParameter.RBS_CURVETYPE_DEFAULT_TEE_PARAM, connector1, connector2, connector3);
+        public FamilyInstance NewCrossFitting(Connector connector1, Connector connector2, Connector connector3, Connector connector4) => NewFitting(RoutingPreferenceRuleGroupType.Crosses, BuiltInParameter.RBS_CURVETYPE_DEFAULT_CROSS_PARAM, connector1, connector2, connector3, connector4);
+
+        // 管件: 第一根管线类型给出的管件族类型, 放在各连接件原点的中点 (共点时即该点), 每端一个连接件与管线相连
+        FamilyInstance NewFitting(RoutingPreferenceRuleGroupType g, BuiltInParameter bip, params Connector[] cs)
+        {
+            FamilySymbol fs = (m_doc.GetElement((cs[0].Owner as MEPCurve)?.m_typeId ?? ElementId.InvalidElementId) as MEPCurveType)?.Fitting(g, bip);
+            if (fs == null) { throw new Exceptions.InvalidOperationException("No fitting family is set in the routing preferences."); }
+            if (cs.Any(c => !(c.Owner is MEPCurve) || c.IsConnected)) { throw new Exceptions.ArgumentException("The connectors are not free ends of curves."); }
+            XYZ pt = cs.Aggregate(XYZ.Zero, (a, c) => a + c.Origin) / cs.Length;
+            fs.m_bActive = true;
+            FamilyInstance fi = Place(pt, fs, null, m_doc.GetElement(cs[0].Owner.LevelId) as Level, StructuralType.NonStructural);
+            fi.m_mep.m_cm.Owner = fi;
+            foreach (Connector c in cs)
+            {
+                XYZ o = c.Origin;
+                Connector f = new Connector { m_owner = fi, m_shape = c.Shape, m_origin = () => o };
+                fi.m_mep.m_cm.m_list.Add(f);
+                f.ConnectTo(c);
+            }
+            return fi;
+        }
     }
 }
 

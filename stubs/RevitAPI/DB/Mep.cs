@@ -91,6 +91,15 @@ namespace Autodesk.Revit.DB
         public double Height => SizeH;
         public double Diameter => SizeW;
         public MEPSystem MEPSystem => null;
+        // 包围盒: 定位线两端外扩截面 (水平方向按走向的法向扩半宽, 竖向扩半高; 立管两向各扩半宽)
+        public override BoundingBoxXYZ get_BoundingBox(View view)
+        {
+            Curve c = ((LocationCurve)m_loc).Curve;
+            XYZ a = c.GetEndPoint(0), b = c.GetEndPoint(1), n = new XYZ(b.Y - a.Y, a.X - b.X, 0);
+            double w = SizeW / 2;
+            XYZ e = n.GetLength() < 1e-9 ? new XYZ(w, w, 0) : new XYZ(Math.Abs(n.Normalize().X) * w, Math.Abs(n.Normalize().Y) * w, SizeH / 2);
+            return new BoundingBoxXYZ { Min = new XYZ(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Min(a.Z, b.Z)) - e, Max = new XYZ(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y), Math.Max(a.Z, b.Z)) + e };
+        }
 
         internal static T Make<T>(Document doc, T c, ElementId typeId, ElementId levelId, XYZ p1, XYZ p2) where T : MEPCurve
         {
@@ -113,6 +122,17 @@ namespace Autodesk.Revit.DB
     {
         internal RoutingPreferenceManager m_rpm = new RoutingPreferenceManager();
         public RoutingPreferenceManager RoutingPreferenceManager => m_rpm;
+        // 复制出的类型带自己的一份布管配置; 族名称可读
+        internal override Element CloneElement() { MEPCurveType t = (MEPCurveType)base.CloneElement(); t.m_rpm = m_rpm.Copy(); return t; }
+        internal override void LinkParams()
+        {
+            base.LinkParams();
+            m_params.RemoveAll(p => p.m_bip == BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM);
+            AddLive(BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM, () => m_familyName, null, true);
+        }
+        // 管件族类型: 布管配置该组的第一条规则, 没有时取类型的缺省管件参数 (桥架)
+        internal FamilySymbol Fitting(RoutingPreferenceRuleGroupType g, BuiltInParameter bip) =>
+            m_doc.GetElement(m_rpm.GetNumberOfRules(g) > 0 ? m_rpm.GetRule(g, 0).MEPPartId : get_Parameter(bip)?.AsElementId() ?? ElementId.InvalidElementId) as FamilySymbol;
     }
 
     public class MEPSystem : Element { }
@@ -134,6 +154,12 @@ namespace Autodesk.Revit.DB
         public void AddRule(RoutingPreferenceRuleGroupType groupType, RoutingPreferenceRule rule) => Group(groupType).Add(rule);
         public void AddRule(RoutingPreferenceRuleGroupType groupType, RoutingPreferenceRule rule, int index) => Group(groupType).Insert(Math.Min(index, Group(groupType).Count), rule);
         public void RemoveRule(RoutingPreferenceRuleGroupType groupType, int index) => Group(groupType).RemoveAt(index);
+        internal RoutingPreferenceManager Copy()
+        {
+            RoutingPreferenceManager m = new RoutingPreferenceManager();
+            foreach (var kv in m_rules) { m.m_rules[kv.Key] = kv.Value.ToList(); }
+            return m;
+        }
     }
 }
 

@@ -170,7 +170,7 @@ namespace Autodesk.Revit
 
         /// <summary>
         /// 新建项目 (中文版建筑样板的基本内容): 标高 1/标高 2 (0, 3000 mm) 及其楼层平面, 活动视图为标高 1 (1:100);
-        /// 基本墙/楼板/轴网/尺寸标注/文字类型, 箭头, 填充与线型图案, 材质. 发出 DocumentCreated.
+        /// 基本墙/楼板/管道/风管/桥架/轴网/尺寸标注/文字类型, 箭头, 填充与线型图案, 材质. 发出 DocumentCreated.
         /// </summary>
         public static UIDocument NewProjectDocument(Application app)
         {
@@ -205,6 +205,17 @@ namespace Autodesk.Revit
             wt.m_cs = new CompoundStructure { m_layers = { new CompoundStructureLayer(200 * mm, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) }, StructuralMaterialIndex = 0 };
             FloorType ft = (FloorType)add(new FloorType { m_name = "常规 - 150mm", m_familyName = "楼板", m_cat = cat(BuiltInCategory.OST_Floors) });
             ft.AddParam(BuiltInParameter.FLOOR_ATTR_DEFAULT_THICKNESS_PARAM, 150 * mm, true);
+            // 机电: 管道系统类型, 管道/矩形与圆形风管/槽式与梯级式桥架类型 (桥架的缺省管件是类型参数)
+            add(new DB.Plumbing.PipingSystemType { m_name = "循环供水", SystemClassification = MEPSystemClassification.SupplyHydronic });
+            add(new DB.Plumbing.PipingSystemType { m_name = "循环回水", SystemClassification = MEPSystemClassification.ReturnHydronic });
+            add(new DB.Plumbing.PipeType { m_name = "标准", m_familyName = "管道类型", m_cat = cat(BuiltInCategory.OST_PipeCurves) });
+            add(new DB.Mechanical.DuctType { m_name = "半径弯头/T 形三通", m_familyName = "矩形风管", m_cat = cat(BuiltInCategory.OST_DuctCurves) });
+            add(new DB.Mechanical.DuctType { m_name = "T 形三通", m_familyName = "圆形风管", Shape = ConnectorProfileType.Round, m_cat = cat(BuiltInCategory.OST_DuctCurves) });
+            foreach (var s in new[] { DB.Electrical.CableTrayShape.Channel, DB.Electrical.CableTrayShape.Ladder })
+            {
+                Element ct = add(new DB.Electrical.CableTrayType { m_name = s == DB.Electrical.CableTrayShape.Channel ? "槽式电缆桥架" : "梯级式电缆桥架", m_familyName = "带配件的电缆桥架", ShapeType = s, m_cat = cat(BuiltInCategory.OST_CableTray) });
+                foreach (BuiltInParameter b in new[] { BuiltInParameter.RBS_CURVETYPE_DEFAULT_HORIZONTAL_BEND_PARAM, BuiltInParameter.RBS_CURVETYPE_DEFAULT_TRANSITION_PARAM, BuiltInParameter.RBS_CURVETYPE_DEFAULT_TEE_PARAM, BuiltInParameter.RBS_CURVETYPE_DEFAULT_CROSS_PARAM }) { ct.AddParam(b, ElementId.InvalidElementId); }
+            }
 
             Family head = (Family)add(new Family { m_name = "轴网标头 - 圆", m_cat = cat(BuiltInCategory.OST_GridHeads) });
             FamilySymbol headSym = (FamilySymbol)add(new FamilySymbol { m_name = "轴网标头 - 圆", m_family = head });

@@ -7,11 +7,11 @@ using System.Reflection;
 using System.IO;
 using ValdeFen;
 using System.Windows.Forms;
-//using TgSaveDataLib;
-//using TgSaveDataClass;
+using TgSaveDataLib;
+using TgSaveDataClass;
 using Autodesk.Revit.UI;
-//using TgWallImageRepository;
-//using TgWallCornerImageRepository;
+using TgWallImageRepository;
+using TgWallCornerImageRepository;
 
 namespace SelmeZo
 {

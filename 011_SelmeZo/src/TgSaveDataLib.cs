@@ -1,0 +1,16 @@
+//TgInformationPage.cs 引用的命名空间, 本部件不用其中内容
+namespace TgSaveDataLib
+{
+}
+
+namespace TgSaveDataClass
+{
+}
+
+namespace TgWallImageRepository
+{
+}
+
+namespace TgWallCornerImageRepository
+{
+}

@@ -105,6 +105,12 @@ namespace Tg.Tests
             List<MultiSegmentGrid> rings = TgRevit.All<MultiSegmentGrid>(doc);
             Assert.Equal(new[] { 3300.0, 6300, 9300 }, rings.Select(m => Mm(m.GetGridIds().Select(id => doc.GetElement(id) as Grid).Select(g => g.Curve).OfType<Arc>().Single().Radius)).OrderBy(r => r));
             Assert.All(rings, m => Assert.Equal(3, m.GetGridIds().Count));
+            // 多轴标注内外两环 (拾取其直线段): 各环连同各段得轴号, 两端各一道分跨一道总尺寸
+            Pick(doc.GetElement(rings[0].GetGridIds().First(id => doc.GetElement(id) is Grid g && g.Curve is Line)));
+            Pick(doc.GetElement(rings[2].GetGridIds().First(id => doc.GetElement(id) is Grid g && g.Curve is Line)));
+            Assert.Equal(Result.Succeeded, Draw(uiapp, f => { Tab(f, 3); Set(f, "m_EditNumKJ", "A"); Set(f, "m_EditNumJS", "1"); }));
+            Assert.Equal(new[] { "1", "2", "3" }, rings.Select(m => m.Name + string.Concat(m.GetGridIds().Select(id => doc.GetElement(id).Name).Where(n => n != m.Name))));
+            Assert.Equal(new[] { 2, 2, 3, 3 }, TgRevit.All<Dimension>(doc).Select(d => d.References.Size).OrderBy(n => n));
         }
 
         [Fact]

@@ -64,8 +64,8 @@ namespace Tg.Tests
             Enter(dlg, "textBoxStdWidth", "400");
             Enter(dlg, "textBoxStdDepth", "500");
             Ctl<ComboBox>(dlg, "cmbAngle").Text = "30";
+            // 一次自由布设放两根: 每个点放一根, 直到 Esc
             TgRevit.Pick(1000, 1000);
-            Click(dlg, "btnPointColumn");
             TgRevit.Pick(3000, 1000);
             Click(dlg, "btnPointColumn");
             // 圆柱选结构: 结构族, 结构柱 (矩形仍为建筑)

@@ -187,6 +187,8 @@ namespace Tg.Tests
             Document doc = uiapp.ActiveUIDocument.Document;
             string rfa = Path.Combine(Path.GetTempPath(), "Tg门.rfa");
             File.WriteAllText(rfa, "category=门\ntype=M1\n");
+            string win = Path.Combine(Path.GetTempPath(), "Tg窗.rfa");
+            File.WriteAllText(win, "category=窗\ntype=1500 x 1600mm\n");
             Wall w1 = NewWall(doc, 5000, 0, 0, 0), w2 = NewWall(doc, 0, 0, 0, 4000);
             Transaction t = new Transaction(doc, "门");
             t.Start();
@@ -194,6 +196,11 @@ namespace Tg.Tests
             FamilySymbol sym = (FamilySymbol)doc.GetElement(fam.GetFamilySymbolIds().First());
             sym.Activate();
             FamilyInstance door = doc.Create.NewFamilyInstance(P(3000, 0), sym, w1, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+            // 窗台高 800 的窗
+            doc.LoadFamily(win, out fam);
+            sym = (FamilySymbol)doc.GetElement(fam.GetFamilySymbolIds().First());
+            sym.Activate();
+            doc.Create.NewFamilyInstance(new XYZ(0, 2500 / 304.8, 800 / 304.8), sym, w2, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
             door.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("M1");
             doc.Create.NewTag(doc.ActiveView, door, false, TagMode.TM_ADDBY_CATEGORY, TagOrientation.Horizontal, P(3000, -500));
             t.Commit();
@@ -202,8 +209,10 @@ namespace Tg.Tests
             RevitStandIn.QueueElement(w2.Id);
             new CornerDlgUser().Run();
             Assert.Equal(new[] { "0,600-0,4000", "5000,0-600,0", "600,0-0,600" }, WallsOf(doc, "常规 - 200mm"));
-            FamilyInstance newDoor = TgRevit.All<FamilyInstance>(doc).Single();
+            FamilyInstance newDoor = TgRevit.All<FamilyInstance>(doc).Single(f => f.Category.Name == "门");
             Assert.Equal("5000,0-600,0", Ends((Wall)newDoor.Host));
+            FamilyInstance newWin = TgRevit.All<FamilyInstance>(doc).Single(f => f.Category.Name == "窗");
+            Assert.Equal("0,600-0,4000 800", Ends((Wall)newWin.Host) + " " + Mm(newWin.get_Parameter(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM).AsDouble()));
             Assert.Equal("3000,0", Mm(((LocationPoint)newDoor.Location).Point));
             Assert.Equal("M1", TgRevit.All<IndependentTag>(doc).Single().TagText);
 

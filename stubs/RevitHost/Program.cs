@@ -1,7 +1,7 @@
 // 替身: Revit 程序本身 (Revit.exe, 启动平台所启动的). 读 <Common AppData>\Autodesk\Revit\Addins\2019\*.addin,
 // 启动其中的 Application 插件 (OnStartup, 打印结果与功能区), 新建项目文档, 然后按标准输入逐行工作:
 //   pick x y z | pick <id> | box x1 y1 x2 y2 | answer N      放进拾取/对话框答案队列 (毫米), 写在用它的命令之前
-//   dlg <控件> [值|@x,y]                                      对话框输入: 设值 (文本框随后离开), 无值则单击, @x,y 点控件内一点; 已开着的对话框
+//   dlg <控件> [值|@x,y]                                      对话框输入: 设值 (焦点进控件, 输入, 再移到下一个), 无值则单击, @x,y 点控件内一点; 已开着的对话框
 //                                                             当即按顺序收到, 否则写在命令之前, 依次交给弹出的对话框; 带空格的控件名加引号
 //   click <按钮文字> | run <dll> <命名空间.类>                  运行外部命令
 //   key <文字> (Enter, Esc 等按名称)                           触发代码注册的键盘钩子
@@ -55,10 +55,13 @@ namespace RevitHost
             s_uiapp = new UIApplication(s_app);
             RevitStandIn.UIApplication = s_uiapp;
             s_ctrl = new UIControlledApplication(s_app);
-            // 插件弹出的消息框 (模态): 打印其文字, 如用户按下默认按钮那样关掉
+            // 插件弹出的消息框 (模态): 打印其文字, 如用户按下默认按钮那样关掉; 用自己的计时器, 对话框输入按下的按钮弹出的消息框也关得掉
             System.Windows.Forms.Timer boxes = new System.Windows.Forms.Timer { Interval = 100 };
-            boxes.Tick += (o, e) => { CloseMessageBoxes(); RevitStandIn.FillDialogs(); };
+            boxes.Tick += (o, e) => CloseMessageBoxes();
             boxes.Start();
+            System.Windows.Forms.Timer dialogs = new System.Windows.Forms.Timer { Interval = 100 };
+            dialogs.Tick += (o, e) => RevitStandIn.FillDialogs();
+            dialogs.Start();
             LoadAddins();
             PrintRibbon();
             UIDocument uidoc = RevitStandIn.NewProjectDocument(s_app);

@@ -115,9 +115,38 @@ int ToAscii(int vk, int scan, const unsigned char *state, unsigned char *out, in
     return 1;
 }
 
-intptr_t SetWindowLong(intptr_t hWnd, int nIndex, intptr_t dwNewLong)
+/* Each procedure set is kept with the one it replaced. One that puts back the procedure it replaced
+ * while a newer one still calls it (the code puts them back from finalizers, which run in any order)
+ * drops out of the chain: it is "gone", and calls to it through CallWindowProc go on to the one it
+ * had replaced, as the chain would have run without it. */
+static struct { intptr_t hwnd; WNDPROC proc, prev; } g_subs[MAX_ITEMS];
+static int g_nsubs;
+static struct { WNDPROC proc, prev; } g_gone[MAX_ITEMS];
+static int g_ngone;
+
+static void drop_gone(WNDPROC p)
 {
     int i;
+    for (i = 0; i < g_ngone; i++)
+        if (g_gone[i].proc == p)
+            g_gone[i--] = g_gone[--g_ngone];
+}
+
+static WNDPROC live_proc(WNDPROC p)
+{
+    int i, n = 0;
+    for (i = 0; i < g_ngone && n <= g_ngone; i++)
+        if (g_gone[i].proc == p) {
+            p = g_gone[i].prev;
+            i = -1;
+            n++;
+        }
+    return p;
+}
+
+intptr_t SetWindowLong(intptr_t hWnd, int nIndex, intptr_t dwNewLong)
+{
+    int i, j;
     intptr_t old = (intptr_t)def_wndproc;
     if (nIndex != GWL_WNDPROC)
         return 0;
@@ -129,6 +158,25 @@ intptr_t SetWindowLong(intptr_t hWnd, int nIndex, intptr_t dwNewLong)
         g_wnds[g_nwnds++].hwnd = hWnd;
     else
         return 0;
+    for (j = 0; j < g_nsubs && !(g_subs[j].hwnd == hWnd && (intptr_t)g_subs[j].prev == dwNewLong); j++)
+        ;
+    if (j < g_nsubs) {
+        /* put back by the one that replaced it; out of order, the newest stays and that one is gone */
+        if ((intptr_t)g_subs[j].proc != old && g_ngone < MAX_ITEMS) {
+            g_gone[g_ngone].proc = g_subs[j].proc;
+            g_gone[g_ngone++].prev = g_subs[j].prev;
+            dwNewLong = old;
+        } else {
+            dwNewLong = (intptr_t)live_proc((WNDPROC)dwNewLong);
+            drop_gone(g_subs[j].prev);
+        }
+        g_subs[j] = g_subs[--g_nsubs];
+    } else if (g_nsubs < MAX_ITEMS) {
+        drop_gone((WNDPROC)dwNewLong);
+        g_subs[g_nsubs].hwnd = hWnd;
+        g_subs[g_nsubs].proc = (WNDPROC)dwNewLong;
+        g_subs[g_nsubs++].prev = (WNDPROC)old;
+    }
     if (dwNewLong && dwNewLong != (intptr_t)def_wndproc)
         g_wnds[i].proc = (WNDPROC)dwNewLong;
     else
@@ -138,6 +186,7 @@ intptr_t SetWindowLong(intptr_t hWnd, int nIndex, intptr_t dwNewLong)
 
 intptr_t CallWindowProc(intptr_t wndProc, intptr_t hWnd, int msg, intptr_t wParam, intptr_t lParam)
 {
+    wndProc = (intptr_t)live_proc((WNDPROC)wndProc);
     return wndProc ? ((WNDPROC)wndProc)(hWnd, msg, wParam, lParam) : 0;
 }
 

@@ -49,6 +49,7 @@ namespace Autodesk.Revit.ApplicationServices
     {
         internal readonly List<Document> m_docs = new List<Document>();
         internal UI.UIDocument m_activeUIDoc;
+        internal int m_iFamilyDocs;   // 新建族文档的个数: 标题为 族1, 族2 ...
 
         public string VersionNumber => "2019";
         public Creation.Application Create { get; } = new Creation.Application();
@@ -62,14 +63,14 @@ namespace Autodesk.Revit.ApplicationServices
         internal void RaiseDocumentCreated(Document d) => DocumentCreated?.Invoke(this, new DocumentCreatedEventArgs(d));
         internal void RaiseDocumentClosing(Document d) => DocumentClosing?.Invoke(this, new DocumentClosingEventArgs(d));
 
-        // 样板为替身族文件 (见 FamilyFile.cs); 找不到样板时返回 null
+        // 样板为替身族文件 (见 FamilyFile.cs); 找不到样板时返回 null; 文档标题如 Revit 为 族1, 族2 ...
         public Document NewFamilyDocument(string templateFileName)
         {
             FamilyFile f = FamilyFile.Read(templateFileName);
             if (f == null) { return null; }
-            Document doc = new Document(this, f.Name, true) { m_famFile = f };
+            Document doc = new Document(this, "族" + ++m_iFamilyDocs, true) { m_famFile = f };
             doc.m_bFree = true;
-            doc.m_ownerFamily = (Family)doc.AddElement(new Family { m_name = f.Name, m_cat = doc.Settings.Categories.get_Item(f.Category ?? "") });
+            doc.m_ownerFamily = (Family)doc.AddElement(new Family { m_name = doc.Title, m_cat = doc.Settings.Categories.get_Item(f.Category ?? "") });
             doc.AddElement(new ViewFamilyType { m_name = "绘图视图", m_familyName = "绘图视图", ViewFamily = ViewFamily.Drafting });
             ViewFamilyType vt = (ViewFamilyType)doc.AddElement(new ViewFamilyType { m_name = "楼层平面", m_familyName = "楼层平面", ViewFamily = ViewFamily.FloorPlan });
             Level lv = (Level)doc.AddElement(new Level { m_name = "参照标高", m_cat = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Levels) });

@@ -268,7 +268,7 @@ namespace Autodesk.Revit.DB
 
     public partial class MultiSegmentGrid
     {
-        public ISet<ElementId> GetGridIds() => new HashSet<ElementId>(m_grids);
+        public ICollection<ElementId> GetGridIds() => m_grids.ToList();
     }
 
     public partial class Grid
@@ -296,7 +296,8 @@ namespace Autodesk.Revit.DB
 
     public partial class MultiSegmentGrid
     {
-        public override string Name { get => m_name; set { Grid.CheckName(m_doc, this, value); base.Name = value; } }
+        // 改名连同各段
+        public override string Name { get => m_name; set { Grid.CheckName(m_doc, this, value); base.Name = value; foreach (ElementId id in m_grids) { m_doc.GetElement(id).Name = value; } } }
 
         // 曲线环的每段成一根轴网, 与多段轴网同名; 类型须为轴网类型, 草图平面须存在
         public static MultiSegmentGrid Create(Document document, ElementId typeId, CurveLoop curveLoop, ElementId sketchPlaneId)

@@ -149,12 +149,13 @@ namespace Autodesk.Revit.DB
 
         public void Flip() { m_doc.Changed(this, () => m_flipped = !m_flipped); m_flipped = !m_flipped; }
 
-        // 定位线范围向两侧各加半个墙厚
+        // 定位线范围向两侧各加半个墙厚, 高度从底部偏移到偏移加无连接高度
         public override BoundingBoxXYZ get_BoundingBox(View view)
         {
             BoundingBoxXYZ b = base.get_BoundingBox(view);
+            double dOffset = get_Parameter(BuiltInParameter.WALL_BASE_OFFSET)?.AsDouble() ?? 0, dHeight = get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.AsDouble() ?? 0;
             XYZ w = new XYZ(Width / 2, Width / 2, 0);
-            return b == null ? null : new BoundingBoxXYZ { Min = b.Min - w, Max = b.Max + w };
+            return b == null ? null : new BoundingBoxXYZ { Min = b.Min - w + new XYZ(0, 0, dOffset), Max = b.Max + w + new XYZ(0, 0, dOffset + dHeight) };
         }
     }
 

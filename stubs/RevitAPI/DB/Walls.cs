@@ -120,7 +120,7 @@ namespace Autodesk.Revit.Creation
 
     public partial class Document
     {
-        // 宿主上的实例: 标高随宿主, 直墙上转向墙的方向; 带实例参数与 "标记"
+        // 宿主上的实例: 标高随宿主, 直墙上转向墙的方向; 带实例参数, "标记" 与底高度 (点高出标高的部分)
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, StructuralType structuralType)
         {
             if (!symbol.IsActive) { throw new Exceptions.InvalidOperationException("The symbol is not active."); }
@@ -129,6 +129,7 @@ namespace Autodesk.Revit.Creation
             FamilyInstance fi = new FamilyInstance { m_typeId = symbol.Id, m_host = host, m_levelId = host.LevelId, m_loc = new LocationPoint { m_pt = location, m_rot = rot } };
             fi.m_params.AddRange(symbol.m_instParams.Select(p => p.CloneFor(fi)));
             fi.AddParam(BuiltInParameter.ALL_MODEL_MARK, "");
+            fi.AddParam(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM, location.Z - ((m_doc.GetElement(host.LevelId) as Level)?.Elevation ?? 0));
             return (FamilyInstance)m_doc.AddElement(fi);
         }
     }

@@ -41,7 +41,7 @@ namespace Autodesk.Revit
         static readonly List<System.Windows.Forms.Form> s_dlgDone = new List<System.Windows.Forms.Form>();
         public static void QueueDialog(string control, string value) { lock (s_dlg) { s_dlg.Enqueue(new[] { control, value }); } }
 
-        // 把排着的输入依次交给最上面的可见对话框 (按标签找时取标签同一行右边的控件, 没有则取其后一个); 按钮关掉对话框后, 余下的等下一个对话框 (宿主的计时器, 测试, 每次拾取前调用)
+        // 把排着的输入依次交给最上面的可见对话框 (按标签找时取标签同一行右边的控件, 没有则取其后一个); 按钮关掉对话框后, 余下的等下一个对话框 (宿主的计时器, 测试, 每次拾取点、框或图元前调用)
         public static void FillDialogs()
         {
             while (true)
@@ -74,8 +74,10 @@ namespace Autodesk.Revit
                 }
                 else if (ctl != null)
                 {
+                    // 如用户: 焦点进控件, 输入, 焦点移到下一个控件 (控件离开时的检查随之运行)
+                    ctl.Focus();
                     ctl.Text = d[1];
-                    Raise(ctl, "OnLeave", EventArgs.Empty);
+                    f.SelectNextControl(ctl, true, true, true, true);
                 }
                 if (f.DialogResult != System.Windows.Forms.DialogResult.None || !f.Visible) { s_dlgDone.Add(f); return; }
             }
@@ -126,6 +128,7 @@ namespace Autodesk.Revit
 
         internal static XYZ[] NextBox(UIDocument uidoc, string what)
         {
+            FillDialogs();
             XYZ[] b = Next(what, k => k.Box != null).Box;
             MoveMouse(uidoc, b[0]);
             MoveMouse(uidoc, b[1]);
@@ -136,6 +139,7 @@ namespace Autodesk.Revit
         // 不存在的图元如同点了空处: 跳过, 取下一个
         internal static Element NextElement(UIDocument uidoc, string what)
         {
+            FillDialogs();
             while (true)
             {
                 int id = Next(what, k => k.Id >= 0).Id;

@@ -119,17 +119,15 @@ namespace Autodesk.Revit.UI
         public void PostRequestForElementTypePlacement(ElementType elementType) =>
             RevitStandIn.Post("PostRequestForElementTypePlacement " + elementType.Id + " " + elementType.FamilyName + ": " + elementType.Name);
 
-        // 在队列的下一个点放一个实例 (先激活类型, 各是一次文档改动), 队列空时如 Esc 取消
+        // 在队列的下一个点放一个实例 (每次先激活类型并设为当前类型, 再放实例, 各是一次文档改动), 队列空时如 Esc 取消
         public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol)
         {
             XYZ pt = RevitStandIn.NextPoint(this, "PromptForFamilyInstancePlacement " + familySymbol.FamilyName + ": " + familySymbol.Name);
-            if (!familySymbol.IsActive)
-            {
-                Transaction ta = new Transaction(Document, "激活族类型");
-                ta.Start();
-                familySymbol.Activate();
-                ta.Commit();
-            }
+            Transaction ta = new Transaction(Document, "激活族类型");
+            ta.Start();
+            Document.Changed(familySymbol, () => { });
+            familySymbol.Activate();
+            ta.Commit();
             Transaction t = new Transaction(Document, "放置族实例");
             t.Start();
             FamilyInstance fi = new FamilyInstance { m_typeId = familySymbol.Id, m_levelId = ActiveView?.GenLevel?.Id ?? ElementId.InvalidElementId, m_loc = new LocationPoint { m_pt = pt } };

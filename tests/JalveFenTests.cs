@@ -18,7 +18,7 @@ using Xunit;
 namespace Tg.Tests
 {
     /// <summary>
-    /// 导出用的模型 (也可在宿主里运行: run out/tests/Tg.Tests.dll Tg.Tests.JalveFenModel): 标高 1 上 6000x4000 的四面墙 (高 3000),
+    /// 导出用的模型 (也可在宿主里运行: run out/tests/Tg.Tests.dll Tg.Tests.JalveFenModel): 标高 1 上 6000x4000 的四面墙 (高 3000, 上墙宽 240, 余者 200),
     /// 下墙 x=1500 一樘门, 上墙 x=3000 一樘窗 (窗台 900), 中间一个房间; 标高 2 上 (1000,1000) 一根柱, 高 2500 处
     /// y=6000/7000/8000 各一根 x 0~5000 的风管 (500x300), 水管 (DN100), 桥架 (200x100); 轴线 x=-1000, y -15000~20000
     /// </summary>
@@ -35,8 +35,11 @@ namespace Tg.Tests
             {
                 t.Start();
                 XYZ[] p = { new XYZ(0, 0, 0), new XYZ(6000 * mm, 0, 0), new XYZ(6000 * mm, 4000 * mm, 0), new XYZ(0, 4000 * mm, 0) };
-                ElementId wt = TgRevit.All<WallType>(doc).First().Id;
-                Wall[] w = Enumerable.Range(0, 4).Select(i => Wall.Create(doc, Line.CreateBound(p[i], p[(i + 1) % 4]), wt, lv[0].Id, 3000 * mm, 0, false, false)).ToArray();
+                WallType wt = TgRevit.All<WallType>(doc).First(), wt240 = (WallType)wt.Duplicate("砖墙 240");
+                CompoundStructure cs = wt240.GetCompoundStructure();
+                cs.SetLayerWidth(0, 240 * mm);
+                wt240.SetCompoundStructure(cs);
+                Wall[] w = Enumerable.Range(0, 4).Select(i => Wall.Create(doc, Line.CreateBound(p[i], p[(i + 1) % 4]), (i == 2 ? wt240 : wt).Id, lv[0].Id, 3000 * mm, 0, false, false)).ToArray();
                 doc.LoadFamily(Path.Combine(fam, "建筑", "门窗", "门", "平开门", "单扇", "单扇平开木门1.rfa"), out Family door);
                 doc.LoadFamily(Path.Combine(fam, "建筑", "门窗", "窗", "平开窗", "单扇平开窗1-带贴面.rfa"), out Family win);
                 doc.LoadFamily(Path.Combine(fam, "建筑", "Tg建筑_矩形柱.rfa"), out Family col);
@@ -98,7 +101,8 @@ namespace Tg.Tests
             XmlNode[] walls = arch1.SelectNodes("TCH_WALL").Cast<XmlNode>().ToArray();
             Assert.Equal(4, walls.Length);
             Assert.Equal(new double[] { 6000, 0, 0 }, Pt(walls[0], "Baseline/End_point"));
-            Assert.All(walls, w => { Assert.Equal("3000", w.SelectSingleNode("Height/Net_height").InnerText); Assert.Equal("100", w.SelectSingleNode("Width/Left_Width").InnerText); });
+            Assert.All(walls, w => Assert.Equal("3000", w.SelectSingleNode("Height/Net_height").InnerText));
+            Assert.Equal(new[] { "100", "100", "120", "100" }, walls.Select(w => w.SelectSingleNode("Width/Left_Width").InnerText));
             XmlNode[] op = arch1.SelectNodes("TCH_OPENING").Cast<XmlNode>().ToArray();
             Assert.Equal(2, op.Length);
             XmlNode door = op.Single(o => o.SelectSingleNode("Block_2d").InnerText.StartsWith("$DorLib2D$"));
@@ -137,14 +141,15 @@ namespace Tg.Tests
             Func<XYZ, double[]> mm = p => new[] { Math.Round(p.X * 304.8, 3), Math.Round(p.Y * 304.8, 3), Math.Round(p.Z * 304.8, 3) };
             Wall[] walls = TgRevit.All<Wall>(doc).ToArray();
             Assert.Equal(4, walls.Length);
-            Assert.All(walls, w => { Assert.Equal(lv[0].Id, w.LevelId); Assert.Equal(200, Math.Round(w.Width * 304.8, 3)); });
+            Assert.All(walls, w => Assert.Equal(lv[0].Id, w.LevelId));
+            Assert.Equal(new double[] { 200, 200, 240, 200 }, walls.Select(w => Math.Round(w.Width * 304.8, 3)));
             Assert.Equal(new double[] { 6000, 4000, 0 }, mm(((LocationCurve)walls[1].Location).Curve.GetEndPoint(1)));
             FamilyInstance[] fi = TgRevit.All<FamilyInstance>(doc).ToArray();
             FamilyInstance door = fi.Single(f => f.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors);
             FamilyInstance win = fi.Single(f => f.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows);
             FamilyInstance col = fi.Single(f => f.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Columns);
             Assert.Equal(new double[] { 1500, 0, 0 }, mm(((LocationPoint)door.Location).Point));
-            Assert.Equal("800 x 2000 mm", door.Name); Assert.Equal(walls[0].Id, door.Host.Id);
+            Assert.Equal("800 x 2000 mm", door.Name); Assert.Equal(walls[0].Id, door.Host.Id); Assert.Equal(walls[2].Id, win.Host.Id);
             Assert.Equal(new double[] { 3000, 4000, 0 }, mm(((LocationPoint)win.Location).Point));
             Assert.Equal(900, Math.Round(win.get_Parameter(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM).AsDouble() * 304.8, 3));
             Assert.Equal(new[] { lv[0].Id, lv[0].Id, lv[1].Id }, new[] { door.LevelId, win.LevelId, col.LevelId });
@@ -156,6 +161,12 @@ namespace Tg.Tests
             Curve axis = TgRevit.All<Grid>(doc).Single().Curve;
             Assert.Equal(new double[] { -1000, -15000, 0 }, mm(axis.GetEndPoint(0)));
             Assert.Equal(new double[] { -1000, 20000, 0 }, mm(axis.GetEndPoint(1)));
+            // 空的 .tgl: 报识别文件出错后结束
+            string empty = Path.Combine(TgTestEnv.RunDir, "empty.tgl");
+            File.WriteAllText(empty, "");
+            Result r = Result.Failed;
+            Assert.StartsWith("识别文件出错: 识别文件出错：", TgTestEnv.CloseMessageBoxes(() => r = TgRevit.RunFilled(new TangentImportCommad(), app, "File name:=" + empty, "Open")).Single());
+            Assert.Equal(Result.Succeeded, r);
         }
 
         // 标高 1 上高 2500: 水管 (y=0), 风管 (y=3000, 留出弯头处), 桥架 (y=6000, 同) 各两段在 x=2000 处拐向 +y, 各一个弯头

@@ -73,7 +73,7 @@ namespace JalveFen
             // behind.
             InitData(cmdData, openFileDialog1.FileName);
             AnalyXmlFile();
-            if (!InitEquipmentSystem())
+            if (m_xmlDoc == null || !InitEquipmentSystem())
             {
                 CleanData();
                 return;

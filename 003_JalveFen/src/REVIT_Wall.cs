@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml;
 
 using Autodesk.Revit.DB;
@@ -69,21 +70,36 @@ namespace JalveFen
         }
 
         /// <summary>
-        /// 墙类型 (按宽度); 项目里没有样板的砖墙类型时取同宽的基本墙
+        /// 墙类型 (按宽度); 项目里没有样板的砖墙类型时取同宽的基本墙, 没有则复制一个基本墙类型并把核心层设为该宽度
         /// </summary>
         private WallType GetWallType(double dWidth)
         {
             WallType wallType = Utility.NewWallType(m_app, dWidth);
             if (wallType != null)
                 return wallType;
+            WallType basicType = null;
             FilteredElementCollector collector = new FilteredElementCollector(m_doc);
             collector.OfClass(typeof(WallType));
             foreach (WallType t in collector)
             {
                 if (t.Kind == WallKind.Basic && Math.Abs(Unit.CovertFromAPI(m_doc, t.Width) - dWidth) < 0.5)
                     return t;
+                if (t.Kind == WallKind.Basic && basicType == null)
+                    basicType = t;
             }
-            return null;
+            if (basicType == null)
+                return null;
+            Transaction trans = new Transaction(m_doc, "create wall type");
+            trans.Start();
+            wallType = basicType.Duplicate("常规 - " + dWidth.ToString("F0") + "mm") as WallType;
+            CompoundStructure cs = wallType.GetCompoundStructure();
+            CompoundStructureLayer layer = new CompoundStructureLayer();
+            layer.Function = MaterialFunctionAssignment.Structure;
+            layer.Width = Unit.CovertToAPI(dWidth, m_doc);
+            cs.SetLayers(new List<CompoundStructureLayer> { layer });
+            wallType.SetCompoundStructure(cs);
+            trans.Commit();
+            return wallType;
         }
 
         /// <summary>

@@ -86,8 +86,10 @@ namespace Tg.Tests
             Assert.Empty(TgRevit.All<FamilyInstance>(doc));
         }
 
-        [Fact]
-        public void DrawArc_RadialGridsAndArcRings()
+        [Theory]
+        [InlineData(false, new[] { 0.0, 30, 60, 90 })]
+        [InlineData(true, new[] { -90.0, -60, -30, 0 })]
+        public void DrawArc_RadialGridsAndArcRings(bool bClockwise, double[] dAngles)
         {
             UIApplication uiapp = TgRevit.NewProject();
             TgRevit.Pick(0, 0);
@@ -95,16 +97,18 @@ namespace Tg.Tests
             {
                 Tab(f, 1);
                 Set(f, "m_EditArcAngle", "3*30"); Set(f, "m_EditArcDeep", "2*3000"); Set(f, "m_EditArcRadius", "3300"); Set(f, "m_EditArcOrigAngle", "0");
-                TgTestEnv.Field<RadioButton>(f, "m_RadioAntiClockwise").Checked = true;
+                TgTestEnv.Field<RadioButton>(f, bClockwise ? "m_RadioClockwise" : "m_RadioAntiClockwise").Checked = true;
             }));
             Document doc = uiapp.ActiveUIDocument.Document;
             List<Grid> radial = TgRevit.All<Grid>(doc).Where(g => MultiSegmentGrid.GetMultiSegementGridId(g) == ElementId.InvalidElementId).ToList();
             Assert.Equal(4, radial.Count);
             List<double> angles = radial.Select(g => Math.Round(Math.Atan2((g.Curve as Line).Direction.Y, (g.Curve as Line).Direction.X) * 180 / Math.PI)).OrderBy(a => a).ToList();
-            Assert.Equal(new[] { 30.0, 30, 30 }, angles.Skip(1).Select((a, i) => a - angles[i]));
+            Assert.Equal(dAngles, angles);
             List<MultiSegmentGrid> rings = TgRevit.All<MultiSegmentGrid>(doc);
             Assert.Equal(new[] { 3300.0, 6300, 9300 }, rings.Select(m => Mm(m.GetGridIds().Select(id => doc.GetElement(id) as Grid).Select(g => g.Curve).OfType<Arc>().Single().Radius)).OrderBy(r => r));
             Assert.All(rings, m => Assert.Equal(3, m.GetGridIds().Count));
+            // 弧线与径向轴线同向: 弧中点在首末径向轴线的正中
+            Assert.All(rings.SelectMany(m => m.GetGridIds()).Select(id => (doc.GetElement(id) as Grid).Curve).OfType<Arc>(), a => Assert.Equal(dAngles.Average(), Math.Round(Math.Atan2(a.Evaluate(0.5, true).Y, a.Evaluate(0.5, true).X) * 180 / Math.PI)));
         }
 
         [Fact]
@@ -144,10 +148,11 @@ namespace Tg.Tests
         {
             UIApplication uiapp = DrawRect();
             Document doc = uiapp.ActiveUIDocument.Document;
-            Pick(Vertical(doc)[1]);
+            // 删 2 (其后的 3, 4 改为 2, 3), 再删一行的末根
+            Pick(Vertical(doc)[1]); Pick(Vertical(doc)[3]);
             Assert.Equal(Result.Succeeded, TgRevit.Run(new AxisDelete(), uiapp));
-            Assert.Equal(new[] { "1", "2", "3" }, Vertical(doc).Select(g => g.Name));
-            Assert.Equal(new[] { 1000.0, 8200, 11800 }, Vertical(doc).Select(g => Mm(g.Curve.GetEndPoint(0).X)));
+            Assert.Equal(new[] { "1", "2" }, Vertical(doc).Select(g => g.Name));
+            Assert.Equal(new[] { 1000.0, 8200 }, Vertical(doc).Select(g => Mm(g.Curve.GetEndPoint(0).X)));
         }
 
         [Fact]

@@ -68,7 +68,7 @@ namespace IxsaTix
             this.m_EditArcRadius = AddEdit(groupArc, "m_EditArcRadius", "内弧半径", 72, null);
             this.m_EditArcOrigAngle = AddEdit(groupArc, "m_EditArcOrigAngle", "起始角", 98, null);
             this.m_RadioClockwise = new RadioButton { Name = "m_RadioClockwise", Text = "顺时针", Location = new Point(70, 124), AutoSize = true };
-            this.m_RadioAntiClockwise = new RadioButton { Name = "m_RadioAntiClockwise", Text = "逆时针", Location = new Point(150, 124), AutoSize = true };
+            this.m_RadioAntiClockwise = new RadioButton { Name = "m_RadioAntiClockwise", Text = "逆时针", Location = new Point(180, 124), AutoSize = true };
             this.m_RadioClockwise.CheckedChanged += new EventHandler(this.AxisDataChanged);
             groupArc.Controls.Add(this.m_RadioClockwise);
             groupArc.Controls.Add(this.m_RadioAntiClockwise);

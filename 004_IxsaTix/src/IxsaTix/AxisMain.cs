@@ -332,9 +332,9 @@ namespace IxsaTix
                             break;
                         }
                     }
-                    // For a clockwise layout the two bounding radial lines swap roles, so the
+                    // For an anticlockwise layout the two bounding radial lines swap roles, so the
                     // stubs below point away from the grid at both ends.
-                    if (GLOBAL_AXIS.m_DlgState.m_bArcCurAxisClockwise)
+                    if (!GLOBAL_AXIS.m_DlgState.m_bArcCurAxisClockwise)
                     {
                         Autodesk.Revit.DB.Line lineTemp = lineBegin;
                         lineBegin = lineEnd;
@@ -1258,7 +1258,7 @@ namespace IxsaTix
                 XYZ ptAxisStart = new XYZ();
                 XYZ ptAxisEnd = new XYZ();
 
-                double dRot = GLOBAL_AXIS.m_DlgData.dArcOrigAngle;
+                double dRot = -GLOBAL_AXIS.m_DlgData.dArcOrigAngle;
                 // The first radial line is turned to the start angle about the insert point, which
                 // serves as the arc centre.
                 Transform trans = Transform.CreateRotationAtPoint(new XYZ(0, 0, 1), dRot * Math.PI / 180, ptInsert);
@@ -1294,9 +1294,9 @@ namespace IxsaTix
 
                 foreach (KeyValuePair<double, int> k in GLOBAL_AXIS.m_DlgData.ArcListAngle)
                 {
-                    // The sign of each step angle sets the sweep direction; clockwise uses the
+                    // The sign of each step angle sets the sweep direction; anticlockwise uses the
                     // angle as entered.
-                    dRot = GLOBAL_AXIS.m_DlgState.m_bArcCurAxisClockwise ? k.Key : -k.Key;
+                    dRot = GLOBAL_AXIS.m_DlgState.m_bArcCurAxisClockwise ? -k.Key : k.Key;
                     trans = Transform.CreateRotationAtPoint(new XYZ(0, 0, 1), dRot * Math.PI / 180, ptInsert);
                     // Each step rotates the previous line again, so angles accumulate. Example:
                     // three steps of 30 give lines at 30, 60 and 90 past the start.
@@ -1325,12 +1325,12 @@ namespace IxsaTix
                 if (GLOBAL_AXIS.m_DlgData.ArcListDeep.Count() != 0)
                 {
                     double dStart = 0;
-                    // The arc spans the sum of all step angles. Clockwise runs 0..sum; otherwise
+                    // The arc spans the sum of all step angles. Anticlockwise runs 0..sum; clockwise
                     // the span is mirrored to −sum..0. Example: steps totalling 90 give 0..90 or
                     // −90..0.
                     double dEnd = AxisDlgData.CalcListSum(GLOBAL_AXIS.m_DlgData.ArcListAngle);
 
-                    if (!GLOBAL_AXIS.m_DlgState.m_bArcCurAxisClockwise)
+                    if (GLOBAL_AXIS.m_DlgState.m_bArcCurAxisClockwise)
                     {
                         double dTemp = dEnd;
                         dEnd = dStart;
@@ -1340,8 +1340,8 @@ namespace IxsaTix
 
                     // The span is then shifted by the start angle, matching the rotation of the
                     // first radial line.
-                    dStart += GLOBAL_AXIS.m_DlgData.dArcOrigAngle;
-                    dEnd += GLOBAL_AXIS.m_DlgData.dArcOrigAngle;
+                    dStart -= GLOBAL_AXIS.m_DlgData.dArcOrigAngle;
+                    dEnd -= GLOBAL_AXIS.m_DlgData.dArcOrigAngle;
 
                     double dAPIRadius = TgUnit.CovertToAPI(GLOBAL_AXIS.m_DlgData.dArcRadius, doc);
                     if(bjig)

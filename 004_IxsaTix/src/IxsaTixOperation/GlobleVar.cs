@@ -471,6 +471,7 @@ namespace IxsaTixOperation
                     }
                 }
             }
+            if (outArray.Count == 0) return true;//其后无轴线，无需重排
             // 4. 对容器内的轴网排序，修改轴网ID值
             List<string> newIDSeq = new List<string>();
             int sum = 0;

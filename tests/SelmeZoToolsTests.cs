@@ -114,17 +114,18 @@ namespace Tg.Tests
         public void ShortcutTools_PostTheirKeys_MissingShortcutShowsMessage()
         {
             TgTestEnv.Reset();
+            // 宿主运行过一次: 有漫游目录, 还没有快捷键文件; 启动平台确定时复制安装的文件
             string dir = "/Users/" + Environment.UserName + "/AppData/Roaming/Autodesk/Revit/Autodesk Revit 2019";
             Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "KeyboardShortcuts.xml"), "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Shortcuts>" +
-                "<ShortcutItem CommandId=\"ID_OBJECTS_FLOOR\" Shortcuts=\"SB\" /><ShortcutItem CommandId=\"ID_OBJECTS_RAILING\" Shortcuts=\"RA\" />" +
-                "<ShortcutItem CommandId=\"ID_OBJECTS_RAMP\" Shortcuts=\"RP\" /><ShortcutItem CommandId=\"ID_OBJECTS_STAIRS\" Shortcuts=\"ST\" />" +
-                "<ShortcutItem CommandId=\"ID_ROOF_EXTRUSION\" Shortcuts=\"RE\" /></Shortcuts>");
+            File.Delete(Path.Combine(dir, "KeyboardShortcuts.xml"));
+            using (DorveVik.TgStartDlg dlg = new DorveVik.TgStartDlg())
+                TgTestEnv.Call(dlg, "CopyTgTemplatesFile", "Autodesk Revit 2019");
             UIApplication uiapp = TgRevit.NewProject();
             PostedKeys();
-            IExternalCommand[] cmds = { new FloorslabCommand(), new HandholdCommand(), new RampCommand(), new StairsCommand(), new TensileroofCommand() };
-            Assert.Equal(new[] { "SB", "RA", "RP", "ST", "RE" }, cmds.Select(c => { Run(c, uiapp); return PostedKeys(); }));
-            // 迹线屋顶没有快捷键
+            IExternalCommand[] cmds = { new FloorslabCommand(), new HandholdCommand(), new RampCommand(), new StairsCommand(), new TensileroofCommand(), new TrackRoofCommand() };
+            Assert.Equal(new[] { "LB", "LGFS", "PD", "LT", "LSWD", "JXWD" }, cmds.Select(c => { Run(c, uiapp); return PostedKeys(); }));
+            // 没有快捷键文件
+            File.Delete(Path.Combine(dir, "KeyboardShortcuts.xml"));
             TextWriter stdout = Console.Out;
             StringWriter sw = new StringWriter();
             Console.SetOut(sw);

@@ -70,6 +70,19 @@ namespace Tg.Tests
             Assert.True(File.Exists(Path.Combine(host, "RSADLL.dll")));
         }
 
+        // 下次不再提示: 启动在构造函数里运行, 关闭要等 Application.Run 显示窗体之后
+        [Fact]
+        public void NoStartDialog_StartsHostAndCloses()
+        {
+            TgTestEnv.Reset();
+            string host = FakeHost();
+            TgTestEnv.SetLicence("pMode", 1);
+            TgStartDlg dlg = new TgStartDlg();
+            Assert.True(TgTestEnv.WaitFor(() => File.Exists(Path.Combine(host, "started"))));
+            dlg.Show();
+            Assert.True(TgTestEnv.WaitFor(() => dlg.IsDisposed));
+        }
+
         [Fact]
         public void NetworkMode_EmptyAddressPart_IsRefused()
         {

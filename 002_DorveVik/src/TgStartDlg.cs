@@ -489,9 +489,10 @@ namespace DorveVik
                 if (File.Exists(strPath))
                 {
                     this.Hide();
-                    // The form is hidden first. A timer then hands the close to the UI thread right
-                    // away (after a 1 ms delay) rather than closing from this call stack, which may
-                    // still be inside the constructor when pMode is 1.
+                    // The form is hidden first. A timer then hands the close to the UI thread once
+                    // the form has a handle (after 1 ms, else at the 2-second repeat) rather than
+                    // closing from this call stack, which may still be inside the constructor when
+                    // pMode is 1.
                     Process.Start(strPath);
                     stateTimer2 = new System.Threading.Timer(new System.Threading.TimerCallback(dlgCloseTheading),
                                      null, 1, 2000);
@@ -505,6 +506,10 @@ namespace DorveVik
         }
         void dlgCloseTheading(object stateInfo)
         {
+            // When pMode is 1 the form has no handle yet (still in the constructor): wait for the
+            // 2-second repeat, after Application.Run has shown it.
+            if (!IsHandleCreated)
+                return;
             // This stops the 2-second repeat before disposing, so the close happens only once.
             stateTimer2.Change(-1, -1); //stop the timer
             stateTimer2.Dispose();

@@ -453,6 +453,30 @@ namespace ValdeFen
             }
         }
 
+        public new FormStartPosition StartPosition
+        {
+            get
+            {
+                if (InitSkin && skindlg != null && !skindlg.IsDisposed)
+                {
+                    return skindlg.StartPosition;
+                }
+                else
+                {
+                    return base.StartPosition;
+                }
+            }
+            set
+            {
+                if (InitSkin && skindlg != null && !skindlg.IsDisposed)
+                {
+                    skindlg.StartPosition = value;
+                }
+                else
+                    base.StartPosition = value;
+            }
+        }
+
         public new int Width
         {
             get

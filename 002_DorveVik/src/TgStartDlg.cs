@@ -610,15 +610,15 @@ namespace DorveVik
         {
             string strPath = "";
 
-            foreach (string temVer in m_arsRevitVer)
+            string sSelVer = listBox.SelectedItem.ToString();
+            sSelVer = sSelVer.Substring(sSelVer.Length - 4);
+            foreach (string temVer in m_arsInstallPath)
             {
-                if (temVer.IndexOf(m_sSelVersion) != -1)
+                if (temVer.IndexOf(sSelVer) != -1)
                 {
-                    // This looks up the install path by the index of the product name. It matches
-                    // the right folder only when both registry values were present for every
-                    // earlier product. It searches by m_sSelVersion, the value read at start-up,
-                    // not by the entry chosen in the list.
-                    strPath = m_arsInstallPath[m_arsRevitVer.IndexOf(temVer)];
+                    // This looks up the install path that contains the four-character year of the
+                    // entry chosen in the list, the same way the launch path does.
+                    strPath = temVer;
                     if (strPath != null && strPath != "")
                         break;
                 }
@@ -870,13 +870,12 @@ namespace DorveVik
                 }
                 else
                 {
-                    // This assumes the value already holds at least one ".rte" path. If none is
-                    // found, LastIndexOf gives -1 and Substring keeps the first three characters
-                    // before the new entry is appended.
+                    // The value is kept up to its last ".rte" path. If none is found, the whole
+                    // value is kept, and an empty value gets the new entry alone.
                     int iFindIndex = templateNames.ToUpper().LastIndexOf(".RTE");     //获取最后一个样板的下标
-                    string sModifyName = templateNames.Substring(0, iFindIndex + ".RTE".Length);    //将包括当前版本号 前的值取出来
+                    string sModifyName = iFindIndex >= 0 ? templateNames.Substring(0, iFindIndex + ".RTE".Length) : templateNames;    //将包括当前版本号 前的值取出来
 
-                    templateNames = sModifyName + ", 天正建筑样板=" + strFromTemPath;//在原值路径后添加default项
+                    templateNames = (sModifyName == "" ? "" : sModifyName + ", ") + "天正建筑样板=" + strFromTemPath;//在原值路径后添加default项
 
                     WriteIniKeys(sIniSec, sIniKey, templateNames, sPath);
                 }

@@ -196,13 +196,14 @@ namespace JalveFen
         {
             long flen = file.Length;
             file.Seek(dbstr.ldb + dbstr.lrd * dbstr.reCord, SeekOrigin.Begin);
-            long lcount = file.Length - dbstr.ldb + dbstr.lrd * dbstr.reCord;
+            long lcount = file.Length - (dbstr.ldb + dbstr.lrd * dbstr.reCord);
             Byte[] temp = new Byte[lcount + dbstr.lrd];
             for (int i = 0; i < temp.Length; i++)
             {
                 temp[i] = Convert.ToByte('\0');
             }
             file.Read(temp, dbstr.lrd, (int)lcount);
+            file.Seek(dbstr.ldb + dbstr.lrd * dbstr.reCord, SeekOrigin.Begin);
             file.Write(temp, 0, temp.Length);
             flen += dbstr.lrd;
             // The new record count is written back at header offset 4 in little-endian order.
@@ -278,9 +279,9 @@ namespace JalveFen
             // 0.
             long flen = file.Length - dbstr.lrd * dbstr.reCord;
             file.Seek(dbstr.ldb + dbstr.lrd * dbstr.reCord, SeekOrigin.Begin);
-            long lcount = file.Length - dbstr.ldb + dbstr.lrd * dbstr.reCord;
-            Byte[] temp = new Byte[lcount + dbstr.lrd];
-            file.Read(temp, dbstr.lrd, (int)lcount);
+            long lcount = file.Length - (dbstr.ldb + dbstr.lrd * dbstr.reCord);
+            Byte[] temp = new Byte[lcount];
+            file.Read(temp, 0, (int)lcount);
             file.Seek(dbstr.ldb, SeekOrigin.Begin);
             file.Write(temp, 0, temp.Length);
             dbstr.reCord = 0;

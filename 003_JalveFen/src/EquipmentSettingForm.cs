@@ -1295,6 +1295,7 @@ namespace JalveFen
             // 
             // m_pipeTypeCmb
             // 
+            this.m_pipeTypeCmb.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.m_pipeTypeCmb.FormattingEnabled = true;
             this.m_pipeTypeCmb.Location = new System.Drawing.Point(82, 28);
             this.m_pipeTypeCmb.Name = "m_pipeTypeCmb";
@@ -1361,6 +1362,7 @@ namespace JalveFen
             // 
             // m_circleDuctTypeCmb
             // 
+            this.m_circleDuctTypeCmb.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.m_circleDuctTypeCmb.FormattingEnabled = true;
             this.m_circleDuctTypeCmb.Location = new System.Drawing.Point(82, 63);
             this.m_circleDuctTypeCmb.Name = "m_circleDuctTypeCmb";
@@ -1369,6 +1371,7 @@ namespace JalveFen
             // 
             // m_rectDuctTypeCmb
             // 
+            this.m_rectDuctTypeCmb.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.m_rectDuctTypeCmb.FormattingEnabled = true;
             this.m_rectDuctTypeCmb.Location = new System.Drawing.Point(82, 28);
             this.m_rectDuctTypeCmb.Name = "m_rectDuctTypeCmb";
@@ -1409,6 +1412,7 @@ namespace JalveFen
             // 
             // m_ladderCableTrayTypeCmb
             // 
+            this.m_ladderCableTrayTypeCmb.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.m_ladderCableTrayTypeCmb.FormattingEnabled = true;
             this.m_ladderCableTrayTypeCmb.Location = new System.Drawing.Point(82, 63);
             this.m_ladderCableTrayTypeCmb.Name = "m_ladderCableTrayTypeCmb";
@@ -1417,6 +1421,7 @@ namespace JalveFen
             // 
             // m_channelCableTrayTypeCmb
             // 
+            this.m_channelCableTrayTypeCmb.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.m_channelCableTrayTypeCmb.FormattingEnabled = true;
             this.m_channelCableTrayTypeCmb.Location = new System.Drawing.Point(82, 28);
             this.m_channelCableTrayTypeCmb.Name = "m_channelCableTrayTypeCmb";

@@ -57,8 +57,8 @@ namespace JalveFen
         /// <returns></returns>
         public static bool FindFlange(XYZ pt)
         {
-            // IndexOf uses XYZ equality, so only points that compare equal are found.
-            if (m_lstFlange.IndexOf(pt) != -1)
+            // Points are matched within the default tolerance of IsAlmostEqualTo.
+            if (m_lstFlange.Exists(p => p.IsAlmostEqualTo(pt)))
                 return true;
 
             return false;
@@ -71,7 +71,7 @@ namespace JalveFen
         /// <param name="pt"></param>
         public static void AddFlange(XYZ pt)
         {
-            if (m_lstFlange.IndexOf(pt) != -1)
+            if (m_lstFlange.Exists(p => p.IsAlmostEqualTo(pt)))
                 return;
             m_lstFlange.Add(pt);
         }
@@ -134,6 +134,8 @@ namespace JalveFen
                         sWDType = "门";
                     else if (sPath.IndexOf("\\建筑\\门窗\\窗\\") != -1)
                         sWDType = "窗";
+                    else
+                        return false;
 
                     // Cut off the file name and keep the name of its parent folder. That folder
                     // name becomes the ini key prefix.

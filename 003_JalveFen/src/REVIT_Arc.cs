@@ -28,7 +28,7 @@ namespace JalveFen
             Arc arc = loc.Curve as Arc;
             // A closed arc is written as a circle rather than as an arc. The circle entity needs
             // the same app, document and xml document to do that.
-            if (arc.IsCyclic)
+            if (!arc.IsBound)
             {
                 REVIT_Circle circle = new REVIT_Circle();
                 circle.m_app = this.m_app;

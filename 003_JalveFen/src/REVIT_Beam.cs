@@ -253,27 +253,27 @@ namespace JalveFen
             XYZ p1 = line.GetEndPoint(0);
             XYZ p2 = line.GetEndPoint(1);
             int iPJRH = 0;
-            Utility.GetPara(beam, BuiltInParameter.STRUCTURAL_BEAM_END0_Z_JUSTIFICATION, ref iPJRH);
+            Utility.GetPara(beam, BuiltInParameter.Y_JUSTIFICATION, ref iPJRH);
             // Side justification shifts the base line by half the width, perpendicular to the beam
             // in plan. The direction is flattened before the 90 degree turn about Z so a sloped
-            // beam still moves only horizontally. The direction is not normalised, so the shift
-            // grows with the beam's length.
-            if (iPJRH ==1)
+            // beam still moves only horizontally. The direction is normalised, so the shift
+            // is half the width whatever the beam's length.
+            if (iPJRH == (int)YJustification.Left)
             {//左
                 // The width was already converted to output units above, so it is converted back
                 // before it moves API-unit points.
                 double dStep = Unit.CovertToAPI(dWidth, m_doc) * 0.5;
                 XYZ dir = p2 - p1;
-                dir = new XYZ(dir.X, dir.Y, 0);
+                dir = new XYZ(dir.X, dir.Y, 0).Normalize();
                 dir = Utility.RotateBy(dir, XYZ.BasisZ, 90 * Math.PI / 180);
                 p1 = p1 + dir * dStep;
                 p2 = p2 + dir * dStep;
             }
-            else if (iPJRH == 2)
+            else if (iPJRH == (int)YJustification.Right)
             {//右
                 double dStep = Unit.CovertToAPI(dWidth, m_doc) * 0.5;
                 XYZ dir = p2 - p1;
-                dir = new XYZ(dir.X, dir.Y, 0);
+                dir = new XYZ(dir.X, dir.Y, 0).Normalize();
                 dir = Utility.RotateBy(dir, XYZ.BasisZ, 90 * Math.PI / 180);
                 p1 = p1 - dir * dStep;
                 p2 = p2 - dir * dStep;

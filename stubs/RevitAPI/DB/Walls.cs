@@ -110,6 +110,7 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB.Structure
 {
+    public enum YJustification { Left, Origin, Center, Right }
     public enum StructuralType { NonStructural, Beam, Brace, Column, Footing, UnknownFraming }
 }
 

@@ -966,12 +966,10 @@ namespace JalveFen
             string sMjDir = Utility.GetValueFromXml(m_xml, "MajBr");
             XYZ ptMjDir = Utility.GetptFormXml(sMjDir, m_doc);
             ptMjDir = ptMjDir.Normalize();
-            ptMjDir = XYZ.BasisX;
 
             string sMinDir = Utility.GetValueFromXml(m_xml, "MinBr");
             XYZ ptMinDir = Utility.GetptFormXml(sMinDir, m_doc);
             ptMinDir = ptMinDir.Normalize();
-            ptMinDir = XYZ.BasisY;
 
             string sMid = Utility.GetValueFromXml(m_xml, "Mid");
             XYZ ptMid = Utility.GetptFormXml(sMid, m_doc);

@@ -311,7 +311,7 @@ namespace JalveFen
                 trans.Start();
 
                 // U grid lines receive the frame type; V grid lines receive the main keel type.
-                // Only the first segment of each line gets a mullion.
+                // Passing false for oneSegmentOnly puts the mullion on every segment of the line.
                 ICollection<ElementId> idsVertGridLine = curtainGrid.GetUGridLineIds();
 
                 foreach (ElementId id in idsVertGridLine)
@@ -776,7 +776,7 @@ namespace JalveFen
                 {
                     CurtainGridLine cygl = m_doc.GetElement(id) as CurtainGridLine;
 
-                    Line line = cygl.FullCurve as Line;
+                    Curve line = cygl.FullCurve;
                     XYZ pt = line.GetEndPoint(0);
                     lstV.Add(pt.Z);
                     if (lstWidth.Count == 0)
@@ -891,8 +891,8 @@ namespace JalveFen
         private double GetHeight(Wall wall)
         {           
             double dHeight = 0;
-            // The height is read from the WALL_TOP_OFFSET parameter.
-            BuiltInParameter para = BuiltInParameter.WALL_TOP_OFFSET;
+            // The height is read from the WALL_USER_HEIGHT_PARAM parameter.
+            BuiltInParameter para = BuiltInParameter.WALL_USER_HEIGHT_PARAM;
             Utility.GetPara(wall, para, ref dHeight);
             return dHeight;
         }

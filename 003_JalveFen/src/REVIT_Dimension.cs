@@ -172,7 +172,9 @@ namespace JalveFen
             else if(ent is Wall)
             {
                 LocationCurve loc = ent.Location as LocationCurve;
-                geoRet = loc.Curve;
+                geoRet = ent.GetGeometryObjectFromReference(refEnt);
+                if (geoRet == null && loc != null)
+                    geoRet = loc.Curve;
             }
             else
             {
@@ -347,6 +349,8 @@ namespace JalveFen
             }
             else
             {
+                if (lstOri.Count < 3)
+                    return false;
                 Arc arc = dim.Curve as Arc;
                 XYZ ptCenter = arc.Center;
                 ptCenter = new XYZ(ptCenter.X, ptCenter.Y, lstOri[0].Z);
@@ -384,7 +388,7 @@ namespace JalveFen
                     {
                         newAngle = lstSize[i];
                     }
-                    XYZ newvt = lstOri[i] - ptCenter;
+                    XYZ newvt = (lstOri[i] - ptCenter).Normalize();
                     if (bCCW)
                     {
                         if (i == 0)

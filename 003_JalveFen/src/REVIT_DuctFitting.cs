@@ -1251,7 +1251,7 @@ namespace JalveFen
                 tran.RollBack();
 
                 // 删除已创建的弯头
-                if (eblow != null)
+                if (eblow != null && eblow.IsValidObject)
                 {
                     // The same Transaction object is restarted after the rollback, here and at the
                     // connection step below.
@@ -1677,7 +1677,7 @@ namespace JalveFen
                 tran.RollBack();
 
                 // 删除已创建的四通
-                if (crossEntity != null)
+                if (crossEntity != null && crossEntity.IsValidObject)
                 {
                     tran.Start();
 

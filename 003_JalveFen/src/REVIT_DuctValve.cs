@@ -230,7 +230,10 @@ namespace JalveFen
 			}
 			catch (System.Exception ex)
 			{
-				trans.RollBack();
+				if (trans.GetStatus() == TransactionStatus.Started)
+				{
+					trans.RollBack();
+				}
 			}
 		}
 		private void DrawAirPort()
@@ -286,8 +289,8 @@ namespace JalveFen
 
 					Utility.GetPara(famNew, "散流器宽度", ref dTempWidth1);
 					Utility.GetPara(famNew, "散流器长度", ref dTempLength1);
-					Utility.SetPara(famNew, "散流器宽度", dTempLength1 + dLength - dTempLength);
-					Utility.SetPara(famNew, "散流器长度", dTempWidth1 + dWidth - dTempWidth);
+					Utility.SetPara(famNew, "散流器宽度", dTempWidth1 + dLength - dTempLength);
+					Utility.SetPara(famNew, "散流器长度", dTempLength1 + dWidth - dTempWidth);
 					Utility.SetPara(famNew, "类型注释", familyName);
 					Utility.SetPara(famNew, "散流器高度", dThick);
 
@@ -329,7 +332,10 @@ namespace JalveFen
 			}
 			catch (System.Exception ex)
 			{
-				trans.RollBack();
+				if (trans.GetStatus() == TransactionStatus.Started)
+				{
+					trans.RollBack();
+				}
 			}
 		}
 

@@ -63,6 +63,10 @@ namespace JalveFen
                         {
                             strNewName = strName + "_" + Convert.ToString(iSuffix);
                         }
+                        if (strNewName == strName)
+                        {
+                            strNewName = strName + "_" + Convert.ToString(iSuffix);
+                        }
                         try
                         {
                             eleAxisTmp.Name = strNewName;

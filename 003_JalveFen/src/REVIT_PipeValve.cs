@@ -264,9 +264,11 @@ namespace JalveFen
 
             FamilySymbol mostSuitableType = null;
             // Takes the first entry visited whose diameter reaches dDn, allowing 0.001 of
-            // tolerance. If none does, the last entry visited is returned. The result therefore
-            // depends on the dictionary's enumeration order.
-            foreach (KeyValuePair<double, FamilySymbol> pair in dirTypeFam)
+            // tolerance. If none does, the last entry visited is returned. The entries are
+            // visited in ascending order of diameter.
+            List<KeyValuePair<double, FamilySymbol>> lstPair = new List<KeyValuePair<double, FamilySymbol>>(dirTypeFam);
+            lstPair.Sort((a, b) => a.Key.CompareTo(b.Key));
+            foreach (KeyValuePair<double, FamilySymbol> pair in lstPair)
 		    {
                 mostSuitableType = pair.Value;
                 double dSymbolValue = 0.0;

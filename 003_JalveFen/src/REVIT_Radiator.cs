@@ -98,7 +98,8 @@ namespace JalveFen
             }
             catch (System.Exception err)
             {
-                trans.RollBack();
+                if (trans.GetStatus() == TransactionStatus.Started)
+                    trans.RollBack();
             }
         }
         

@@ -26,7 +26,7 @@ namespace JalveFen
             Railing rail = ent as Railing;
             if (rail != null)
             {
-                if (ent.LevelId != null)
+                if (ent.LevelId != null && ent.LevelId != ElementId.InvalidElementId)
                 {
                     m_level = ent.Document.GetElement(ent.LevelId) as Level;
                 }
@@ -261,7 +261,7 @@ namespace JalveFen
                 // The rise follows a right triangle where the parameter value is the hypotenuse
                 // and the line is the base. For example, a value of 5 and a length of 4 give a
                 // rise of 3.
-                double offValue = Math.Sqrt(dBaseCurve * dBaseCurve - dLineLength * dLineLength);
+                double offValue = Math.Sqrt(Math.Max(0.0, dBaseCurve * dBaseCurve - dLineLength * dLineLength));
                 {
                     if (curv is Line)
                     {

@@ -141,7 +141,7 @@ namespace JalveFen
           }
           catch(System.Exception ex)
           {
-              if (!trans.HasEnded())
+              if (trans.GetStatus() == TransactionStatus.Started)
               {
                   trans.RollBack();
               } 
@@ -183,6 +183,7 @@ namespace JalveFen
              }
              if (null == stairType)
              {
+                 Transaction trans = null;
                  try
                  {
                         // The type name is built from the millimetre values rounded to whole
@@ -191,7 +192,7 @@ namespace JalveFen
                         // back to the original type.
                         string strTypeName = string.Format("{0:F0}", dStepHeight) +
                                 "mm 最大踢面" + string.Format("{0:F0}", dStepDepth) + "mm 梯段";
-                     Transaction trans = new Transaction(m_doc, "create stairstype");
+                     trans = new Transaction(m_doc, "create stairstype");
                      trans.Start();
                      ElementType ent = stairsType.Duplicate(strTypeName);
                      StairsType stairsType1 = ent as StairsType;
@@ -213,6 +214,10 @@ namespace JalveFen
                  }
                  catch (System.Exception ex)
                  {
+                     if (trans != null && trans.HasStarted() && !trans.HasEnded())
+                     {
+                         trans.RollBack();
+                     }
                      stairType = stairsType;
                  }
              }
@@ -286,9 +291,8 @@ namespace JalveFen
              dHeight = Unit.CovertToAPI(dHeight, m_doc);
 
              int nNum = Convert.ToInt16(strNum);
-             // The cast to int truncates toward zero, so adding 0.5 rounds positive heights to the
-             // nearest whole unit.
-             double dColor = (int)(dHeight * nNum + 0.5);
+             // The stair height is the riser height multiplied by the number of risers.
+             double dColor = dHeight * nNum;
              return dColor;
          }
 

@@ -81,13 +81,13 @@ namespace JalveFen
                 XYZ ptdirSym = Utility.RotateBy(XYZ.BasisX, XYZ.BasisZ, lp.Rotation + Math.PI / 2);
 
                 // When the facing does not match the face normal, the instance is mirrored across
-                // a plane through the wall's start point and the original is deleted, leaving only
+                // a plane through the switch point and the original is deleted, leaving only
                 // the mirrored copy.
                 if (ptdirSym.DistanceTo(ptWallDir) > 0.001) //我的开关族反向了，镜像
                 {
                     LocationCurve lc = wall.Location as LocationCurve;
                     Curve c = lc.Curve;
-                    Autodesk.Revit.DB.Plane planeWall = new Plane(ptWallDir, c.GetEndPoint(0));
+                    Autodesk.Revit.DB.Plane planeWall = new Plane(ptWallDir, pt);
                     ElementTransformUtils.MirrorElement(m_doc, famInst.Id, planeWall);
                     m_doc.Delete(famInst.Id);
                 }

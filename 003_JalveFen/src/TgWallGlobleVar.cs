@@ -87,7 +87,7 @@ namespace JalveFen
                         FillPatternElement pElement = iter.Current as FillPatternElement;
 
                         setFillPatternElement(pElement, iSurface, iSection, "砖 80x240mm", "砌体", "耐火砖", "砌体", ref surface, ref section);
-                        if (surface != null && section != null)
+                        if (IsFullMatch(surface, "砖 80x240mm", "砌体") && IsFullMatch(section, "耐火砖", "砌体"))
                         {
                             break;
                         }
@@ -104,7 +104,7 @@ namespace JalveFen
                         FillPatternElement pElement = iter.Current as FillPatternElement;
 
                         setFillPatternElement(pElement, iSurface, iSection, "砖 80x240mm", "砌体", "普通砖剖面", "砌体", ref surface, ref section);
-                        if (surface != null && section != null)
+                        if (IsFullMatch(surface, "砖 80x240mm", "砌体") && IsFullMatch(section, "普通砖剖面", "砌体"))
                         {
                             break;
                         }
@@ -121,7 +121,7 @@ namespace JalveFen
                         FillPatternElement pElement = iter.Current as FillPatternElement;
 
                         setFillPatternElement(pElement, iSurface, iSection, "砖 80x240mm", "砌体", "空心砖剖面", "砌体", ref surface, ref section);
-                        if (surface != null && section != null)
+                        if (IsFullMatch(surface, "砖 80x240mm", "砌体") && IsFullMatch(section, "空心砖剖面", "砌体"))
                         {
                             break;
                         }
@@ -196,7 +196,7 @@ namespace JalveFen
 
                         setFillPatternElement(pElement, iSurface, iSection, "毛石", "砌体", "毛石", "砌体", ref surface, ref section);
 
-                        if (surface != null && section != null)
+                        if (IsFullMatch(surface, "毛石", "砌体") && IsFullMatch(section, "毛石", "砌体"))
                         {
                             break;
                         }
@@ -230,7 +230,7 @@ namespace JalveFen
 
                         setFillPatternElement(pElement, iSurface, iSection, "砌块 225x450mm", "砌体", "剖面纹理", "石材", ref surface, ref section);
 
-                        if (surface != null && section != null)
+                        if (IsFullMatch(surface, "砌块 225x450mm", "砌体") && IsFullMatch(section, "剖面纹理", "石材"))
                         {
                             break;
                         }
@@ -303,6 +303,12 @@ namespace JalveFen
             }
         }
 
+        //判断填充图案是否同时包含两个子字符串
+        private static bool IsFullMatch(FillPatternElement p, string sSub1, string sSub2)
+        {
+            return p != null && JudgeIncludeString(p.Name, sSub1, sSub2) == 1;
+        }
+
         /**
          * @brief 这个函数用于在两个字符串匹配的时候根据逻辑设置专门的surface和section这两个填充图案
          * @param pElement 现在匹配的系统里面的填充图案
@@ -321,6 +327,14 @@ namespace JalveFen
             // The state is 0 when nothing has matched yet, 2 when only the first keyword has
             // matched, and 1 when both have matched. A partial match (2) can later be replaced by
             // a full match (1), but a full match is never replaced.
+            if (iSurface == 0 && psurface != null)
+            {
+                iSurface = JudgeIncludeString(psurface.Name, sSub1, sSub2);
+            }
+            if (iSection == 0 && psection != null)
+            {
+                iSection = JudgeIncludeString(psection.Name, sSub3, sSub4);
+            }
             switch (iSurface)
             {
                 //0表示还没有匹配

@@ -216,8 +216,7 @@ namespace JalveFen
                     try
                     {
                         // The first transaction only duplicates the type and sets the core width.
-                        // A failure here is swallowed and leaves wallType as whatever Duplicate
-                        // returned.
+                        // A failure here rolls the transaction back and returns null.
                         tran.Start();
                         wallType = wT.Duplicate(sTypeName) as WallType; //赋默认墙
                         compoundstructure = wallType.GetCompoundStructure();
@@ -230,6 +229,8 @@ namespace JalveFen
                     }
                     catch (Exception)
                     {
+                        tran.RollBack();
+                        return null;
                     }
 
 
@@ -765,7 +766,7 @@ namespace JalveFen
         public static bool IsIncludeFamily(Document doc, string sFamilyName, BuiltInCategory bltCate)
         {
             FilteredElementCollector filter = new FilteredElementCollector(doc);
-            filter.OfClass(typeof(Family));
+            filter.OfClass(typeof(FamilySymbol));
             filter.OfCategory(bltCate);
 
             FilteredElementIterator fItera = filter.GetElementIterator();
@@ -776,7 +777,7 @@ namespace JalveFen
             while (fItera.MoveNext())
             {
                 eFamily = fItera.Current as Element;
-                family = eFamily as Family;
+                family = (eFamily as FamilySymbol).Family;
 
                 if (family.Name == sFamilyName)
                     return true;
@@ -1352,7 +1353,8 @@ namespace JalveFen
             nor = XYZ.BasisZ;
             var plane = app.Application.Create.NewPlane(nor, ptB);
             var sketch = SketchPlane.Create(doc, plane);
-            var aline = doc.FamilyCreate.NewModelCurve(line, sketch);
+            var aline = doc.IsFamilyDocument ? doc.FamilyCreate.NewModelCurve(line, sketch)
+                                             : doc.Create.NewModelCurve(line, sketch);
             return aline;
         }
 
@@ -2137,6 +2139,7 @@ namespace JalveFen
 
             do
             {
+                var iCountBefore = lstCurves.Count;
                 foreach (Curve c in lstCurves)
                 {
                     var ptS = c.GetEndPoint(0);
@@ -2164,17 +2167,20 @@ namespace JalveFen
                         else
                         {
                             var arc = c as Arc;
-                            // A reversed arc is rebuilt in counter-clockwise order through its
-                            // midpoint. The new chain end comes from GetArcPoints, which
-                            // overwrites cPtE.
-                            GetArcPoints(arc, ref cPtS, ref cPtE);
+                            // A reversed arc is rebuilt from the chain end through its
+                            // midpoint, so cPtE stays at its far end.
                             var ptX = arc.Evaluate(0.5, true);
-                            lstSortCurves.Add(Arc.Create(cPtS, cPtE, ptX));
+                            lstSortCurves.Add(Arc.Create(ptE, ptS, ptX));
                         }
 
                         lstCurves.Remove(c);
                         break;
                     }
+                }
+                if (lstCurves.Count == iCountBefore)
+                {
+                    lstSortCurves.AddRange(lstCurves);
+                    break;
                 }
             }
             while (lstCurves.Count > 0);

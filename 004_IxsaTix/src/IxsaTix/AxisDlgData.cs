@@ -415,8 +415,8 @@ namespace IxsaTix
                         {
                             ++iException;
                         }
+                        j++;
                     }
-                    j++;
                 }
 
                 // 下方参考线
@@ -532,9 +532,8 @@ namespace IxsaTix
                             ++iException;
                             continue;
                         }
-
+                        ++counter;
                     }
-                    ++counter;
                 }
 
                 // 右侧参考线
@@ -670,10 +669,11 @@ namespace IxsaTix
                 // 垂直方向
                 if (System.Linq.Enumerable.Count(GLOBAL_AXIS.m_DlgData.ArcListDeep) != 0)
                 {
-                    double dBeginA = 0;
-                    // The arcs span from 0 up to the summed step angles. The arc angles are not
-                    // offset by dArcOrigAngle.
-                    double dEndA = CalcListSum(GLOBAL_AXIS.m_DlgData.ArcListAngle);
+                    double dSweepA = CalcListSum(GLOBAL_AXIS.m_DlgData.ArcListAngle);
+                    double dBeginA = GLOBAL_AXIS.m_DlgState.m_bArcCurAxisClockwise ? -GLOBAL_AXIS.m_DlgData.dArcOrigAngle - dSweepA : -GLOBAL_AXIS.m_DlgData.dArcOrigAngle;
+                    // The arcs span the summed step angles from the first radial line, in the
+                    // direction the radial lines are laid out.
+                    double dEndA = dBeginA + dSweepA;
                     double temp = GLOBAL_AXIS.m_DlgData.dArcRadius;
                     XYZ arcCenter = ptInsert;
 
@@ -684,7 +684,7 @@ namespace IxsaTix
                         ArcTgmp = Arc.Create(arcCenter, ValdeFen.TgUnit.CovertToAPI(GLOBAL_AXIS.m_DlgData.dArcRadius, doc), dBeginA * Math.PI / 180, dEndA * Math.PI / 180, new XYZ(1, 0, 0), new XYZ(0, 1, 0));
                         if (dEndA - dBeginA >= 360)
                         {
-                            ArcTgmp.MakeBound(dBeginA, dEndA);
+                            ArcTgmp.MakeBound(dBeginA * Math.PI / 180, dEndA * Math.PI / 180);
                         }
                         GLOBAL_AXIS.m_DlgData.ArcAxisCurves.Append(ArcTgmp);
                     }
@@ -697,7 +697,7 @@ namespace IxsaTix
                             ArcTgmp = Arc.Create(arcCenter, ValdeFen.TgUnit.CovertToAPI(temp, doc), dBeginA * Math.PI / 180, dEndA * Math.PI / 180, new XYZ(1, 0, 0), new XYZ(0, 1, 0));
                             if (dEndA - dBeginA >= 360)
                             {
-                                ArcTgmp.MakeBound(dBeginA, dEndA);
+                                ArcTgmp.MakeBound(dBeginA * Math.PI / 180, dEndA * Math.PI / 180);
                             }
                             GLOBAL_AXIS.m_DlgData.ArcAxisCurves.Append(ArcTgmp);
                         }
@@ -714,7 +714,7 @@ namespace IxsaTix
         /// </summary>
         public static bool IsAxisEditDataLegitimate(string strOriginal)
         {
-            if (Regex.IsMatch(strOriginal, @"^(([+-]?\d+\*\d+\s*)|([+-]?\d*\s*))*$"))
+            if (Regex.IsMatch(strOriginal, @"^(?>\s*[+-]?\d+(?:\*\d+)?)*\s*$"))
             {
                 return true;
             }
@@ -752,7 +752,7 @@ namespace IxsaTix
             list.Clear();
             foreach (string item in strSeparated)
             {
-                // A lone sign such as "-" matches this pattern but makes double.Parse throw.
+                // A lone sign such as "-" matches this pattern; IsAxisEditDataLegitimate has already rejected it.
                 if (Regex.IsMatch(item, @"^[+-]?\d*$"))
                 {
                     list.Add(new KeyValuePair<double, int>(double.Parse(item), 1));

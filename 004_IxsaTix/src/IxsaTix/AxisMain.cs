@@ -398,6 +398,7 @@ namespace IxsaTix
                 catch(System.Exception)
                 {
                     ts.RollBack();
+                    throw;
                 }
                 
             }
@@ -589,10 +590,10 @@ namespace IxsaTix
             // 添加轴网名字
             List<Grid> ListGridRepeat = new List<Grid>();
             List<string> ListNameRepeat = new List<string>();
-            // With ||, JS grids are not named when KJ naming already hit a duplicate. Both go to
+            // With |, both groups are named even when KJ naming already hit a duplicate. Both go to
             // the repeat resolver together.
             if (!AddAxisNum(ListGridKJ, strLastAxisNum, ref ListGridRepeat, ref ListNameRepeat)
-                || !AddAxisNum(ListGridJS, strLastCodeNum, ref ListGridRepeat, ref ListNameRepeat))
+                | !AddAxisNum(ListGridJS, strLastCodeNum, ref ListGridRepeat, ref ListNameRepeat))
             {
                 if (!IxsaTixOperation.GlobleVar.SolveAxisNameRepeat(GLOBAL_AXIS.g_axisJig.GbvUIDoc, ListGridRepeat, ListNameRepeat))
                 {
@@ -1695,8 +1696,11 @@ namespace IxsaTix
                     {
                         // Grids are keyed by distance from the first picked line, so the result
                         // runs in order from first to second. Two grids at the same distance share
-                        // a key, and SortedList.Add throws on a duplicate key.
-                        distanceSortedList.Add(firToProj, ele as Grid);
+                        // a key, so only the first grid found at that distance is kept.
+                        if (!distanceSortedList.ContainsKey(firToProj))
+                        {
+                            distanceSortedList.Add(firToProj, ele as Grid);
+                        }
                     }
                 }
                 else

@@ -325,7 +325,8 @@ namespace IxsaTixOperation
                         }
                         bUpper = false;
                         do cs[i]++;
-                        while (!IsLegitimateLetter(cs[i]));
+                        while (!IsLegitimateLetter(cs[i]) && cs[i] != 'Z' && cs[i] != 'z');
+                        if (cs[i] == 'Z' || cs[i] == 'z') bUpper = true;
                     }
                     strNewID = CharArrToString(cs);
                     if (bUpper) strNewID = strNewID + "A";
@@ -460,12 +461,12 @@ namespace IxsaTixOperation
                             else normal = XYZ.BasisY;
                             double dAngleXYZ = Math.Abs((rResult.XYZPoint - pntHeadChanged).AngleTo(normal) * 180 / Math.PI);
                             //同方向，不能重合
-                            if (dAngleXYZ <= 90 && Dis != 0) outArray.Add(Dis, ele as Grid);
+                            if (dAngleXYZ <= 90 && Dis != 0) { if (!outArray.ContainsKey(Dis)) outArray.Add(Dis, ele as Grid); }
                             //反方向,添加刚建立未更名的轴线,或者重设值时的本身(取负值)：1,500,5000
                             else if (((ele as Grid).Name.IndexOf("Tg_Unsorted_NewGrid_") != -1) || (((ele as Grid).Name == strRefAxisName) && (!bDelAxis)))
                             {
                                 if (dAngleXYZ > 90) Dis = -Dis;
-                                outArray.Add(Dis, ele as Grid);
+                                if (!outArray.ContainsKey(Dis)) outArray.Add(Dis, ele as Grid);
                             }
                         }
                     }

@@ -106,11 +106,11 @@ namespace SelmeZo
                 }
 
                 sTextSub = base.Text;
-                double dText = Convert.ToDouble(sTextSub);
+                double dText;
+                double.TryParse(sTextSub, out dText);
                 // Rounds half to even, so 0.4 and 0.5 both give 0 and restore sText, while 1.5
                 // gives 2 and is kept.
-                int nText = Convert.ToInt32(dText);
-                if (nText == 0)
+                if (Math.Round(dText) == 0)
                     base.Text = sText;
             }
             bFlag = true;

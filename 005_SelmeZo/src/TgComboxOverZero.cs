@@ -94,7 +94,7 @@ namespace SelmeZo
                 else
                 {
                     decimal decValue;
-                    if (decimal.TryParse(sTextSub, out decValue))
+                    if (decimal.TryParse(sTextSub, out decValue) && decimal.Round(decValue) >= int.MinValue && decimal.Round(decValue) <= int.MaxValue)
                     {
                         // Rounds half to even: "2.5" gives 2, "3.5" gives 4, and "0.4" gives 0,
                         // which is then rejected.
@@ -106,9 +106,9 @@ namespace SelmeZo
                 }
 
                 sTextSub = base.Text;
-                int nText = Convert.ToInt32(sTextSub);
-                // Zero and negative values restore the text captured on focus.
-                if (nText <= 0)
+                int nText;
+                // Zero, negative and non-numeric values restore the text captured on focus.
+                if (!int.TryParse(sTextSub, out nText) || nText <= 0)
                     base.Text = sText;
             }
             base.OnLeave(e);

@@ -616,11 +616,11 @@ namespace SelmeZo
         
         /// <summary>
         /// System.Threading.Timer callback. It runs on a thread-pool thread, not the UI thread, and
-        /// calls straight into methods that set control text and refresh.
+        /// posts the step to the UI thread, where it sets control text and refreshes.
         /// </summary>
         void BtnStdWidthLeftTheading(object stateInfo)        
         {
-            BtnStdWidthLeftOnetime();
+            BeginInvoke(new MethodInvoker(BtnStdWidthLeftOnetime));
         }
 
         /// <summary>
@@ -667,7 +667,7 @@ namespace SelmeZo
         }
         void BtnStdWidthRightTheading(object stateInfo)
         {
-            BtnStdWidthRightOnetime();
+            BeginInvoke(new MethodInvoker(BtnStdWidthRightOnetime));
         }
         private void BtnStdWidthRightOnetime()
         {
@@ -689,7 +689,7 @@ namespace SelmeZo
         }
         void BtnStdDepthUpTheading(object stateInfo)
         {
-            BtnStdDepthUpOnetime();
+            BeginInvoke(new MethodInvoker(BtnStdDepthUpOnetime));
         }
         /// <summary>
         /// Depth offsets live in the vertical labels (sVerText). The hidden text boxes are only
@@ -723,7 +723,7 @@ namespace SelmeZo
         }
         void BtnStdDepthDownTheading(object stateInfo)
         {
-            BtnStdDepthDownOnetime();
+            BeginInvoke(new MethodInvoker(BtnStdDepthDownOnetime));
         }
         private void BtnStdDepthDownOnetime()
         {
@@ -745,7 +745,7 @@ namespace SelmeZo
         }
         void BtnStdWUpTheading(object stateInfo)
         {
-            BtnStdWUpOnetime();
+            BeginInvoke(new MethodInvoker(BtnStdWUpOnetime));
         }
         /// <summary>
         /// For the rectangle and circle the width field is a length stepped by 50. For the polygon
@@ -784,7 +784,7 @@ namespace SelmeZo
         }
         void BtnStdWDownTheading(object stateInfo)
         {
-            BtnStdWDownOnetime();
+            BeginInvoke(new MethodInvoker(BtnStdWDownOnetime));
         }
         private void BtnStdWDownOnetime()
         {
@@ -820,7 +820,7 @@ namespace SelmeZo
         }
         void BtnStdDUpTheading(object stateInfo)
         {
-            BtnStdDUpOnetime();
+            BeginInvoke(new MethodInvoker(BtnStdDUpOnetime));
         }
         /// <summary>
         /// There is no upper bound on depth. For the circle, DepthTextboxChanged also rewrites
@@ -845,7 +845,7 @@ namespace SelmeZo
         }
         void BtnStdDDownTheading(object stateInfo)
         {
-            BtnStdDDownOnetime();
+            BeginInvoke(new MethodInvoker(BtnStdDDownOnetime));
         }
         private void BtnStdDDownOnetime()
         {

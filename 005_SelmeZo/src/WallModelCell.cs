@@ -582,6 +582,13 @@ namespace SelmeZo
             }
 
             //做初始化
+            if (!bOneCross && !bOtherCross)
+            {
+                // Neither side has crossings, so the cell starts at the start points of its side
+                // lines.
+                InitInsideLine(one.GetEndPoint(0), other, false);
+                return;
+            }
             if (!bOneCross)
             {
                 // Side one has no crossings, so side two's best crossing is projected across onto
@@ -593,7 +600,7 @@ namespace SelmeZo
             if (!bOtherCross)
             {
                 // Side two has no crossings, so side one's best crossing is projected onto side
-                // two. If neither side crossed, this branch runs with a default point.
+                // two.
                 InitInsideLine(ptOneResult, other, false);
                 return;
             }

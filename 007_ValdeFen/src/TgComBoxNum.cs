@@ -83,7 +83,7 @@ namespace ValdeFen
                 {
                     this.Text = "0";
                 }
-                else if (decimal.TryParse(szText, out iNum))
+                else if (decimal.TryParse(szText, out iNum) && decimal.Round(iNum) >= int.MinValue && decimal.Round(iNum) <= int.MaxValue)
                 {
                     // Convert.ToInt32 rounds to the nearest even number on a .5 tie, so "2.5"
                     // shows 2 and "3.5" shows 4.

@@ -84,8 +84,8 @@ namespace ValdeFen
                 }
                 this.DropDownWidth = iDropDownWidth;
                 // Shows at most 8 rows before scrolling, e.g. 12 items give a height of 8 ×
-                // ItemHeight; an empty list gets a height of 0.
-                this.DropDownHeight = (this.Items.Count > 8) ? this.ItemHeight * 8 : this.Items.Count * this.ItemHeight;
+                // ItemHeight; an empty list gets the height of one row.
+                this.DropDownHeight = (this.Items.Count > 8) ? this.ItemHeight * 8 : Math.Max(1, this.Items.Count) * this.ItemHeight;
             }
             base.OnDropDown(e);
         }

@@ -868,13 +868,14 @@ namespace ValdeFen
         private int CovertInt(string str)  //检查字符串是否全是数字，是：转化为数字返回，否：返回100
         {
             int n = 100;
+            if (str.Length == 0)
+                return n;
             for (int i = 0; i < str.Length; i++)
             {
                 if (str[i] < '0' || str[i] > '9')
                     return n;
             }
-            // An empty string passes the digit check and reaches Convert.ToInt32, which throws
-            // FormatException. Digit strings beyond the int range throw OverflowException.
+            // An empty string yields 100. Digit strings beyond the int range throw OverflowException.
             n = Convert.ToInt32(str);
             return n;
         }

@@ -74,6 +74,7 @@ namespace ValdeFen
             m_MsgListener.onFocusChanged += new Win32MsgListener.FocusChangeEvent(ListenFocusMsg);
 
             ResetDlgSize();
+            VisibleChanged += (s, e) => { if (Visible) ResetDlgSize(); };
             // Shown owned by the window behind m_hWnd. The form is TopMost with a manual start
             // position, so HookMsgMouseMove places it.
             Show(new TgRevitWindowHandle(m_hWnd));
@@ -350,7 +351,7 @@ namespace ValdeFen
             int iStcWidth = 0;
             int iEditWidth = 0;
             // Visible reads false while the form itself is hidden, so a call made then sizes the
-            // form as if both controls were hidden.
+            // form as if both controls were hidden; the layout runs again when the form is shown.
             if (m_StcPrompt.Visible)
             {
                 iStcWidth = (int)m_StcPrompt.CreateGraphics().MeasureString(m_StcPrompt.Text, Font).Width;
@@ -367,7 +368,7 @@ namespace ValdeFen
                 iEnd += iEditWidth + 2;
             }
 
-            Size = new Size(iEnd, 16);
+            ClientSize = new Size(iEnd, 16);
         }
 
         /// <summary> 

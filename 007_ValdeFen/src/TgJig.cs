@@ -152,12 +152,17 @@ namespace ValdeFen
                 else
                     UIdoc.PromptForFamilyInstancePlacement(GbvFamSym);
 
-                // Reached only if placement returns without throwing. Otherwise the flag stays
-                // true until the next call sets it.
+                // Reached only if placement returns without throwing.
+                GbvbPaintJig = false;
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                // Placement ends by Esc or user cancel, which is normal completion.
                 GbvbPaintJig = false;
             }
             catch (Exception)
             {
+                GbvbPaintJig = false;
                 return false;
             }
             return true;
@@ -237,10 +242,9 @@ namespace ValdeFen
                 string JigFileName = "";
                 foreach (string item in aList)
                 {
-                    // This is a substring match. Every .rfa in the folder whose name contains
-                    // sJigName is deleted, and if sJigName is still empty, that is every .rfa
-                    // file.
-                    if (item.Contains(sJigName))
+                    // Only the .rfa whose name equals sJigName is deleted, and nothing when
+                    // sJigName is still empty.
+                    if (sJigName != "" && item == sJigName)
                     {
                         JigFileName = sFamilyPath + @"\" + item + ".rfa";
                         if (System.IO.File.Exists(JigFileName))
@@ -330,8 +334,8 @@ namespace ValdeFen
                                 Transform trans = inst.GetTotalTransform();
 
                                 // This unit Y axis is compared with the instance's transformed Y,
-                                // flattened to the XY plane. AngleTo gives 0 to π with no sign, so
-                                // a turn of 90° and one of 270° both give π/2.
+                                // flattened to the XY plane. AngleOnPlaneTo measures counterclockwise
+                                // about Z, giving 0 to 2π.
                                 XYZ v1 = new XYZ(0, 1, 0);
                                 v1 = v1.Normalize();
 
@@ -339,7 +343,7 @@ namespace ValdeFen
                                 v1Transformed = new XYZ(v1Transformed.X, v1Transformed.Y, 0);
                                 v1Transformed = v1Transformed.Normalize();
 
-                                GbvRotation = v1.AngleTo(v1Transformed);
+                                GbvRotation = v1.AngleOnPlaneTo(v1Transformed, XYZ.BasisZ);
 
                                 GbvAddedPoint = LP.Point;
                                 break;

@@ -84,6 +84,10 @@ namespace ValdeFen
         /// <returns></returns>
         public bool AllowElement(Element element)
         {
+            if (element.Category == null)
+            {
+                return false;
+            }
             // The list is used only when both single names are empty; the string constructors
             // never create the list.
             if (this.sName1 == "" && this.sName2 == "")

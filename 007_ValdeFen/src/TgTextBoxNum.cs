@@ -121,8 +121,15 @@ namespace ValdeFen
 					// gives "4", since Convert.ToInt32 rounds to even.
 					if( iDecNum == 0 )
 					{
-						int iCode = Convert.ToInt32( dTemp );
-						Text = iCode.ToString();
+						try
+						{
+							int iCode = Convert.ToInt32( dTemp );
+							Text = iCode.ToString();
+						}
+						catch( OverflowException )
+						{
+							Text = sText;//設定為原始數值
+						}
 					}
 					else
 					{

@@ -80,10 +80,10 @@ namespace ValdeFen
 				else			// 可转换为数值
 				{
 					decimal tempValue;
-					if (decimal.TryParse(sTemp, out tempValue)) 
+					if (decimal.TryParse(sTemp, out tempValue) && decimal.Round(tempValue) >= int.MinValue && decimal.Round(tempValue) <= int.MaxValue) 
 					{
 						// Convert.ToInt32 rounds half to even, so "2.5" becomes "2" and "3.5"
-						// becomes "4". A value outside the int range throws OverflowException.
+						// becomes "4". A value outside the int range is rejected.
 						int temp_1 = Convert.ToInt32(tempValue);
 						this.Text = temp_1.ToString();
 					}
@@ -96,9 +96,9 @@ namespace ValdeFen
 				sTemp = this.Text;
 
 				// Text here is always "0", a parsed integer, or sText. sText is not parsed before
-				// this line, so non-numeric text restored from entry throws FormatException at
-				// this call.
-				int temp = Convert.ToInt32(sTemp);
+				// this line, so non-numeric text restored from entry is treated as 0 here.
+				int temp;
+				if (!int.TryParse(sTemp, out temp)) temp = 0;
 				// 选择是否包含0，确定是否保持原始状态
 				if (bHaveZero)
 				{

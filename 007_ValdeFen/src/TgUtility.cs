@@ -217,15 +217,21 @@ namespace ValdeFen
         {
             //遍历模型图案
             FilteredElementCollector collector = new FilteredElementCollector(document);
-            // Every fill pattern is assigned in turn, so the material ends with whichever pattern
-            // the collector returns last, used for both cut and surface.
+            // The first solid fill pattern the collector returns is assigned, used for both cut
+            // and surface.
             ICollection<ElementId> ids = collector.OfClass(typeof(FillPatternElement)).ToElementIds();
             foreach (ElementId id in ids)
             {
                 string strId = id.ToString();
                 Element pFElem = document.GetElement(id);
+                FillPatternElement fillElem = pFElem as FillPatternElement;
+                if (fillElem == null || !fillElem.GetFillPattern().IsSolidFill)
+                {
+                    continue;
+                }
                 material.CutPatternId = id;
                 material.SurfacePatternId = id;
+                break;
             }
         }
 
@@ -370,8 +376,8 @@ namespace ValdeFen
         }
 
         /// <summary>
-        /// Only one timer is held; a second PostEscToRevitExternal call replaces the reference,
-        /// leaving the earlier timer to run on.
+        /// Only one timer is held; a second PostEscToRevitExternal call disposes the earlier timer
+        /// before replacing the reference.
         /// </summary>
         private static System.Threading.Timer GbvstateTimer = null;
         //模拟Esc键，并关闭主线
@@ -380,6 +386,11 @@ namespace ValdeFen
             // The handle is kept in a static field because the timer callback takes no argument
             // but stateInfo, which is passed as null.
             TgUtility.GbvRevitHandle = RevitHandle;
+            System.Threading.Timer oldTimer = GbvstateTimer;
+            if (oldTimer != null)
+            {
+                oldTimer.Dispose();
+            }
             // The first tick comes after iTime milliseconds. The 2000 ms period does not repeat,
             // because the callback stops and disposes the timer on its first run.
             GbvstateTimer = new System.Threading.Timer(new System.Threading.TimerCallback(PostEscToRevit), null, iTime, 2000);
@@ -1499,9 +1510,8 @@ namespace ValdeFen
 
                 FillPatternElement sFill = null;
                 FillPatternElement sFill2 = null;
-                // iSFill and iSFill2 are never updated, since setFillPatternElement takes them by
-                // value. So loops that stop on iSFill2 == 1 never break early and keep the last
-                // match.
+                // iSFill and iSFill2 stay 0 here: setFillPatternElement takes them by value and
+                // works the state out again from sFill and sFill2, so a full match is kept.
                 int iSFill = 0;
                 int iSFill2 = 0;
                 byte bR = 0;
@@ -1515,7 +1525,7 @@ namespace ValdeFen
                     {
                         FillPatternElement fElement = ini.Current as FillPatternElement;
                         setFillPatternElement(fElement, iSFill, iSFill2, "砖 80x240mm", "砌体", "耐火砖", "砌体", ref sFill, ref sFill2);
-                        if ((sFill != null) && (sFill2 != null))
+                        if (IsFullMatch(sFill, "砖 80x240mm", "砌体") && IsFullMatch(sFill2, "耐火砖", "砌体"))
                         {
                             break;
                         }
@@ -1530,7 +1540,7 @@ namespace ValdeFen
                     {
                         FillPatternElement fElement = ini.Current as FillPatternElement;
                         setFillPatternElement(fElement, iSFill, iSFill2, "砖 80x240mm", "砌体", "普通砖剖面", "砌体", ref sFill, ref sFill2);
-                        if ((sFill != null) && (sFill2 != null))
+                        if (IsFullMatch(sFill, "砖 80x240mm", "砌体") && IsFullMatch(sFill2, "普通砖剖面", "砌体"))
                         {
                             break;
                         }
@@ -1545,7 +1555,7 @@ namespace ValdeFen
                     {
                         FillPatternElement fElement = ini.Current as FillPatternElement;
                         setFillPatternElement(fElement, iSFill, iSFill2, "砖 80x240mm", "砌体", "空心砖剖面", "砌体", ref sFill, ref sFill2);
-                        if ((sFill != null) && (sFill2 != null))
+                        if (IsFullMatch(sFill, "砖 80x240mm", "砌体") && IsFullMatch(sFill2, "空心砖剖面", "砌体"))
                         {
                             break;
                         }
@@ -1607,7 +1617,7 @@ namespace ValdeFen
                     {
                         FillPatternElement fElement = ini.Current as FillPatternElement;
                         setFillPatternElement(fElement, iSFill, iSFill2, "毛石", "砌体", "毛石", "砌体", ref sFill, ref sFill2);
-                        if ((sFill != null) && (sFill2 != null))
+                        if (IsFullMatch(sFill, "毛石", "砌体") && IsFullMatch(sFill2, "毛石", "砌体"))
                         {
                             break;
                         }
@@ -1637,7 +1647,7 @@ namespace ValdeFen
                     {
                         FillPatternElement fElement = ini.Current as FillPatternElement;
                         setFillPatternElement(fElement, iSFill, iSFill2, "砌块 225x450mm", "砌体", "剖面纹理", "石材", ref sFill, ref sFill2);
-                        if ((sFill != null) && (sFill2 != null))
+                        if (IsFullMatch(sFill, "砌块 225x450mm", "砌体") && IsFullMatch(sFill2, "剖面纹理", "石材"))
                         {
                             break;
                         }
@@ -2036,7 +2046,15 @@ namespace ValdeFen
         {
             // State 0 takes the first name containing the first substring. State 2 waits for a
             // name holding both substrings; state 1 skips the search. The state is passed by
-            // value, so changes here do not reach the caller.
+            // value, so a state of 0 is worked out again from the pattern already chosen.
+            if (iSurface == 0 && psurface != null)
+            {
+                iSurface = JudgeIncludeString(psurface.Name, sSub1, sSub2);
+            }
+            if (iSection == 0 && psection != null)
+            {
+                iSection = JudgeIncludeString(psection.Name, sSub3, sSub4);
+            }
             switch (iSurface)
             {
                 case 0:
@@ -2074,6 +2092,12 @@ namespace ValdeFen
                     break;
             }
         }
+        //判断填充图案是否同时包含两个子字符串
+        private static bool IsFullMatch(FillPatternElement p, string sSub1, string sSub2)
+        {
+            return p != null && JudgeIncludeString(p.Name, sSub1, sSub2) == 1;
+        }
+
         private static int JudgeIncludeString(String sAll, string sSub1, string sSub2)
         {
             // Returns 1 when both substrings are present, 2 when only the first is, and 0
@@ -2477,10 +2501,11 @@ namespace ValdeFen
         private static int CovertInt(string str)
         {
             int iRes = -1;
+            if (str.Length == 0)
+                return iRes;
             for (int i = 0; i < str.Length; i++)
             {
-                // Only digits are allowed, so a sign or a space gives -1. An empty string passes
-                // the loop, and Convert.ToInt32 then throws.
+                // Only digits are allowed, so a sign, a space or an empty string gives -1.
                 if (str[i] < '0' || str[i] > '9')
                 {
                     return iRes;

@@ -276,7 +276,9 @@ namespace Autodesk.Revit.DB
         public ElementId SurfacePatternId { get => m_surface; set { ElementId old = m_surface; m_doc.Changed(this, () => m_surface = old); m_surface = value; } }
     }
 
-    public class FillPatternElement : Element { }
+    // 填充图案: 只有实体填充是实心的
+    public class FillPattern { internal bool m_bSolid; public bool IsSolidFill => m_bSolid; }
+    public class FillPatternElement : Element { internal FillPattern m_pattern = new FillPattern(); public FillPattern GetFillPattern() => m_pattern; }
     public class FilledRegionType : ElementType { }
 
     public enum LinePatternSegmentType { Dash, Space }

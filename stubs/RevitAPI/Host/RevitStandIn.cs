@@ -251,7 +251,7 @@ namespace Autodesk.Revit
 
             foreach (string n in new[] { "实体填充", "砖 80x240mm", "砌体-耐火砖", "砌体-普通砖剖面", "砌体-空心砖剖面", "砌体-加气砼", "松散-多孔材料", "混凝土-钢砼", "混凝土-素砼", "砌体-毛石", "砌块 225x450mm", "石材-剖面纹理" })
             {
-                add(new FillPatternElement { m_name = n });
+                add(new FillPatternElement { m_name = n, m_pattern = new FillPattern { m_bSolid = n == "实体填充" } });
             }
             add(new FilledRegionType { m_name = "实体填充 - 黑色", m_familyName = "填充区域" });
             foreach (string n in new[] { "划线", "中心线", "虚线" }) { add(new LinePatternElement { m_name = n, m_pattern = new LinePattern(n) }); }

@@ -81,8 +81,15 @@ namespace ValdeFen
 				}
 				i++;
 			}
-			// Setting ActiveView throws a Revit exception if RV is null.
-			m_UIDoc.ActiveView = RV;
+			// With no plan listed RV is null: nothing is activated and the dialog reports Cancel.
+			if (RV != null)
+			{
+				m_UIDoc.ActiveView = RV;
+			}
+			else
+			{
+				DialogResult = DialogResult.Cancel;
+			}
 			this.Close();
 		}
 

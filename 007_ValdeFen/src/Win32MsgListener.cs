@@ -40,6 +40,12 @@ namespace ValdeFen
             // address of window procedure 			
             ); // handle to window with  window words changed
 
+        [DllImport("user32.dll", EntryPoint = "SetWindowLongPtr", CharSet = CharSet.Auto)]
+        private static extern nint SetWindowLongPtr(nint hWnd, int nIndex, NewWndProc wndproc);
+
+        [DllImport("user32.dll", EntryPoint = "SetWindowLongPtr", CharSet = CharSet.Auto)]
+        private static extern nint SetWindowLongPtr(nint hWnd, int nIndex, nint dwNewLong);
+
         [DllImport("user32.dll", EntryPoint = "CallWindowProc", CharSet = CharSet.Auto)]
         public static extern nint CallWindowProc(nint wndProc,
                  nint hWnd, int msg,
@@ -115,15 +121,19 @@ namespace ValdeFen
 
             // With GWL_WNDPROC, SetWindowLong returns the previous window procedure; every message
             // not swallowed here is forwarded to it.
-            m_oldWndViewProc = SetWindowLong(hWndView, GWL_WNDPROC,
-                                                     m_newWndViewProc);
+            m_oldWndViewProc = IntPtr.Size == 8
+                ? SetWindowLongPtr(hWndView, GWL_WNDPROC, m_newWndViewProc)
+                : SetWindowLong(hWndView, GWL_WNDPROC, m_newWndViewProc);
         }
 
         ~Win32MsgListener()
         {
             // Puts back the procedure saved in the constructor; until this runs the window keeps
             // calling WndMsgProc.
-            SetWindowLong(m_hWndView, GWL_WNDPROC, m_oldWndViewProc);
+            if (IntPtr.Size == 8)
+                SetWindowLongPtr(m_hWndView, GWL_WNDPROC, m_oldWndViewProc);
+            else
+                SetWindowLong(m_hWndView, GWL_WNDPROC, m_oldWndViewProc);
         }
 
         nint m_hWndView = System.IntPtr.Zero;

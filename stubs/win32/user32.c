@@ -184,6 +184,12 @@ intptr_t SetWindowLong(intptr_t hWnd, int nIndex, intptr_t dwNewLong)
     return old;
 }
 
+/* the 64-bit name of the same call */
+intptr_t SetWindowLongPtr(intptr_t hWnd, int nIndex, intptr_t dwNewLong)
+{
+    return SetWindowLong(hWnd, nIndex, dwNewLong);
+}
+
 intptr_t CallWindowProc(intptr_t wndProc, intptr_t hWnd, int msg, intptr_t wParam, intptr_t lParam)
 {
     wndProc = (intptr_t)live_proc((WNDPROC)wndProc);

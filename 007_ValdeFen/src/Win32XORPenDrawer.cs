@@ -157,7 +157,7 @@ namespace ValdeFen
             }
             else
             {
-                SetActivePoint((XYZ)null);
+                return;
             }
         }
 

@@ -70,9 +70,8 @@ namespace BelriZo
                     scale = UIdoc.Document.ActiveView.Scale / 100.0;
                     //----初始化
                     level = UIdoc.Document.ActiveView.GenLevel.Elevation;//此视图标高
-                    // The scale factor enters twice here, once before and once after conversion.
-                    // At 1:50 the entered value is multiplied by 0.25.
-                    hostFloorThick = TgUnit.CovertToAPI(data.m_dLevel * scale, UIdoc.Document)* scale;
+                    // The scale factor is applied once after conversion, as for the other lengths.
+                    hostFloorThick = TgUnit.CovertToAPI(data.m_dLevel, UIdoc.Document)* scale;
                     excendLength = TgUnit.CovertToAPI(data.m_dExcendLength, UIdoc.Document) * scale;
                     fenceWidth = TgUnit.CovertToAPI(data.m_dFenceWidth, UIdoc.Document) * scale;
                     fenceheight = TgUnit.CovertToAPI(data.m_dFenceHeight, UIdoc.Document) * scale;
@@ -97,10 +96,10 @@ namespace BelriZo
 
                     p2 = sel.PickPoint("阳台终点<退出>");
                     curveJig.Drawer.ClearList();
-                    // Index [1] is the end point. Index [2] holds a direction placeholder that
-                    // UpDataJig overwrites during stage 2.
+                    // Index [1] is the end point. Index [2] holds the side direction, first the
+                    // clockwise side of the stage-1 preview, which UpDataJig overwrites during stage 2.
                     curveJig.Drawer.RawXYZList.Add(p2);
-                    curveJig.Drawer.RawXYZList.Add(XYZ.Zero);
+                    curveJig.Drawer.RawXYZList.Add((p2 - p1).CrossProduct(XYZ.BasisZ).Normalize());
                     curveJig.Drawer.AddList(p2, false);
                     curveJig.JigStage = 2;
                     // The picked point itself is not used. The side comes from the direction the
@@ -121,7 +120,7 @@ namespace BelriZo
                 trans.Start("绘制阳台");
                 TgBalconyUtil.BalconyDrawStruct drawStruct = new TgBalconyUtil.BalconyDrawStruct();
                 Line line = Line.CreateUnbound(p1, p2 - p1);
-                // If the mouse never moved during stage 2, this is still XYZ.Zero.
+                // If the mouse never moved during stage 2, this is still the stage-1 side.
                 XYZ pDirection = curveJig.Drawer.RawXYZList[2];
                 TgBalconyUtil.CalcDrawPoint(UIdoc,p1, p2, pDirection, level, excendLength, fenceWidth, ref drawStruct);
                 //绘制阳台楼板
@@ -196,8 +195,15 @@ namespace BelriZo
                 if (idLst.Count > 1)
                 {
                     Group group = UIdoc.Document.Create.NewGroup(idLst);
-                    // Every balcony group type gets the same name.
-                    group.GroupType.Name = "阳台";
+                    // The first balcony group type takes this name; if it is already in use, the
+                    // default name is kept.
+                    try
+                    {
+                        group.GroupType.Name = "阳台";
+                    }
+                    catch (Autodesk.Revit.Exceptions.ArgumentException)
+                    {
+                    }
                 }
                 trans.Commit();
             }//end while

@@ -288,9 +288,14 @@ namespace TgSymbol
                 if (element_list.Count() > 1) //如果还有其他的线段的话
                 {
                     Group groupDetail = uidoc.Document.Create.NewGroup(element_list);
-                    // Renames the new group's type. A second group may reuse a type already named
-                    // this, and renaming can then fail.
-                    groupDetail.GroupType.Name = "引出标注";
+                    // Renames the new group's type only while no other group type already uses
+                    // this name; otherwise the type keeps its default name.
+                    bool bNameUsed = new FilteredElementCollector(uidoc.Document).OfClass(typeof(GroupType))
+                        .Any(t => t.Name == "引出标注");
+                    if (!bNameUsed)
+                    {
+                        groupDetail.GroupType.Name = "引出标注";
+                    }
                 }
                 TG_Trans.Commit();
                 #endregion

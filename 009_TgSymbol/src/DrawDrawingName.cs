@@ -88,10 +88,12 @@ namespace TgSymbol
 
                 if (!DRAWINGNAME_UTIL.PrepareTextNoteType(GLOBAL_DRAWINGNAME.m_UiDoc.Document, tDlgData.m_strNameType, ref nameTextType))
                 {
+                    createTransac.RollBack();
                     break;
                 }
                 if (!DRAWINGNAME_UTIL.PrepareTextNoteType(GLOBAL_DRAWINGNAME.m_UiDoc.Document, tDlgData.m_strScaleType, ref scaleTextType))
                 {
+                    createTransac.RollBack();
                     break;
                 }
 

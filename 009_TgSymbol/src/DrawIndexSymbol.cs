@@ -404,8 +404,8 @@ namespace TgSymbol
 
 
                     // Layout of RawXYZList: [0] arrow point, [1] end of the section length along
-                    // the leader, [2] and [3] the offset section line. The two zero entries are
-                    // overwritten by UpDataJig in stage 3. RawDoubleList[0] holds the offset
+                    // the leader, [2] and [3] the offset section line. The two offset entries start
+                    // on one side and are overwritten by UpDataJig in stage 3. RawDoubleList[0] holds the offset
                     // distance.
                     XYZ uvDir = (m_ptLeadElbow - m_ptLeadArrow).Normalize();
                     XYZ ptStart = m_ptLeadArrow;
@@ -413,8 +413,9 @@ namespace TgSymbol
                     Jig.Drawer.RawXYZList.Clear();
                     Jig.Drawer.RawXYZList.Add(ptStart);
                     Jig.Drawer.RawXYZList.Add(ptEnd);
-                    Jig.Drawer.RawXYZList.Add(XYZ.Zero);
-                    Jig.Drawer.RawXYZList.Add(XYZ.Zero);
+                    XYZ offDefault = uvDir.CrossProduct(XYZ.BasisZ) * data.m_dDissecOff;
+                    Jig.Drawer.RawXYZList.Add(ptStart + offDefault);
+                    Jig.Drawer.RawXYZList.Add(ptEnd + offDefault);
                     Jig.Drawer.RawDoubleList.Add(data.m_dDissecOff);
 
                     // 捕捉剖视方向。
@@ -453,7 +454,14 @@ namespace TgSymbol
                 if (ElemIdList.Count() > 1)
                 {
                     Group grp = RvtUiDoc.Document.Create.NewGroup(ElemIdList);
-                    grp.GroupType.Name = "引出标注";
+                    try
+                    {
+                        grp.GroupType.Name = "引出标注";
+                    }
+                    catch (Autodesk.Revit.Exceptions.ArgumentException)
+                    {
+                        // 名称已存在时保留默认名称。
+                    }
                 }
 
 

@@ -127,10 +127,8 @@ namespace TgSymbol
         {
             //绘制模型线
             Line line = Line.CreateBound(ptStart, ptEnd);
-            // The plane normal is the cross product of the two points as position vectors, so the
-            // plane passes through the origin as well as both points. Points collinear with the
-            // origin give a zero normal.
-            Plane plane = doc.Application.Create.NewPlane(ptEnd.CrossProduct(ptStart), ptStart);
+            // The sketch plane is horizontal (normal along Z) and passes through the start point.
+            Plane plane = doc.Application.Create.NewPlane(XYZ.BasisZ, ptStart);
             SketchPlane sketchPlane = SketchPlane.Create(doc, plane);
             ModelCurve modelcurve = doc.Create.NewModelCurve(line, sketchPlane);
 

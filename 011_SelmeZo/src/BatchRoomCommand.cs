@@ -116,6 +116,10 @@ namespace SelmeZo
                     Trans.RollBack();
                 }
             }
+            else
+            {
+                Trans.RollBack();
+            }
             return Result.Failed;
         }
         /// <summary>
@@ -128,7 +132,10 @@ namespace SelmeZo
         {
             // Levels are matched by name against the view's sketch plane name, and the first equal
             // name wins.
-            string sLevelNmae = doc.ActiveView.SketchPlane.Name;
+            SketchPlane plane = doc.ActiveView.SketchPlane;
+            if (plane == null)
+                return false;
+            string sLevelNmae = plane.Name;
             FilteredElementIterator iter = null;
             try
             {

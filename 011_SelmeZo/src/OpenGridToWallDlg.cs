@@ -493,6 +493,7 @@ namespace SelmeZo
                 Curve tempCurve = preCurve.Clone();
                 outlineDir = ptOuterPoint - ptNext;
                 XYZ ptNextFound = null;
+                XYZ ptMiddleFound = null;
                 XYZ ptMiddle = null;
                 double dArcAngle = -1;
                 //旋转轮廓线
@@ -541,6 +542,7 @@ namespace SelmeZo
                         dCurrentAngle = dAngle;
                         preCurve = curve;
                         ptNextFound = ptOuterPoint1;
+                        ptMiddleFound = (dArcAngle > Math.PI || (Math.Abs(dArcAngle - Math.PI) < 0.00001)) ? ptMiddle : null;
                     }
                 }
 
@@ -551,9 +553,9 @@ namespace SelmeZo
                 dir = ptNext - ptOuterPoint;
                 dir = dir.Normalize();
                 dictCurveDir.Add(preCurve, TransformPoint(dir, trans));
-                if (dArcAngle > Math.PI || (Math.Abs(dArcAngle - Math.PI) < 0.00001))
+                if (ptMiddleFound != null)
                 {
-                    ptOuterPoint = ptMiddle;
+                    ptOuterPoint = ptMiddleFound;
                 }
             }
 
@@ -1251,7 +1253,7 @@ namespace SelmeZo
         {
             var uidoc = new UIDocument(doc);
 
-            double dMinX = 0, dMinY = 0, dMaxX = 0, dMaxY = 0, dZ = 0;
+            double dMinX = double.MaxValue, dMinY = double.MaxValue, dMaxX = double.MinValue, dMaxY = double.MinValue, dZ = 0;
             List<Curve> lstArc = new List<Curve>();
             XYZ vtCenter = null;
             bool gotVtCenter = false;
@@ -1328,6 +1330,10 @@ namespace SelmeZo
                 }
                 catch (Exception ex)
                 {
+                    if (trans.GetStatus() == TransactionStatus.Started)
+                    {
+                        trans.RollBack();
+                    }
                 }
             }
         }
@@ -1350,7 +1356,8 @@ namespace SelmeZo
                 {
                     temp = (obj.GetEndPoint(0) - obj.GetEndPoint(1)).Normalize();
                 }
-                temp = (obj.GetEndPoint(1) - obj.GetEndPoint(0)).Normalize();
+                else
+                    temp = (obj.GetEndPoint(1) - obj.GetEndPoint(0)).Normalize();
                 double angle = temp.AngleOnPlaneTo(wallDir, XYZ.BasisZ);
                 if (Math.Abs(angle - Math.PI / 2) < 0.0001)
                 {
@@ -1382,10 +1389,10 @@ namespace SelmeZo
                 double dAngle0 = v1.AngleOnPlaneTo(v2, XYZ.BasisZ);
                 if (Math.Abs(dAngle0 - dAngle) < 0.0001)
                 {
-                    return (wallDir.IsAlmostEqualTo(obj.GetEndPoint(0) - center));
+                    return (wallDir.IsAlmostEqualTo((obj.GetEndPoint(0) - center).Normalize()));
                 }
                 else
-                    return (!wallDir.IsAlmostEqualTo(obj.GetEndPoint(0) - center));
+                    return (!wallDir.IsAlmostEqualTo((obj.GetEndPoint(0) - center).Normalize()));
             }
             else if (preCurve is Arc && obj is Arc)
             {

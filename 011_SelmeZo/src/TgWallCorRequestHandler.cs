@@ -601,9 +601,10 @@ namespace SelmeZo
                 // in this call.
                 transaction.Commit();
             }
-            catch
+            catch (Exception ex)
             {
                 transaction.RollBack();
+                TaskDialog.Show("警告！", "原墙上的门窗未能放置到新墙上，请手动补充！" + ex.Message);
             }
         }
     }

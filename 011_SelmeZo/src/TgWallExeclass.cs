@@ -158,8 +158,8 @@ namespace SelmeZo
             }
         }
         /// <summary>
-        /// Returns true even when an inner step has rolled back, because the inner catches swallow
-        /// their errors; false comes only from an exception escaping them.
+        /// Returns true even when a layer step has rolled back, because the inner catches swallow
+        /// their errors; false comes from a failed duplicate or an exception escaping them.
         /// </summary>
         private bool CreatWallType(Document doc)
         {
@@ -169,14 +169,15 @@ namespace SelmeZo
                 try
                 {
                     transaction.Start();
-                    // On failure the field keeps the type it held before, and the layer steps
-                    // below then act on that type.
+                    // On failure the field keeps the type it held before, and the method
+                    // returns false without touching that type.
                     m_wallTypeSetCur = TgWallGlobleVar.GbvCopyWallType.Duplicate(TgWallGlobleVar.GbvsNewWallTypeName) as WallType;
                     transaction.Commit();
                 }
-                catch (SystemException ex)
+                catch (Exception ex)
                 {
                     transaction.RollBack();
+                    return false;
                 }
                 // Each step commits its own transaction, so the order matters: build the
                 // structural layer, then wrap the insulation around it, then regenerate.

@@ -296,14 +296,15 @@ namespace SelmeZo
         /// </summary>
         private void btnDownChange_MouseUp(object sender, MouseEventArgs e)
         {
-            if (e.Button != System.Windows.Forms.MouseButtons.Left)
-            {
-                return;
-            }
-
             //停止timer
             stateTimer.Change(-1, -1);
             stateTimer.Dispose();
+
+            if (e.Button != System.Windows.Forms.MouseButtons.Left)
+            {
+                btnDownChange = false;
+                return;
+            }
 
             // btnDownChange初始化值false, 如果按下过箭头，btnDownChange就会为true，此时此判定不会执行
             if (!btnDownChange)
@@ -345,7 +346,7 @@ namespace SelmeZo
 
         private void btnWallWidthUpTheading(object stateInfo)
         {
-            btnWallWidthUpOnetime();
+            this.BeginInvoke(new MethodInvoker(btnWallWidthUpOnetime));
         }
         /// <summary>
         /// Adds 30 to the width. GetStrByNumRetainHalf writes the result back as text.
@@ -371,7 +372,7 @@ namespace SelmeZo
 
         private void btnWallWidthDownTheading(object stateInfo)
         {
-            btnWallWidthDownOnetime();
+            this.BeginInvoke(new MethodInvoker(btnWallWidthDownOnetime));
         }
         private void btnWallWidthDownOnetime()
         {
@@ -518,7 +519,7 @@ namespace SelmeZo
         #region leftHeat
         private void btnLeftHeatUpTheading(object stateInfo)
         {
-            btnLeftHeatUpOnetime();
+            this.BeginInvoke(new MethodInvoker(btnLeftHeatUpOnetime));
         }
 
         private void btnLeftHeatUpOnetime()
@@ -539,7 +540,7 @@ namespace SelmeZo
 
         private void btnLeftHeatDownTheading(object stateInfo)
         {
-            btnLeftHeatDownOnetime();
+            this.BeginInvoke(new MethodInvoker(btnLeftHeatDownOnetime));
         }
 
         private void btnLeftHeatDownOnetime()
@@ -567,7 +568,7 @@ namespace SelmeZo
         #region rightHeat
         private void btnRightHeatUpTheading(object stateInfo)
         {
-            btnRightHeatUpOnetime();
+            this.BeginInvoke(new MethodInvoker(btnRightHeatUpOnetime));
         }
 
         private void btnRightHeatUpOnetime()
@@ -588,7 +589,7 @@ namespace SelmeZo
 
         private void btnRightHeatDownTheading(object stateInfo)
         {
-            btnRightHeatDownOnetime();
+            this.BeginInvoke(new MethodInvoker(btnRightHeatDownOnetime));
         }
 
         private void btnRightHeatDownOnetime()

@@ -154,7 +154,7 @@ namespace SelmeZo
                 TaskDialog.Show("警告！", "未设置快捷键按键!");
                 return;
             }
-            PostKeydownMessage(sKey);
+            PostKeydownMessage(sKey.Split('#')[0]);
         }
     }
 }

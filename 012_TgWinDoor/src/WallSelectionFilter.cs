@@ -9,6 +9,7 @@ namespace TgWinDoor
         public bool AllowElement(Autodesk.Revit.DB.Element element)
         {
             // Accepts only wall elements, for commands that need a host wall.
+            if (element.Category == null) return false;
             int nCategory = element.Category.Id.IntegerValue;
             if (nCategory == (int)BuiltInCategory.OST_Walls)
             {

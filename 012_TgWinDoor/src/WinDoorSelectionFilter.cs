@@ -10,6 +10,7 @@ namespace TgWinDoor
     {
         public bool AllowElement(Autodesk.Revit.DB.Element element)
         {
+            if (element.Category == null) return false;
             int nCategory = element.Category.Id.IntegerValue;
             // Either category passes, so a single pick can take windows and doors mixed together.
             if (nCategory == (int)BuiltInCategory.OST_Windows || nCategory == (int)BuiltInCategory.OST_Doors)

@@ -463,8 +463,8 @@ namespace TgWinDoor {
                   fPara.Set(TgUnit.CovertToAPI(dWidth, pDocument));
 
                // The first non-null shared or family parameter with this name receives the main
-               // door width. If none exists, fPara still holds the width parameter from above, and
-               // that parameter is overwritten with the main door width.
+               // door width. If none exists, no parameter is set to the main door width.
+               fPara = null;
                IList<Parameter> pParameters = newTypeSymbol.GetParameters("主门宽度");
                foreach(Parameter para in pParameters) {
                   if (para != null) {
@@ -486,6 +486,7 @@ namespace TgWinDoor {
                if (fPara != null)
                   fPara.Set(TgUnit.CovertToAPI(dHeight, pDocument));
 
+               fPara = null;
                pParameters = newTypeSymbol.GetParameters("L_门宽度");
                foreach (Parameter para in pParameters) {
                   if (para != null && !para.IsReadOnly) {
@@ -496,6 +497,7 @@ namespace TgWinDoor {
                if (fPara != null)
                   fPara.Set(TgUnit.CovertToAPI(dPrincipalDoorWidth, pDocument));
 
+               fPara = null;
                pParameters = newTypeSymbol.GetParameters("L_窗户宽度");
                foreach (Parameter para in pParameters) {
                   if (para != null && !para.IsReadOnly) {
@@ -509,6 +511,7 @@ namespace TgWinDoor {
                if (fPara != null)
                   fPara.Set(TgUnit.CovertToAPI(dWidth - dPrincipalDoorWidth, pDocument));
 
+               fPara = null;
                pParameters = newTypeSymbol.GetParameters("L_窗户高度");
                foreach (Parameter para in pParameters) {
                   if (para != null && !para.IsReadOnly) {
@@ -644,9 +647,11 @@ namespace TgWinDoor {
          Level newLevel = null;                  
 
          // The level is matched by the name of the active view's sketch plane. Views without a
-         // sketch plane make this line throw, and a view whose plane name matches no level yields
-         // null.
-         string viewName = doc.ActiveView.SketchPlane.Name;         
+         // sketch plane, or whose plane name matches no level, yield null.
+         SketchPlane sketchPlane = doc.ActiveView.SketchPlane;
+         if (sketchPlane == null)
+            return null;
+         string viewName = sketchPlane.Name;         
 
          FilteredElementIterator elementIter = null;
          elementIter = new FilteredElementCollector(doc).OfClass(typeof(Level)).GetElementIterator();

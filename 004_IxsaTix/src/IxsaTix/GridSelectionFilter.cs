@@ -13,7 +13,8 @@ namespace IxsaTix
         /// </summary>
         public bool AllowElement(Element element)
         {
-            // An element with a null Category throws here.
+            // An element without a category is refused.
+            if (element.Category == null) return false;
             if (element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Grids
                 )
             {

@@ -78,6 +78,7 @@ namespace IxsaTixOperation
             public bool AllowElement(Element element)
             {
                 // Only elements in the Grids category can be picked.
+                if (element.Category == null) return false;
                 if (element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Grids)
                 {
                     return true;

@@ -10,6 +10,7 @@ namespace TgWinDoor
         {
             // Compares the category id with the built-in window category, so only elements in that
             // category can be picked.
+            if (element.Category == null) return false;
             int nCategory = element.Category.Id.IntegerValue;
             if (nCategory == (int)BuiltInCategory.OST_Windows)
             {

@@ -9,6 +9,7 @@ namespace TgWinDoor
         public bool AllowElement(Autodesk.Revit.DB.Element element)
         {
             // Accepts only elements whose category matches the built-in door category.
+            if (element.Category == null) return false;
             int nCategory = element.Category.Id.IntegerValue;
             if (nCategory == (int)BuiltInCategory.OST_Doors)
             {

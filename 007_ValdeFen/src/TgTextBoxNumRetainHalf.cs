@@ -73,7 +73,7 @@ namespace ValdeFen
 				else			// 可转换为数值
 				{
 					decimal tempValue;
-					if (decimal.TryParse(sTemp, out tempValue)) 
+					if (decimal.TryParse(sTemp, out tempValue) && decimal.Round(tempValue) >= int.MinValue && decimal.Round(tempValue) <= int.MaxValue) 
 					{
 						this.Text = TgUtility.GetStrByNumRetainHalf(Convert.ToDouble(tempValue), 1);
 					}

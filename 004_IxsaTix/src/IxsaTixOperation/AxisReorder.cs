@@ -337,7 +337,10 @@ namespace IxsaTixOperation
                     PointDist2.CompareTo(CompareDist_P2) <= 0)
                 {
                     //获取此时两点之前的轴线
-                    DistArray.Add(PointDist1, elem as Grid);
+                    if (!DistArray.ContainsKey(PointDist1))
+                    {
+                        DistArray.Add(PointDist1, elem as Grid);
+                    }
                 }
             }
             for (int i = 0; i < DistArray.Count; i++)

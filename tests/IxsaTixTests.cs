@@ -150,6 +150,26 @@ namespace Tg.Tests
         }
 
         [Fact]
+        public void LabelMulti_SpacingTypoAnsweredAtOnce_LettersRollOverAfterY()
+        {
+            UIApplication uiapp = DrawRect();
+            Document doc = uiapp.ActiveUIDocument.Document;
+            Pick(Horizontal(doc)[0]); Pick(Horizontal(doc)[2]);
+            long ms = 0;
+            Assert.Equal(Result.Succeeded, Draw(uiapp, f =>
+            {
+                // 开间末尾误打小数点: 校验即刻答复, 对话框不卡住; 改回后标注
+                System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
+                Set(f, "m_EditTop", "3900 3900 3900 3900 3900 3900.");
+                ms = sw.ElapsedMilliseconds;
+                Set(f, "m_EditTop", "3*3600"); Tab(f, 3); Set(f, "m_EditNumKJ", "X");
+            }));
+            Assert.True(ms < 2000, "校验用了 " + ms + " ms");
+            // Z 与 I, O 一样不用: Y 之后进位为 AA
+            Assert.Equal(new[] { "X", "Y", "AA" }, Horizontal(doc).Select(g => g.Name));
+        }
+
+        [Fact]
         public void AxisDelete_RenumbersFollowingGrids()
         {
             UIApplication uiapp = DrawRect();

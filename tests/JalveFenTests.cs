@@ -207,6 +207,77 @@ namespace Tg.Tests
         }
 
         [Fact]
+        public void Export_StraightStair_BothRailingsWrittenWithNumbers()
+        {
+            // 导出用的模型外加标高 1~2 一跑直梯 (1000,1000)~(4000,1000), 两侧各一道栏杆扶手
+            UIApplication app = TgRevit.NewProject();
+            Document doc = app.ActiveUIDocument.Document;
+            Level[] lv = TgRevit.All<Level>(doc).OrderBy(l => l.Elevation).ToArray();
+            using (StairsEditScope scope = new StairsEditScope(doc, "楼梯"))
+            {
+                ElementId id = scope.Start(lv[0].Id, lv[1].Id);
+                using (Transaction t = new Transaction(doc, "梯段"))
+                {
+                    t.Start();
+                    StairsRun.CreateStraightRun(doc, id, Line.CreateBound(new XYZ(1000, 1000, 0) / 304.8, new XYZ(4000, 1000, 0) / 304.8), StairsRunJustification.Center);
+                    t.Commit();
+                }
+                scope.Commit(null);
+            }
+            XmlNode[] rails = ReadTgl(Export(app)).SelectNodes("//TCH_HANDRAIL").Cast<XmlNode>().ToArray();
+            Assert.Equal(2, rails.Length);
+            Assert.All(rails.SelectMany(r => r.SelectNodes("Baseline/*").Cast<XmlNode>()), p => Assert.DoesNotContain("NaN", p.InnerText));
+        }
+
+        // 标高 1 上的图元 (content) 写成导入用的 XML 文件
+        static string XmlFile(string name, string content)
+        {
+            string xml = Path.Combine(TgTestEnv.RunDir, name);
+            File.WriteAllText(xml, MepXml.Substring(0, MepXml.IndexOf("<Content>") + 9) + content + "</Content></Entity_Collection></Entity_Table></Tangent_obj_data>");
+            return xml;
+        }
+
+        [Fact]
+        public void ImportXml_CrossNotAlongAxes_CrossConnectsFourTrays()
+        {
+            // 高 2500 处四段桥架在 (2000,10000) 成四通, 主向 (0.6,0.8), 支向 (-0.8,0.6), L=400
+            string xml = XmlFile("cross.xml", @"<TCH_CABLETRY><Style>0</Style><Start>1400,9200,2500</Start><End>1880,9840,2500</End><B>200</B><H>100</H></TCH_CABLETRY>
+<TCH_CABLETRY><Style>0</Style><Start>2120,10160,2500</Start><End>2600,10800,2500</End><B>200</B><H>100</H></TCH_CABLETRY>
+<TCH_CABLETRY><Style>0</Style><Start>2800,9400,2500</Start><End>2160,9880,2500</End><B>200</B><H>100</H></TCH_CABLETRY>
+<TCH_CABLETRY><Style>0</Style><Start>1840,10120,2500</Start><End>1200,10600,2500</End><B>200</B><H>100</H></TCH_CABLETRY>
+<TCH_EFITTING comment=""四通""><Mid>2000,10000,2500</Mid><MajBr>0.6,0.8,0</MajBr><MinBr>-0.8,0.6,0</MinBr><L>400</L><B>200</B></TCH_EFITTING>");
+            UIApplication app = TgRevit.NewProject();
+            Document doc = app.ActiveUIDocument.Document;
+            Assert.Equal(Result.Succeeded, TgRevit.RunFilled(new TangentImportCommad(), app, "File name:=" + xml, "Open", "确定"));
+            FamilyInstance cross = Assert.Single(TgRevit.All<FamilyInstance>(doc));
+            Assert.Equal("TG槽式桥架水平四通", cross.Name);
+            XYZ mid = new XYZ(2000, 10000, 2500) / 304.8;
+            Assert.True(((LocationPoint)cross.Location).Point.IsAlmostEqualTo(mid));
+            // 四个口各连着一段桥架, 都在四通中心
+            Connector[] ends = cross.MEPModel.ConnectorManager.Connectors.Cast<Connector>().SelectMany(c => c.AllRefs.Cast<Connector>()).ToArray();
+            Assert.Equal(TgRevit.All<CableTray>(doc).Select(r => r.Id).OrderBy(id => id.IntegerValue), ends.Select(c => c.Owner.Id).OrderBy(id => id.IntegerValue));
+            Assert.All(ends, c => Assert.True(c.Origin.IsAlmostEqualTo(mid)));
+        }
+
+        [Fact]
+        public void ImportXml_StairWhoseNewTypeNameExists_ImportCompletes()
+        {
+            // 项目里已有导入要新建的楼梯类型名: 复制类型失败, 导入照常做完 (其后的轴线也建成)
+            UIApplication app = TgRevit.NewProject();
+            Document doc = app.ActiveUIDocument.Document;
+            using (Transaction t = new Transaction(doc, "已有的楼梯类型"))
+            {
+                t.Start();
+                TgRevit.All<StairsType>(doc).First().Duplicate("200mm 最大踢面280mm 梯段");
+                t.Commit();
+            }
+            string xml = XmlFile("stair.xml", "<TCH_LINESTAIR><StepHeight>200</StepHeight><StepWidth>280</StepWidth><StairWidth>1200</StairWidth><StepNum>15</StepNum><Elevation>0</Elevation><Path><Start_Point>0,0,0</Start_Point><End_Point>3920,0,0</End_Point></Path></TCH_LINESTAIR>"
+                + "<TCH_AXIS_CURVE><Curve_type>直线</Curve_type><Position><Start_Point>6000,-5000,0</Start_Point><End_Point>6000,5000,0</End_Point></Position><Label>A_1</Label></TCH_AXIS_CURVE>");
+            Assert.Equal(Result.Succeeded, TgRevit.RunFilled(new TangentImportCommad(), app, "File name:=" + xml, "Open"));
+            Assert.Equal("A_1", TgRevit.All<Grid>(doc).Single().Name);
+        }
+
+        [Fact]
         public void TestCommand_BuildsTwoWallsWithWindows()
         {
             // 样板里的墙类型与窗类型 (TgWall-200mm, TgWin-1500x1800mm)

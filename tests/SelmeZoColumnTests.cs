@@ -186,5 +186,37 @@ namespace Tg.Tests
             Assert.Equal(new[] { "砖-200 x 1000 mm @0,600 90", "砖-200 x 1500 mm @850,0 0", "砖-200 x 200 mm @0,0 0" }, cols);
             GlobleVar.GbvColDlg.Close();
         }
+
+        [Fact]
+        public void CornerColumn_StraightJunction_ArmsStartAtJunction()
+        {
+            // 一字相接的两面墙, 框选接点 (5000,0), 角柱对话框照默认确定
+            UIApplication uiapp = TgRevit.NewProject();
+            Document doc = uiapp.ActiveUIDocument.Document;
+            Transaction t = new Transaction(doc, "墙");
+            t.Start();
+            Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(5000 / 304.8, 0, 0)), doc.ActiveView.GenLevel.Id, false);
+            Wall.Create(doc, Line.CreateBound(new XYZ(5000 / 304.8, 0, 0), new XYZ(10000 / 304.8, 0, 0)), doc.ActiveView.GenLevel.Id, false);
+            t.Commit();
+            OpenCornerColumn.bIntiGbv = false;
+            GlobleVar.GbvFirstInit = true;
+            RevitStandIn.QueueBox(new XYZ(4500 / 304.8, -500 / 304.8, 0), new XYZ(5500 / 304.8, 500 / 304.8, 0));
+            Timer timer = new Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                Form f = Application.OpenForms.OfType<TgCornerColumnDlg>().FirstOrDefault();
+                if (f == null) return;
+                timer.Stop();
+                ((Button)f.Controls["btnOK"]).PerformClick();
+            };
+            timer.Start();
+            Assert.Equal(Result.Succeeded, TgRevit.Run(new OpenCornerColumn(), uiapp));
+            timer.Dispose();
+            // 两肢各从接点起沿墙 1000, 满墙厚
+            string[] cols = Columns(uiapp).Select(c => c.Name + " @" + Math.Round(Mm(c).X) + "," + Math.Round(Mm(c).Y)).OrderBy(s => s).ToArray();
+            Assert.Contains("砖-200 x 1000 mm @4500,0", cols);
+            Assert.Contains("砖-200 x 1000 mm @5500,0", cols);
+            GlobleVar.GbvColDlg.Close();
+        }
     }
 }

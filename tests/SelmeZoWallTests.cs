@@ -181,6 +181,29 @@ namespace Tg.Tests
         }
 
         [Fact]
+        public void GridToWalls_AwayFromOrigin_OuterWallsFaceOut()
+        {
+            // 3 x 3 轴网 (20000, 24000, 28000): 全在原点的右上方
+            UIApplication uiapp = TgRevit.NewProject();
+            Document doc = uiapp.ActiveUIDocument.Document;
+            Transaction t = new Transaction(doc, "轴网");
+            t.Start();
+            foreach (double v in new[] { 20000.0, 24000, 28000 })
+            {
+                doc.Create.NewGrid(Line.CreateBound(P(19000, v), P(29000, v)));
+                doc.Create.NewGrid(Line.CreateBound(P(v, 19000), P(v, 29000)));
+            }
+            t.Commit();
+            new GridFormUser().Run();
+            RevitStandIn.QueueBox(P(18000, 18000), P(30000, 30000));
+            Assert.Equal(Result.Succeeded, TgRevit.Run(new OpenGridToWallDlg(), uiapp));
+            // 四段外墙的外侧都背向轮廓中心 (24000, 24000)
+            List<Wall> outer = TgRevit.All<Wall>(doc).Where(w => w.Name == "常规 - 300mm").ToList();
+            Assert.Equal(4, outer.Count);
+            Assert.All(outer, w => Assert.True(w.Orientation.DotProduct(((LocationCurve)w.Location).Curve.Evaluate(0.5, true) - P(24000, 24000)) > 0, Ends(w) + " 朝内"));
+        }
+
+        [Fact]
         public void WallCorner_StraightChamfer_ArcFillet_DoorRecreatedWithTag()
         {
             UIApplication uiapp = TgRevit.NewProject();

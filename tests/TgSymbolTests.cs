@@ -155,6 +155,22 @@ namespace Tg.Tests
         }
 
         [Fact]
+        public void IndexSymbolDissect_DirectionCancelled_CutLineOffsetToRight()
+        {
+            UIApplication app = IndexSymbol(dlg => { Fill(dlg, "txtTextTop", "详图"); Fill(dlg, "rdoDissect", true); });
+            Document doc = app.ActiveUIDocument.Document;
+            TgRevit.Pick(0, 0);
+            TgRevit.Pick(2000, 2000);
+            TgRevit.Pick(5000, 2100);
+            Assert.Equal(Result.Succeeded, Run(new DrawIndexSymbol(), app));
+            // 剖视方向没点 (取消): 剖切线仍沿引线 6mm×100, 偏在引线右侧 1mm×100
+            DetailCurve cut = One<DetailCurve>(doc, c => c.LineStyle?.Name == "Tg剖切线");
+            double d = 100 / Math.Sqrt(2), e = 600 / Math.Sqrt(2);
+            Near(d, -d, cut.GeometryCurve.GetEndPoint(0));
+            Near(e + d, e - d, cut.GeometryCurve.GetEndPoint(1));
+        }
+
+        [Fact]
         public void IndexSymbolFixedAngleLeft()
         {
             // 固定 45°: 转折点在右上, 引线取 225° 方向; 文字点在左, 圆向左, 自动对齐即齐转折点而右对齐

@@ -93,6 +93,41 @@ namespace Tg.Tests
         }
 
         [Fact]
+        public void ViewDlg_NoPlans_OkDoesNotReportOk()
+        {
+            // 没有楼层平面时按确定: 不出错, 也不报 OK
+            UIApplication uiapp = TgRevit.NewProject();
+            UIDocument uidoc = uiapp.ActiveUIDocument;
+            Document doc = uidoc.Document;
+            using (Transaction t = new Transaction(doc, "删除"))
+            {
+                t.Start();
+                foreach (ViewPlan v in TgRevit.All<ViewPlan>(doc)) { doc.Delete(v.Id); }
+                t.Commit();
+            }
+            TgViewDlg dlg = new TgViewDlg(uidoc, doc);
+            After(300, () => TgTestEnv.Field<Button>(dlg, "btnOK").PerformClick());
+            dlg.ShowDialog(new TgRevitWindowHandle(IntPtr.Zero));
+            Assert.NotEqual(DialogResult.OK, dlg.DialogResult);
+        }
+
+        // 造不出构件的引导 (如尺寸不合)
+        class FailingJig : TgJig { public override bool CreateJig() => false; }
+
+        [Fact]
+        public void Jig_BuildFails_CleanupKeepsLibraryFamilies()
+        {
+            // 像命令那样: 建引导族失败后照常卸载并删除引导族文件, 族库里的族一个不少
+            string lib = RevitStandIn.LocalPath(TgUtility.GetTgFamilyPath());
+            string[] before = Directory.GetFiles(lib, "*.rfa");
+            Assert.NotEmpty(before);
+            FailingJig jig = new FailingJig { GbvUIapp = TgRevit.NewProject() };
+            Assert.False(jig.CreatJigFile(100));
+            jig.UnloadJigFamilyAndDeleteFile();
+            Assert.Equal(before, Directory.GetFiles(lib, "*.rfa"));
+        }
+
+        [Fact]
         public void Hooks_EscClosesDialog_PromptTakesTypedKeys_JigFollowsPicks()
         {
             UIApplication uiapp = TgRevit.NewProject();

@@ -306,7 +306,7 @@ namespace JalveFen
             return ptIns;
         }
         /// <summary>
-        /// Looks for a second wall that has an endpoint at the window base point and runs away from
+        /// Looks for a second wall that has an endpoint at the window base point and runs toward
         /// that point along the window facing direction. wallId1 is always the host wall.
         /// </summary>
         bool GetLinkWallIdForRectangularWin(Document m_doc, FamilyInstance win, ref ElementId wallId1, ref ElementId wallId2)
@@ -361,7 +361,7 @@ namespace JalveFen
                 {
                     continue;
                 }
-                // The direction always points from the endpoint at the corner toward the far end;
+                // The direction always points from the far end toward the endpoint at the corner;
                 // if both ends are near the point, the end point is used as the corner.
                 XYZ tempv = pB2 - pE2;
                 if (dis2 < tol)

@@ -344,9 +344,9 @@ namespace JalveFen
 
             XmlNode xmlOrigin = m_xmlDoc.CreateElement("Origin");
             Utility.SetAttribute(m_xmlDoc, xmlOrigin, "name", "旋转点");
-            XYZ ajcentenr = revFace.Origin;
-            ajcentenr=Unit.CovertFromAPI(m_doc, ajcentenr);
-            xmlOrigin.InnerText = Utility.XYZtoString(ajcentenr);
+            XYZ ptCenter = revFace.Origin;
+            ptCenter=Unit.CovertFromAPI(m_doc, ptCenter);
+            xmlOrigin.InnerText = Utility.XYZtoString(ptCenter);
             xmlType.AppendChild(xmlOrigin);
 
 
@@ -439,10 +439,10 @@ namespace JalveFen
             //圆心
             XmlNode xmlCenter = m_xmlDoc.CreateElement("Center");
             Utility.SetAttribute(m_xmlDoc, xmlCenter, "name", "圆心点");
-            XYZ ajcentenr = arc.Center;
-            ajcentenr = new XYZ(ajcentenr.X, ajcentenr.Y, ajcentenr.Z + dOffset);
-            ajcentenr = Unit.CovertFromAPI(m_doc, ajcentenr);
-            xmlCenter.InnerText = Utility.XYZtoString(ajcentenr);
+            XYZ ptCenter = arc.Center;
+            ptCenter = new XYZ(ptCenter.X, ptCenter.Y, ptCenter.Z + dOffset);
+            ptCenter = Unit.CovertFromAPI(m_doc, ptCenter);
+            xmlCenter.InnerText = Utility.XYZtoString(ptCenter);
             xmlType.AppendChild(xmlCenter);
 
             //半径
@@ -519,9 +519,9 @@ namespace JalveFen
             //圆心
             XmlNode xmlCenter = m_xmlDoc.CreateElement("Center");
             Utility.SetAttribute(m_xmlDoc, xmlCenter, "name", "圆心点");
-            XYZ ajcentenr = arc.Center;
-            ajcentenr = Unit.CovertFromAPI(m_doc, ajcentenr);
-            xmlCenter.InnerText = Utility.XYZtoString(ajcentenr);
+            XYZ ptCenter = arc.Center;
+            ptCenter = Unit.CovertFromAPI(m_doc, ptCenter);
+            xmlCenter.InnerText = Utility.XYZtoString(ptCenter);
             xmlType.AppendChild(xmlCenter);
 
             //半径

@@ -210,7 +210,7 @@ namespace SelmeZo
                     trans.Start();
 
                     #region 获取DrafingView类型
-                    ViewFamilyType VFTmpye = null;
+                    ViewFamilyType VFType = null;
 
                     FilteredElementCollector collFamily = new FilteredElementCollector(m_familyDocument);
                     IList<Element> elemsFamily = collFamily.OfClass(typeof(ViewFamilyType)).ToElements();
@@ -218,19 +218,19 @@ namespace SelmeZo
                     {
                         ViewFamilyType VFTType = elem as ViewFamilyType;
 
-                        // The first drafting view type found is used. If there is none, VFTmpye
+                        // The first drafting view type found is used. If there is none, VFType
                         // stays null, the Id access throws, and the catch rolls back and returns
                         // false.
                         if (VFTType.ViewFamily == ViewFamily.Drafting)
                         {
-                            VFTmpye = VFTType; break;
+                            VFType = VFTType; break;
                         }
                     }
                     #endregion
 
                     // Each call creates a new drafting view, so repeated jigs add views rather
                     // than reuse one.
-                    ViewDrafting draftview = ViewDrafting.Create(m_familyDocument, VFTmpye.Id);
+                    ViewDrafting draftview = ViewDrafting.Create(m_familyDocument, VFType.Id);
                     // The view scale matches the iScale divisor applied to all coordinates in
                     // CreateJig.
                     draftview.Scale = iScale;
@@ -273,7 +273,7 @@ namespace SelmeZo
                     trans.Start();
 
                     #region 获取DrafingView类型
-                    ViewFamilyType VFTmpye = null;
+                    ViewFamilyType VFType = null;
 
                     FilteredElementCollector collFamily = new FilteredElementCollector(m_familyDocument);
                     IList<Element> elemsFamily = collFamily.OfClass(typeof(ViewFamilyType)).ToElements();
@@ -283,12 +283,12 @@ namespace SelmeZo
 
                         if (VFTType.ViewFamily == ViewFamily.Drafting)
                         {
-                            VFTmpye = VFTType; break;
+                            VFType = VFTType; break;
                         }
                     }
                     #endregion
 
-                    ViewDrafting draftview = ViewDrafting.Create(m_familyDocument, VFTmpye.Id);
+                    ViewDrafting draftview = ViewDrafting.Create(m_familyDocument, VFType.Id);
                     draftview.Scale = iScale;
 
                     m_creationFamily.NewDetailCurveArray(draftview, arrCurve);

@@ -328,13 +328,13 @@ namespace SelmeZo
                         try
                         {
                                 trans.Start();
-                            double dAPIHTga = 0;
+                            double dAPIXOffset = 0;
                             double dAPIYOffset = 0;
                             double dAPIZOffset = 0;
                             if (point != null)
                             {
-                                ConvertOffSetPoint(point, ref dAPIHTga, ref dAPIYOffset, ref dAPIZOffset);
-                                XYZ point2DOffSet = new XYZ(dAPIHTga, dAPIYOffset, dAPIZOffset);
+                                ConvertOffSetPoint(point, ref dAPIXOffset, ref dAPIYOffset, ref dAPIZOffset);
+                                XYZ point2DOffSet = new XYZ(dAPIXOffset, dAPIYOffset, dAPIZOffset);
                                 AddInstance(familytype, point2DOffSet);
                             }
 
@@ -419,11 +419,11 @@ namespace SelmeZo
                                         XYZ intersectionPnt = new XYZ();
                                         if (TgUtility.GetIntersectionForCurve(gridFirst.Curve, gridSecond.Curve, ref intersectionPnt))
                                         {
-                                            double dAPIHTga = 0;
+                                            double dAPIXOffset = 0;
                                             double dAPIYOffset = 0;
                                             double dAPIZOffset = 0;
-                                            ConvertOffSetPoint(intersectionPnt, ref dAPIHTga, ref dAPIYOffset, ref dAPIZOffset);
-                                            XYZ point2DOffSet = new XYZ(dAPIHTga, dAPIYOffset, dAPIZOffset);
+                                            ConvertOffSetPoint(intersectionPnt, ref dAPIXOffset, ref dAPIYOffset, ref dAPIZOffset);
+                                            XYZ point2DOffSet = new XYZ(dAPIXOffset, dAPIYOffset, dAPIZOffset);
                                             AddInstance(familytype, point2DOffSet, true);
                                         }
 
@@ -494,11 +494,11 @@ namespace SelmeZo
                                             XYZ intersectionPnt = new XYZ();
                                             if (TgUtility.GetIntersectionForCurve(gridFirst.Curve, gridSecond.Curve, ref intersectionPnt))
                                             {
-                                                double dAPIHTga = 0;
+                                                double dAPIXOffset = 0;
                                                 double dAPIYOffset = 0;
                                                 double dAPIZOffset = 0;
-                                                ConvertOffSetPoint(intersectionPnt, ref dAPIHTga, ref dAPIYOffset, ref dAPIZOffset);
-                                                XYZ point2DOffSet = new XYZ(dAPIHTga, dAPIYOffset, dAPIZOffset);
+                                                ConvertOffSetPoint(intersectionPnt, ref dAPIXOffset, ref dAPIYOffset, ref dAPIZOffset);
+                                                XYZ point2DOffSet = new XYZ(dAPIXOffset, dAPIYOffset, dAPIZOffset);
                                                 AddInstance(familytype, point2DOffSet, true);
                                             }
                                         }
@@ -622,7 +622,7 @@ namespace SelmeZo
                             try
                             {
                                 tr.Start();
-                                double dAPIHTga = 0;
+                                double dAPIXOffset = 0;
                                 double dAPIYOffset = 0;
                                 double dAPIZOffset = 0;
                                 foreach (XYZ pnt in columns)
@@ -630,8 +630,8 @@ namespace SelmeZo
                                     // The offset is applied to the old location point, not its
                                     // centre. A replaced column therefore shifts by the dialog
                                     // offsets.
-                                    ConvertOffSetPoint(pnt, ref dAPIHTga, ref dAPIYOffset, ref dAPIZOffset);
-                                    XYZ point2DOffSet = new XYZ(dAPIHTga, dAPIYOffset, dAPIZOffset);
+                                    ConvertOffSetPoint(pnt, ref dAPIXOffset, ref dAPIYOffset, ref dAPIZOffset);
+                                    XYZ point2DOffSet = new XYZ(dAPIXOffset, dAPIYOffset, dAPIZOffset);
                                     AddInstance(familytype, point2DOffSet);
                                 }
                                 tr.Commit();

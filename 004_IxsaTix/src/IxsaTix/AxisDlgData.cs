@@ -640,8 +640,8 @@ namespace IxsaTix
                 pointBgn = RotatePointWithTrans(trans, pointBgn);
                 pointEnd = RotatePointWithTrans(trans, pointEnd);
 
-                Line LineTgmp = Line.CreateBound(pointBgn, pointEnd);
-                GLOBAL_AXIS.m_DlgData.ArcAxisCurves.Append(LineTgmp);
+                Line LineTemp = Line.CreateBound(pointBgn, pointEnd);
+                GLOBAL_AXIS.m_DlgData.ArcAxisCurves.Append(LineTemp);
 
                 foreach (KeyValuePair<double, int> item in GLOBAL_AXIS.m_DlgData.ArcListAngle)
                 {
@@ -656,8 +656,8 @@ namespace IxsaTix
                         {
                             pointBgn = RotatePointWithTrans(trans, pointBgn);
                             pointEnd = RotatePointWithTrans(trans, pointEnd);
-                            LineTgmp = Line.CreateBound(pointBgn, pointEnd);
-                            GLOBAL_AXIS.m_DlgData.ArcAxisCurves.Append(LineTgmp);
+                            LineTemp = Line.CreateBound(pointBgn, pointEnd);
+                            GLOBAL_AXIS.m_DlgData.ArcAxisCurves.Append(LineTemp);
                         }
                         catch (System.ArgumentException)
                         {
@@ -677,16 +677,16 @@ namespace IxsaTix
                     double temp = GLOBAL_AXIS.m_DlgData.dArcRadius;
                     XYZ arcCenter = ptInsert;
 
-                    Arc ArcTgmp;
+                    Arc ArcTemp;
                     // No base arc is drawn when the radius is zero.
                     if (!ValdeFen.TgUtility.doubleEquals(GLOBAL_AXIS.m_DlgData.dArcRadius, 0))
                     {
-                        ArcTgmp = Arc.Create(arcCenter, ValdeFen.TgUnit.CovertToAPI(GLOBAL_AXIS.m_DlgData.dArcRadius, doc), dBeginA * Math.PI / 180, dEndA * Math.PI / 180, new XYZ(1, 0, 0), new XYZ(0, 1, 0));
+                        ArcTemp = Arc.Create(arcCenter, ValdeFen.TgUnit.CovertToAPI(GLOBAL_AXIS.m_DlgData.dArcRadius, doc), dBeginA * Math.PI / 180, dEndA * Math.PI / 180, new XYZ(1, 0, 0), new XYZ(0, 1, 0));
                         if (dEndA - dBeginA >= 360)
                         {
-                            ArcTgmp.MakeBound(dBeginA * Math.PI / 180, dEndA * Math.PI / 180);
+                            ArcTemp.MakeBound(dBeginA * Math.PI / 180, dEndA * Math.PI / 180);
                         }
-                        GLOBAL_AXIS.m_DlgData.ArcAxisCurves.Append(ArcTgmp);
+                        GLOBAL_AXIS.m_DlgData.ArcAxisCurves.Append(ArcTemp);
                     }
 
                     foreach (KeyValuePair<double, int> item in GLOBAL_AXIS.m_DlgData.ArcListDeep)
@@ -694,12 +694,12 @@ namespace IxsaTix
                         for (int i = 0; i < item.Value; i++)
                         {
                             temp += item.Key;
-                            ArcTgmp = Arc.Create(arcCenter, ValdeFen.TgUnit.CovertToAPI(temp, doc), dBeginA * Math.PI / 180, dEndA * Math.PI / 180, new XYZ(1, 0, 0), new XYZ(0, 1, 0));
+                            ArcTemp = Arc.Create(arcCenter, ValdeFen.TgUnit.CovertToAPI(temp, doc), dBeginA * Math.PI / 180, dEndA * Math.PI / 180, new XYZ(1, 0, 0), new XYZ(0, 1, 0));
                             if (dEndA - dBeginA >= 360)
                             {
-                                ArcTgmp.MakeBound(dBeginA * Math.PI / 180, dEndA * Math.PI / 180);
+                                ArcTemp.MakeBound(dBeginA * Math.PI / 180, dEndA * Math.PI / 180);
                             }
-                            GLOBAL_AXIS.m_DlgData.ArcAxisCurves.Append(ArcTgmp);
+                            GLOBAL_AXIS.m_DlgData.ArcAxisCurves.Append(ArcTemp);
                         }
                     }
                 }

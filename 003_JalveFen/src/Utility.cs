@@ -776,7 +776,7 @@ namespace JalveFen
             Family family = null;
             while (fItera.MoveNext())
             {
-                eFamily = fItera.Current as Element;
+                eFamily = fItera.Current;
                 family = (eFamily as FamilySymbol).Family;
 
                 if (family.Name == sFamilyName)
@@ -825,7 +825,7 @@ namespace JalveFen
             int iId = element.Id.IntegerValue;
             int iFamilyId = element.get_Parameter(BuiltInParameter.ELEM_FAMILY_PARAM).AsElementId().IntegerValue;
 
-            var strType = (string)null;
+            string strType = null;
             string sName = null;
 
             sName = element.Name;
@@ -836,7 +836,7 @@ namespace JalveFen
             const BuiltInParameter value = BuiltInParameter.ELEM_CATEGORY_PARAM;
             var blType = (BuiltInCategory)element.get_Parameter(value).AsElementId().IntegerValue;
 
-            var str = (string)null;
+            string str = null;
             str = str + "\nType: " + element.GetType().FullName;
             str = str + "\nName: " + strType + ":" + sName;
             str = str + "\nId: " + iId;

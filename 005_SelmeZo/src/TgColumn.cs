@@ -184,7 +184,7 @@ namespace SelmeZo
 
                 // The main window handle is read only once, so later commands reuse it even if
                 // Revit's main window changes.
-                GlobleVar.GbvRevitHandle = (IntPtr)Process.GetCurrentProcess().MainWindowHandle;       //Revit句柄
+                GlobleVar.GbvRevitHandle = Process.GetCurrentProcess().MainWindowHandle;       //Revit句柄
 
                 GlobleVar.GbvRevitWindow = new TgRevitWindowHandle(GlobleVar.GbvRevitHandle);           //添加非模态窗口主窗口设置为Revit窗口
 

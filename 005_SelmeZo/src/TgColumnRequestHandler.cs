@@ -1774,7 +1774,7 @@ namespace SelmeZo
 
             if (null != column)
             {
-                Element p = column as Element;
+                Element p = column;
                 #region 修正柱子布置角度
                 // The rotation is about the inserted point and uses m_dAngle. Callers must set
                 // m_dAngle before calling AddInstance.

@@ -362,7 +362,7 @@ namespace ValdeFen
             if (m_EditInput.Visible)
             {
                 iEnd += 2;
-                iEditWidth = (int)m_EditInput.Width;
+                iEditWidth = m_EditInput.Width;
                 m_EditInput.Location = new Point(iEnd, 1);
                 m_EditInput.Size = new Size(iEditWidth, 12);
                 iEnd += iEditWidth + 2;

@@ -59,7 +59,7 @@ namespace ValdeFen
 					if (iBackImage != imgStdDown)
 					{
 						bDown = true;
-						iBackImage = (Image)imgStdDown;
+						iBackImage = imgStdDown;
 						TgVerSpecialBtn_Refresh();
 					}
 				}
@@ -77,7 +77,7 @@ namespace ValdeFen
 				{
 					if (iBackImage != imgStdMove)
 					{
-						iBackImage = (Image)imgStdMove;
+						iBackImage = imgStdMove;
 						TgVerSpecialBtn_Refresh();
 					}
 				}
@@ -99,7 +99,7 @@ namespace ValdeFen
 					{
 						if (iBackImage != imgStdMove)		// 在本按键范围内弹起左键
 						{
-							iBackImage = (Image)imgStdMove;
+							iBackImage = imgStdMove;
 							TgVerSpecialBtn_Refresh();
 						}
 					}
@@ -107,7 +107,7 @@ namespace ValdeFen
 					{
 						if (iBackImage != imgStdUp)
 						{
-							iBackImage = (Image)imgStdUp;
+							iBackImage = imgStdUp;
 							TgVerSpecialBtn_Refresh();
 						}
 					}
@@ -124,7 +124,7 @@ namespace ValdeFen
 			{
 				if (iBackImage != imgStdUp)
 				{
-					iBackImage = (Image)imgStdUp;
+					iBackImage = imgStdUp;
 					TgVerSpecialBtn_Refresh();
 				}
 			}
@@ -146,7 +146,7 @@ namespace ValdeFen
 				// 如果是不可能操作的，则显示为“禁用”
 				if (iBackImage != imgStdNouse)
 				{
-					iBackImage = (Image)imgStdNouse;
+					iBackImage = imgStdNouse;
 				}
 			}
 			else
@@ -154,7 +154,7 @@ namespace ValdeFen
 					// （可操作下的显示）如果是在可操作的梨条件下变换，那么重置为“正常”
 				if (iBackImage != imgStdUp)
 				{
-					iBackImage = (Image)imgStdUp;
+					iBackImage = imgStdUp;
 				}
 			}
 			this.Invalidate();

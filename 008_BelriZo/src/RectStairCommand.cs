@@ -419,13 +419,13 @@ namespace BelriZo
                     // Equal run lengths give a rectangular landing that spans both flights and the
                     // well, with a depth of PlatformWidth beyond the run ends. The 0.001 tolerance
                     // is in internal units.
-                    if (Math.Abs(l1.Length - (l2 as Line).Length) < 0.001)
+                    if (Math.Abs(l1.Length - l2.Length) < 0.001)
                     {
                         // pt1 is the top of run1 and pt2 is the start of run2. Each is pushed half
                         // a flight width outward, so the landing edge covers the full outer width
                         // of both flights.
-                        XYZ pt1 = (l1 as Curve).Evaluate(1, true);
-                        XYZ pt2 = (l2 as Curve).Evaluate(0, true);
+                        XYZ pt1 = l1.Evaluate(1, true);
+                        XYZ pt2 = l2.Evaluate(0, true);
                         XYZ normal = pt1 - pt2;
                         normal = normal.Normalize();
                         pt1 = pt1 + normal * CommonTool.CovertToAPI(form.StairWidth, doc) / 2;
@@ -439,12 +439,12 @@ namespace BelriZo
                     }
                     else
                     {
-                        XYZ pt1 = ((Curve)l1).Evaluate(1, true);
-                        XYZ normal = ((Curve)l1).Evaluate(0, true) - ((Curve)l2).Evaluate(1.0, true);
+                        XYZ pt1 = l1.Evaluate(1, true);
+                        XYZ normal = l1.Evaluate(0, true) - l2.Evaluate(1.0, true);
                         normal = normal.Normalize();
                         pt1 = pt1 + normal * CommonTool.CovertToAPI(form.StairWidth, doc) / 2;
                         XYZ pt2 = pt1 - normal * CommonTool.CovertToAPI(form.StairWidth + form.WellWidth, doc);
-                        XYZ pt4 = ((Curve)l2).Evaluate(0, true);
+                        XYZ pt4 = l2.Evaluate(0, true);
                         pt4 = pt4 + normal * CommonTool.CovertToAPI(form.StairWidth, doc) / 2;
                         XYZ pt3 = pt4 - normal * CommonTool.CovertToAPI(form.StairWidth, doc);
 
@@ -452,15 +452,15 @@ namespace BelriZo
                         // With unequal runs the landing is an L-shaped six-sided outline. Its
                         // deeper side grows by the difference in length so that both run ends meet
                         // the landing.
-                        if (((Curve)l1).Length > ((Curve)l2).Length)
+                        if (l1.Length > l2.Length)
                         {
-                            pt5 = pt3 + l1.Direction * (CommonTool.CovertToAPI(form.PlatformWidth, doc) + ((Curve)l1).Length - ((Curve)l2).Length);
+                            pt5 = pt3 + l1.Direction * (CommonTool.CovertToAPI(form.PlatformWidth, doc) + l1.Length - l2.Length);
                             pt6 = pt1 + l1.Direction * (CommonTool.CovertToAPI(form.PlatformWidth, doc));
                         }
                         else
                         {
                             pt5 = pt3 + l1.Direction * (CommonTool.CovertToAPI(form.PlatformWidth, doc));
-                            pt6 = pt1 + l1.Direction * (CommonTool.CovertToAPI(form.PlatformWidth, doc) + ((Curve)l2).Length - ((Curve)l1).Length);
+                            pt6 = pt1 + l1.Direction * (CommonTool.CovertToAPI(form.PlatformWidth, doc) + l2.Length - l1.Length);
 
                         }
                         curves.Add(Line.CreateBound(pt1, pt2));
@@ -490,10 +490,10 @@ namespace BelriZo
                 else if (form.PlatformType == 1)//矩形板
                 {
                     List<Curve> curves = new List<Curve>();
-                    if (Math.Abs(l1.Length - (l2 as Line).Length) < 0.001)
+                    if (Math.Abs(l1.Length - l2.Length) < 0.001)
                     {
-                        XYZ pt1 = (l1 as Curve).Evaluate(1, true);
-                        XYZ pt2 = (l2 as Curve).Evaluate(0, true);
+                        XYZ pt1 = l1.Evaluate(1, true);
+                        XYZ pt2 = l2.Evaluate(0, true);
                         XYZ normal = pt1 - pt2;
                         normal = normal.Normalize();
                         pt1 = pt1 + normal * CommonTool.CovertToAPI(form.StairWidth, doc) / 2;
@@ -513,25 +513,25 @@ namespace BelriZo
                     }
                     else
                     {
-                        XYZ pt1 = ((Curve)l1).Evaluate(1, true);
-                        XYZ normal = ((Curve)l1).Evaluate(0, true) - ((Curve)l2).Evaluate(1.0, true);
+                        XYZ pt1 = l1.Evaluate(1, true);
+                        XYZ normal = l1.Evaluate(0, true) - l2.Evaluate(1.0, true);
                         normal = normal.Normalize();
                         pt1 = pt1 + normal * CommonTool.CovertToAPI(form.StairWidth, doc) / 2;
                         XYZ pt2 = pt1 - normal * CommonTool.CovertToAPI(form.StairWidth + form.WellWidth, doc);
-                        XYZ pt4 = ((Curve)l2).Evaluate(0, true);
+                        XYZ pt4 = l2.Evaluate(0, true);
                         pt4 = pt4 + normal * CommonTool.CovertToAPI(form.StairWidth, doc) / 2;
                         XYZ pt3 = pt4 - normal * CommonTool.CovertToAPI(form.StairWidth, doc);
 
                         XYZ pt5, pt6;
-                        if (((Curve)l1).Length > ((Curve)l2).Length)
+                        if (l1.Length > l2.Length)
                         {
-                            pt5 = pt3 + l1.Direction * (CommonTool.CovertToAPI(form.PlatformWidth, doc) + ((Curve)l1).Length - ((Curve)l2).Length);
+                            pt5 = pt3 + l1.Direction * (CommonTool.CovertToAPI(form.PlatformWidth, doc) + l1.Length - l2.Length);
                             pt6 = pt1 + l1.Direction * (CommonTool.CovertToAPI(form.PlatformWidth, doc));
                         }
                         else
                         {
                             pt5 = pt3 + l1.Direction * (CommonTool.CovertToAPI(form.PlatformWidth, doc));
-                            pt6 = pt1 + l1.Direction * (CommonTool.CovertToAPI(form.PlatformWidth, doc) + ((Curve)l2).Length - ((Curve)l1).Length);
+                            pt6 = pt1 + l1.Direction * (CommonTool.CovertToAPI(form.PlatformWidth, doc) + l2.Length - l1.Length);
 
                         }
                         curves.Add(Line.CreateBound(pt1, pt2));

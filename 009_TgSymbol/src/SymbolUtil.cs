@@ -310,7 +310,7 @@ namespace TgSymbol
                     {
                         if (newEType.Name.IndexOf(strArrowName) != -1)
                         {
-                            arrowType = newEType as ElementType;
+                            arrowType = newEType;
                         }
 
                         if (newEType.Name == strNameString)

@@ -950,7 +950,7 @@ namespace SelmeZo
         private XYZ ProjectToUnBoundeLine(Line line, XYZ pt)
         {
             // The projection uses a clone so the list's curve stays bound.
-            Line clone = (line.Clone() as Line) as Line;
+            Line clone = line.Clone() as Line;
             clone.MakeUnbound();
             IntersectionResult result = clone.Project(pt);
             if (result != null)

@@ -443,7 +443,7 @@ namespace IxsaTix
           
 
             XYZ LabelStart = lineStart.GetEndPoint(bHitStart ? 0 : 1);
-            FindDimLabelPoint((Autodesk.Revit.DB.Curve)lineStart, LabelStart, ref LabelStart);
+            FindDimLabelPoint(lineStart, LabelStart, ref LabelStart);
             XYZ LabelEnd = null;
             XYZ dirOfEndLine = null;
             // When the last grid points the same way as the first, the same endpoint index is on
@@ -457,7 +457,7 @@ namespace IxsaTix
             {
                 dirOfEndLine = lineEnd.GetEndPoint(bHitStart ? 1 : 0);
             }
-            FindDimLabelPoint((Autodesk.Revit.DB.Curve)lineEnd, dirOfEndLine, ref dirOfEndLine);
+            FindDimLabelPoint(lineEnd, dirOfEndLine, ref dirOfEndLine);
             LabelEnd = dirOfEndLine;
 
             
@@ -476,7 +476,7 @@ namespace IxsaTix
                     if (GLOBAL_AXIS.m_DlgData.m_AxisLabelType == AxisDlgData.EAxisLabel.eDoubleSide)
                     {
                         LabelStart = lineStart.GetEndPoint(bHitStart ? 1 : 0);
-                        FindDimLabelPoint((Autodesk.Revit.DB.Curve)lineStart, LabelStart, ref LabelStart);
+                        FindDimLabelPoint(lineStart, LabelStart, ref LabelStart);
                         
                         if (lineEnd.Direction.IsAlmostEqualTo(lineStart.Direction))
                         {
@@ -486,7 +486,7 @@ namespace IxsaTix
                         {
                             dirOfEndLine = lineEnd.GetEndPoint(bHitStart ? 0 : 1);
                         }
-                        FindDimLabelPoint((Autodesk.Revit.DB.Curve)lineEnd, dirOfEndLine, ref dirOfEndLine);
+                        FindDimLabelPoint(lineEnd, dirOfEndLine, ref dirOfEndLine);
                         LabelEnd = dirOfEndLine;
 
                         vecLine = (lineStart.GetEndPoint(bHitStart ? 0 : 1) - lineStart.GetEndPoint(bHitStart ? 1 : 0)).Normalize();
@@ -527,7 +527,7 @@ namespace IxsaTix
                     lineEnd = listOtherSideGrids[listOtherSideGrids.Count - 1].Curve as Autodesk.Revit.DB.Line;
 
                     LabelStart = lineStart.GetEndPoint(bHitStart ? 1 : 0);
-                    FindDimLabelPoint((Autodesk.Revit.DB.Curve)lineStart, LabelStart, ref LabelStart);
+                    FindDimLabelPoint(lineStart, LabelStart, ref LabelStart);
                     if (lineEnd.Direction.IsAlmostEqualTo(lineStart.Direction))
                     {
                         dirOfEndLine = lineEnd.GetEndPoint(bHitStart ? 1 : 0);
@@ -537,7 +537,7 @@ namespace IxsaTix
                         dirOfEndLine = lineEnd.GetEndPoint(bHitStart ? 0 : 1);
                     }
 
-                    FindDimLabelPoint((Autodesk.Revit.DB.Curve)lineEnd, dirOfEndLine, ref dirOfEndLine);
+                    FindDimLabelPoint(lineEnd, dirOfEndLine, ref dirOfEndLine);
                     LabelEnd = dirOfEndLine;
                     vecLine = (lineStart.GetEndPoint(bHitStart ? 0 : 1) - lineStart.GetEndPoint(bHitStart ? 1 : 0)).Normalize();
 
@@ -675,7 +675,7 @@ namespace IxsaTix
             {
                 dirOfEndLine = arcEnd.GetEndPoint(bDimInStart ? 1 : 0);
             }
-            FindDimLabelPoint((Autodesk.Revit.DB.Curve)arcEnd, dirOfEndLine, ref dirOfEndLine);
+            FindDimLabelPoint(arcEnd, dirOfEndLine, ref dirOfEndLine);
             LabelEnd = dirOfEndLine;
             
             XYZ vec = arcStart.GetEndPoint(bDimInStart ? 1 : 0) - arcEnd.GetEndPoint(bDimInStart ? 1 : 0);
@@ -1602,11 +1602,11 @@ namespace IxsaTix
                         MultiSegmentGrid multiSegmentGridSec = doc.GetElement(multiSegmentIdSec) as MultiSegmentGrid;
 
                         ICollection<ElementId> gridIdListFir = multiSegmentGridFir.GetGridIds();
-                        IEnumerator<ElementId> gridIdIterFir = (IEnumerator<ElementId>)gridIdListFir.GetEnumerator();
+                        IEnumerator<ElementId> gridIdIterFir = gridIdListFir.GetEnumerator();
                         gridIdIterFir.Reset();
 
                         ICollection<ElementId> gridIdListSec = multiSegmentGridSec.GetGridIds();
-                        IEnumerator<ElementId> gridIdIterSec = (IEnumerator<ElementId>)gridIdListSec.GetEnumerator();
+                        IEnumerator<ElementId> gridIdIterSec = gridIdListSec.GetEnumerator();
                         gridIdIterSec.Reset();
 
                         // The segments of the two multi-segment grids are walked pairwise, and the

@@ -292,8 +292,7 @@ namespace JalveFen
 
              int nNum = Convert.ToInt16(strNum);
              // The stair height is the riser height multiplied by the number of risers.
-             double dColor = dHeight * nNum;
-             return dColor;
+             return dHeight * nNum;
          }
 
 

@@ -28,14 +28,14 @@ namespace JalveFen
         /// </summary>
         public static double CovertFromAPI(Document doc, double value)
         {
-            return value = value * ImperialDutRatio(doc);
+            return value * ImperialDutRatio(doc);
         }
         /// <summary>
         /// Inverse of CovertFromAPI: 3048 in a millimetre project divides by 304.8 back to 10 ft.
         /// </summary>
         public static double CovertToAPI(double value, Document doc)
         {
-            return value = value / ImperialDutRatio(doc);
+            return value / ImperialDutRatio(doc);
         }
         /// <summary>
         /// Converts each coordinate with the same ratio, so the point is scaled about the origin

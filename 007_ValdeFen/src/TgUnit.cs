@@ -13,7 +13,7 @@ namespace ValdeFen
         /// </summary>
         public static double CovertFromAPI(Document doc, double value)
         {
-            return value = value * ImperialDutRatio(doc);
+            return value * ImperialDutRatio(doc);
         }
 
         /// <summary>
@@ -21,7 +21,7 @@ namespace ValdeFen
         /// </summary>
         public static double CovertToAPI(double value, Document doc)
         {
-            return value = value / ImperialDutRatio(doc);
+            return value / ImperialDutRatio(doc);
         }
 
         public static XYZ CovertFromAPI(Document doc, XYZ pt)

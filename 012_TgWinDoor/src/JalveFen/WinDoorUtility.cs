@@ -14,7 +14,7 @@ namespace JalveFen
         /// </summary>
         public static double CovertFromAPI(Document doc, double value)
         {
-            return value = value * ImperialDutRatio(doc);
+            return value * ImperialDutRatio(doc);
         }
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace JalveFen
         /// </summary>
         public static double CovertToAPI(double value, Document doc)
         {
-            return value = value / ImperialDutRatio(doc);
+            return value / ImperialDutRatio(doc);
         }
 
         public static XYZ CovertFromAPI(Document doc, XYZ pt)

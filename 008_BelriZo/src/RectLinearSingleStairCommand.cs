@@ -313,8 +313,8 @@ namespace BelriZo
                 // window so the placement prompt ends after the first instance is placed. This
                 // lets execution return from PromptForFamilyInstancePlacement and go on to read
                 // jig.
-                PostMessage(formHandle, 0x100, 27, 0);
-                PostMessage(formHandle, 0x100, 27, 0);
+                PostMessage(formHandle, (int)WindowMessages.WM_KEYDOWN, 27, 0);
+                PostMessage(formHandle, (int)WindowMessages.WM_KEYDOWN, 27, 0);
             }
         }
 

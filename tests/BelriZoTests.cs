@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tg.Tests
 {
-    /// <summary>008 BelriZo: 阳台, 双跑楼梯, 直线单跑楼梯 (对话框如用户填写, 拾取排好)</summary>
+    /// <summary>BelriZo: 阳台, 双跑楼梯, 直线单跑楼梯 (对话框如用户填写, 拾取排好)</summary>
     public class BelriZoTests
     {
         const double Mm = 1 / 304.8;

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tg.Tests
 {
-    /// <summary>004 轴网: 绘制直线/弧线轴网, 多轴标注, 删除轴线, 轴号重排</summary>
+    /// <summary>IxsaTix 轴网: 绘制直线/弧线轴网, 多轴标注, 删除轴线, 轴号重排</summary>
     public class IxsaTixTests
     {
         [DllImport("tgwin32")] static extern int TgFireKey(int vk);

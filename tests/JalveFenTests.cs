@@ -60,7 +60,7 @@ namespace Tg.Tests
         }
     }
 
-    /// <summary>003 JalveFen: 模型导出为 .tgl, 再导入新项目</summary>
+    /// <summary>JalveFen: 模型导出为 .tgl, 再导入新项目</summary>
     public class JalveFenTests
     {
         // 读 .tgl 如导入那样: 每字节一个 Int16, 再经 RSA 解密成 XML

@@ -11,7 +11,7 @@ using Form = System.Windows.Forms.Form;
 
 namespace Tg.Tests
 {
-    /// <summary>005 SelmeZo: 标准柱对话框的六个操作与角柱</summary>
+    /// <summary>SelmeZo: 标准柱对话框的六个操作与角柱</summary>
     public class SelmeZoColumnTests
     {
         // 像用户点标准柱按钮: 新会话, 打开无模式对话框

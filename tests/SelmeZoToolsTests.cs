@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tg.Tests
 {
-    /// <summary>011 的工具命令: 批量房间, 隐藏与锁定, 文字, 宿主命令, 快捷键命令, 关于</summary>
+    /// <summary>SelmeZo2 的工具命令: 批量房间, 隐藏与锁定, 文字, 宿主命令, 快捷键命令, 关于</summary>
     public class SelmeZoToolsTests
     {
         [DllImport("../libtgwin32.so")] static extern int TgPostedKeys(byte[] buf, int max);

@@ -106,7 +106,7 @@ namespace Tg.Tests
         }
     }
 
-    /// <summary>011 的墙命令: 墙设置与绘制, 墙阴角, 轴网生墙</summary>
+    /// <summary>SelmeZo2 的墙命令: 墙设置与绘制, 墙阴角, 轴网生墙</summary>
     public class SelmeZoWallTests
     {
         static double Mm(double ft) => Math.Round(ft * 304.8, 1);

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tg.Tests
 {
-    /// <summary>009 符号: 图名、索引符号、做法标注、合并标注</summary>
+    /// <summary>TgSymbol 符号: 图名、索引符号、做法标注、合并标注</summary>
     public class TgSymbolTests
     {
         const double Mm = 1 / 304.8;

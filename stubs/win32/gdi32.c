@@ -13,7 +13,7 @@ intptr_t CreateCompatibleBitmap(intptr_t hdc, int width, int height) { return 0x
 intptr_t SelectObject(intptr_t hdc, intptr_t obj) { return 0; }
 int BitBlt(intptr_t dst, int x, int y, int w, int h, intptr_t src, int sx, int sy, unsigned int rop) { return 1; }
 int DeleteObject(intptr_t obj) { return 1; }
-int AddFontResource(const char *file) { return 1; }  /* 002 launcher: font registration, nothing to add here */
+int AddFontResource(const char *file) { return 1; }  /* DorveVik launcher: font registration, nothing to add here */
 
 int MoveToEx(intptr_t hdc, intptr_t x, intptr_t y, POINT *prev)
 {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tg.Tests
 {
-    /// <summary>009 符号: 图名、索引符号、做法标注、合并标注</summary>
+    /// <summary>TgSymbol 符号: 图名、索引符号、做法标注、合并标注</summary>
     public class TgSymbolTests
     {
         const double Mm = 1 / 304.8;
@@ -152,6 +152,22 @@ namespace Tg.Tests
             Near(-d, d, cut.GeometryCurve.GetEndPoint(0));
             Near(e - d, e + d, cut.GeometryCurve.GetEndPoint(1));
             Assert.DoesNotContain(cut.Id, g.GetMemberIds());
+        }
+
+        [Fact]
+        public void IndexSymbolDissect_DirectionCancelled_CutLineOffsetToRight()
+        {
+            UIApplication app = IndexSymbol(dlg => { Fill(dlg, "txtTextTop", "详图"); Fill(dlg, "rdoDissect", true); });
+            Document doc = app.ActiveUIDocument.Document;
+            TgRevit.Pick(0, 0);
+            TgRevit.Pick(2000, 2000);
+            TgRevit.Pick(5000, 2100);
+            Assert.Equal(Result.Succeeded, Run(new DrawIndexSymbol(), app));
+            // 剖视方向没点 (取消): 剖切线仍沿引线 6mm×100, 偏在引线右侧 1mm×100
+            DetailCurve cut = One<DetailCurve>(doc, c => c.LineStyle?.Name == "Tg剖切线");
+            double d = 100 / Math.Sqrt(2), e = 600 / Math.Sqrt(2);
+            Near(d, -d, cut.GeometryCurve.GetEndPoint(0));
+            Near(e + d, e - d, cut.GeometryCurve.GetEndPoint(1));
         }
 
         [Fact]

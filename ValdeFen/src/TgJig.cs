@@ -151,19 +151,18 @@ namespace ValdeFen
                     UIdoc.PromptForFamilyInstancePlacement(famsym);
                 else
                     UIdoc.PromptForFamilyInstancePlacement(GbvFamSym);
-
-                // Reached only if placement returns without throwing.
-                GbvbPaintJig = false;
             }
             catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {
                 // Placement ends by Esc or user cancel, which is normal completion.
-                GbvbPaintJig = false;
             }
             catch (Exception)
             {
-                GbvbPaintJig = false;
                 return false;
+            }
+            finally
+            {
+                GbvbPaintJig = false;
             }
             return true;
         }

@@ -73,6 +73,8 @@ namespace Tg.Tests
         {
             UIApplication app = TgRevit.NewProject();
             Document doc = app.ActiveUIDocument.Document;
+            // 放置时按 Esc: 命令报取消
+            Assert.Equal(Result.Cancelled, TgRevit.RunFilled(new RectLinearSingleStairCommand(), app, "确定"));
             TgRevit.Pick(0, 0); TgRevit.Pick(0, 1100);    // 宽度
             TgRevit.Pick(0, 0); TgRevit.Pick(3900, 0);    // 长度
             TgRevit.Pick(5000, 0);                        // 放置点
@@ -93,8 +95,8 @@ namespace Tg.Tests
         {
             UIApplication app = TgRevit.NewProject();
             Document doc = app.ActiveUIDocument.Document;
-            // 先取消一次放置 (预览族留在项目里), 再画的楼梯照样建成
-            TgRevit.RunFilled(new RectStairCommand(), app, "确定");
+            // 先取消一次放置 (命令报取消; 替身不撤销, 预览族留在项目里), 再画的楼梯照样建成
+            Assert.Equal(Result.Cancelled, TgRevit.RunFilled(new RectStairCommand(), app, "确定"));
             TgRevit.Pick(0, 0);
             Assert.Equal(Result.Succeeded, TgRevit.RunFilled(new RectStairCommand(), app, "梯段宽度=1200", "井宽=200", "平台宽度=1200",
                 "上楼位置=左边", "平台类型=弧形", "外侧扶手=0", "内侧扶手=1", "内侧梯梁=1", "外侧梯梁=0", "确定"));

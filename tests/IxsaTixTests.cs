@@ -186,18 +186,25 @@ namespace Tg.Tests
         {
             UIApplication uiapp = DrawRect();
             Document doc = uiapp.ActiveUIDocument.Document;
+            // x=2000 处一根反向画的轴线, 同样平行, 一起重排
+            using (Transaction t = new Transaction(doc, "反向轴线"))
+            {
+                t.Start();
+                doc.Create.NewGrid(Line.CreateBound(new XYZ(2000, 12000, 0) / 304.8, new XYZ(2000, 0, 0) / 304.8));
+                t.Commit();
+            }
             // Revit 的视图窗口: 拾取后键盘焦点在它上面, 浮动提示经键盘钩子收字 (宿主的 key 行)
             Form view = new Form { Text = "Revit" };
             view.Show();
             RevitStandIn.ViewWindow = view;
             try
             {
-                Pick(Vertical(doc)[0]); Pick(Vertical(doc)[3]);
+                Pick(Vertical(doc)[0]); Pick(Vertical(doc)[4]);
                 new Thread(() => { Thread.Sleep(500); foreach (int vk in new[] { 0x31, 0x32, 0x0D }) { TgFireKey(vk); } }).Start();
                 Assert.Equal(Result.Succeeded, TgRevit.Run(new AxisReorder(), uiapp));
             }
             finally { RevitStandIn.ViewWindow = null; view.Close(); }
-            Assert.Equal(new[] { "12", "13", "14", "15" }, Vertical(doc).Select(g => g.Name));
+            Assert.Equal(new[] { "12", "13", "14", "15", "16" }, Vertical(doc).Select(g => g.Name));
             Assert.Equal(new[] { "5", "6", "7" }, Horizontal(doc).Select(g => g.Name));
         }
     }

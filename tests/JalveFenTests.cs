@@ -238,6 +238,34 @@ namespace Tg.Tests
         }
 
         [Fact]
+        public void Export_LadderElbowAndSlopedDuct_LadderStyleAndLowerEndFirst()
+        {
+            // 导入的梯式桥架两段与弯通, 另加 x 0~5000 由高 2000 升到 2100 的风管 (500x300)
+            string trays = MepXml.Substring(MepXml.IndexOf("<TCH_CABLETRY>"), MepXml.IndexOf("</Content>") - MepXml.IndexOf("<TCH_CABLETRY>"));
+            string xml = XmlFile("ladder.xml", trays.Replace("<Style>0</Style>", "<Style>2</Style>"));
+            UIApplication app = TgRevit.NewProject();
+            Document doc = app.ActiveUIDocument.Document;
+            Assert.Equal(Result.Succeeded, TgRevit.RunFilled(new TangentImportCommad(), app, "File name:=" + xml, "Open", "确定"));
+            using (Transaction t = new Transaction(doc, "斜风管"))
+            {
+                t.Start();
+                doc.Create.NewDuct(new XYZ(0, 9000, 2000) / 304.8, new XYZ(5000, 9000, 2100) / 304.8, TgRevit.All<DuctType>(doc).First(d => d.Shape == ConnectorProfileType.Rectangular));
+                t.Commit();
+            }
+            string tgl = Path.Combine(TgTestEnv.RunDir, "ladder.tgl");
+            File.Delete(tgl);
+            Assert.Equal(Result.Succeeded, TgRevit.RunFilled(new JalveFenCommad(), app, "确定", "File name:=" + tgl, "Save"));
+            XmlDocument x = ReadTgl(tgl);
+            Assert.Equal(new[] { "2", "2", "2" }, x.SelectNodes("//TCH_CABLETRY/Style | //TCH_EFITTING/Style").Cast<XmlNode>().Select(n => n.InnerText));
+            XmlNode duct = x.SelectSingleNode("//TCH_DBHVACDUCT");
+            Assert.Equal(new double[] { 0, 9000 }, Pt(duct, "Start_point").Take(2));
+            Assert.Equal(new double[] { 5000, 9000 }, Pt(duct, "End_point").Take(2));
+            Assert.True(Pt(duct, "Start_point")[2] < Pt(duct, "End_point")[2]);
+            // 截面方向不取侧面 (侧面的短边不等于宽度)
+            Assert.Equal(0, Pt(duct, "NormalDir")[1]);
+        }
+
+        [Fact]
         public void ImportXml_CrossNotAlongAxes_CrossConnectsFourTrays()
         {
             // 高 2500 处四段桥架在 (2000,10000) 成四通, 主向 (0.6,0.8), 支向 (-0.8,0.6), L=400

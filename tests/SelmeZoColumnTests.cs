@@ -91,6 +91,14 @@ namespace Tg.Tests
             Assert.Equal(StructuralType.NonStructural, cols[3].StructuralType);
             Assert.Equal("Tg建筑_正六边形:砖-300mm 半径", cols[3].Symbol.FamilyName + ":" + cols[3].Name);
             Assert.DoesNotContain(TgRevit.All<Family>(doc), f => f.Name == "TgTemporaryJig");
+            // 等拾取时在对话框里改宽度: 新类型按改后的尺寸建
+            Shape(dlg, 30);
+            TgRevit.Pick(9000, 1000);
+            RevitStandIn.QueueDialog("textBoxStdWidth", "450");
+            Click(dlg, "btnPointColumn");
+            FamilyInstance last = Columns(uiapp).Last();
+            Assert.Equal("砖-500 x 450 mm", last.Name);
+            Assert.Equal(450, last.Symbol.GetParameters("宽度")[0].AsDouble() * 304.8, 6);
             dlg.Close();
         }
 
@@ -141,6 +149,17 @@ namespace Tg.Tests
             Assert.False(cols[0].IsValidObject);
             Assert.Equal(new[] { "砖-600 x 600 mm", "砖-600 x 600 mm" }, now.Where(c => c.Symbol.FamilyName == "Tg建筑_矩形柱").Select(c => c.Name).ToArray());
             Assert.Contains(now, c => c.Name == "砖-600 x 600 mm" && Mm(c).IsAlmostEqualTo(new XYZ(4000, 0, 0), 1e-6));
+            // 同名类型的宽度在类型属性里改过, 答不新建: 被选的柱留着
+            FamilyInstance rect = now.First(c => c.Name == "砖-600 x 600 mm");
+            Transaction t = new Transaction(doc, "类型属性");
+            t.Start();
+            rect.Symbol.GetParameters("宽度")[0].Set(700 / 304.8);
+            t.Commit();
+            RevitStandIn.QueueElement(rect.Id);
+            RevitStandIn.QueueAnswer((int)TaskDialogResult.No);
+            Click(dlg, "btnReplaceColumn");
+            Assert.True(rect.IsValidObject);
+            Assert.Equal(3, Columns(uiapp).Length);
 
             // 拾取正六边形柱: 切到多边形页, 边数与半径填入
             RevitStandIn.QueueElement(cols[2].Id);

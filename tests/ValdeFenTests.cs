@@ -19,6 +19,7 @@ namespace Tg.Tests
     {
         [DllImport("tgwin32")] static extern int TgFireKey(int vk);
         [DllImport("tgwin32")] static extern int TgHookCount(int kind);
+        [DllImport("tgwin32")] static extern int TgSubclassCount();
 
         // 像用户那样: 对话框出现后过一会儿做 action
         static void After(int ms, Action action)
@@ -138,7 +139,10 @@ namespace Tg.Tests
             Assert.NotEqual(DialogResult.OK, dlg.DialogResult);
             Assert.Equal(0, TgHookCount(0));
 
-            // 浮动提示: 视图窗口保持焦点, 键从另一线程来 (宿主的 key 行)
+            // 浮动提示: 视图窗口保持焦点, 键从另一线程来 (宿主的 key 行); 关闭时还原视图窗口过程
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            int subclassed = TgSubclassCount();
             Form revit = new Form { Text = "Revit" };
             revit.Show();
             TgFloatPromptDlg prompt = new TgFloatPromptDlg(IntPtr.Zero);
@@ -153,6 +157,7 @@ namespace Tg.Tests
             prompt.WaitInput();
             Assert.True(prompt.IsCanceled());
             prompt.Close();
+            Assert.Equal(subclassed, TgSubclassCount());
             revit.Close();
 
             // 拖拽: 每次拾取前宿主把鼠标移到该点, UpData 收到的屏幕点换回模型点即拾取点

@@ -143,8 +143,8 @@ namespace BelriZo
             try
             {
                 // The handler must be attached before placement starts, because it is what
-                // captures the placed instance and ends the prompt. It is detached on both the
-                // normal path and the exception path.
+                // captures the placed instance and ends the prompt. It is detached on every way
+                // out: the normal path, a failed stair and the exception path.
                 commandData.Application.Application.DocumentChanged += new EventHandler<DocumentChangedEventArgs>(DocumentChanged);
                 UIDocument newUIDoc = new UIDocument(doc);
                 newUIDoc.PromptForFamilyInstancePlacement(symbol);
@@ -174,6 +174,7 @@ namespace BelriZo
                     if (!RectLinearSingleStair.CreateLinearSingleStair(doc, ref strFlag, point, form, ref extents, angle2, true))
                     {
                         TaskDialog.Show("参数错误", strFlag);
+                        commandData.Application.Application.DocumentChanged -= new EventHandler<DocumentChangedEventArgs>(DocumentChanged);
                         return Result.Failed;
                     }
                 }
@@ -187,9 +188,10 @@ namespace BelriZo
 
                 commandData.Application.Application.DocumentChanged -= new EventHandler<DocumentChangedEventArgs>(DocumentChanged);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 commandData.Application.Application.DocumentChanged -= new EventHandler<DocumentChangedEventArgs>(DocumentChanged);
+                return ex is Autodesk.Revit.Exceptions.OperationCanceledException ? Result.Cancelled : Result.Failed;
             }
 
             return Result.Succeeded;

@@ -154,10 +154,11 @@ namespace BelriZo
                 app.DocumentChanged -= new EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs>(DocumentChanged);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
 
                 app.DocumentChanged -= new EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs>(DocumentChanged);
+                return ex is Autodesk.Revit.Exceptions.OperationCanceledException ? Result.Cancelled : Result.Failed;
             }
             return Result.Succeeded;
 

@@ -164,11 +164,11 @@ namespace JalveFen
 
             //-- type
             CableTrayShape shape = cableTray.GetShapeType();
-            bool bLader = shape == CableTrayShape.LadderClosed ? true : false;
+            bool bLader = shape == CableTrayShape.Ladder ? true : false;
             XmlNode xmlType = m_xmlDoc.CreateElement("Style");
             Utility.SetAttribute(m_xmlDoc, xmlType, "name", "类型");
             Utility.SetAttribute(m_xmlDoc, xmlType, "comment", "0:槽式,1:盘式,2:梯式");
-            // Only LadderClosed maps to style 2; every other shape is written as 0, so style 1 is
+            // Only Ladder maps to style 2; every other shape is written as 0, so style 1 is
             // never produced here.
             int nStyle = bLader == true ? 2 : 0;
             xmlType.InnerText = nStyle.ToString();

@@ -143,16 +143,16 @@ namespace JalveFen
             XmlNode xmlStyle = m_xmlDoc.CreateElement("Style");
             Utility.SetAttribute(m_xmlDoc, xmlStyle, "name", "类型");
             Utility.SetAttribute(m_xmlDoc, xmlStyle, "comment", "0:槽式,1:盘式,2:梯式");
-            // Ladder trays are written as 0 and every other shape as 2.
-            xmlStyle.InnerText = (CableTrayShape.Ladder == shape) ? "0" : "2";
+            // Ladder trays are written as 2 and every other shape as 0.
+            xmlStyle.InnerText = (CableTrayShape.Ladder == shape) ? "2" : "0";
             xmlFitting.AppendChild(xmlStyle);
             //Reducer
             XmlNode xmlReducer = m_xmlDoc.CreateElement("Reducer");
             Utility.SetAttribute(m_xmlDoc, xmlReducer, "name", "变径样式");
             Utility.SetAttribute(m_xmlDoc, xmlReducer, "comment", "1:槽式下平异径接头..");
 
-            // Ladder trays get reducer style 1 and every other shape gets 2.
-            xmlReducer.InnerText = (CableTrayShape.Ladder == shape) ? "1" : "2";
+            // Trough trays get reducer style 1 and every other shape gets 2.
+            xmlReducer.InnerText = (CableTrayShape.Ladder == shape) ? "2" : "1";
             xmlFitting.AppendChild(xmlReducer);
 
 
@@ -297,7 +297,7 @@ namespace JalveFen
             XmlNode xmlStyle = m_xmlDoc.CreateElement("Style");
             Utility.SetAttribute(m_xmlDoc, xmlStyle, "name", "类型");
             Utility.SetAttribute(m_xmlDoc, xmlStyle, "comment", "0:槽式,1:盘式,2:梯式");
-            xmlStyle.InnerText = (CableTrayShape.Ladder == cableTrayShape) ? "0" : "2";
+            xmlStyle.InnerText = (CableTrayShape.Ladder == cableTrayShape) ? "2" : "0";
             xmlFitting.AppendChild(xmlStyle);
             //Elbow
             XmlNode xmlElbow = m_xmlDoc.CreateElement("Elbow");
@@ -460,7 +460,7 @@ namespace JalveFen
             XmlNode xmlStyle = m_xmlDoc.CreateElement("Style");
             Utility.SetAttribute(m_xmlDoc, xmlStyle, "name", "类型");
             Utility.SetAttribute(m_xmlDoc, xmlStyle, "comment", "0:槽式,1:盘式,2:梯式");
-            xmlStyle.InnerText = (CableTrayShape.Ladder == cableTrayShape) ? "0" : "2";
+            xmlStyle.InnerText = (CableTrayShape.Ladder == cableTrayShape) ? "2" : "0";
             xmlFitting.AppendChild(xmlStyle);
 
             // Widths are compared in API units with a 0.001 tolerance. When they match, a single B
@@ -669,7 +669,7 @@ namespace JalveFen
             XmlNode xmlStyle = m_xmlDoc.CreateElement("Style");
             Utility.SetAttribute(m_xmlDoc, xmlStyle, "name", "类型");
             Utility.SetAttribute(m_xmlDoc, xmlStyle, "comment", "0:槽式,1:盘式,2:梯式");
-            xmlStyle.InnerText = (CableTrayShape.Ladder == eCableShape) ? "0" : "2";
+            xmlStyle.InnerText = (CableTrayShape.Ladder == eCableShape) ? "2" : "0";
             xmlFitting.AppendChild(xmlStyle);
 
             // Connector 3 belongs to the second opposite pair after the reordering above, so this

@@ -198,10 +198,9 @@ namespace JalveFen
                     dHeigth = cutInfo.lstHeight[i];
                     XYZ tmpS = null;
                     XYZ tmpE = null;
-                    // The piece always runs from the lower Z to the upper Z, but it takes the XY
-                    // of the higher end as its start. The branch order is what fixes which XY goes
-                    // where.
-                    if (ptS.Z > ptE.Z)
+                    // The piece always runs from the lower Z to the upper Z, and it takes the XY
+                    // of the lower end as its start.
+                    if (ptS.Z < ptE.Z)
                     {
                         tmpS = new XYZ(ptS.X, ptS.Y, dBottomElev);
                         tmpE = new XYZ(ptE.X, ptE.Y, dBottomElev + dHeigth);
@@ -392,9 +391,8 @@ namespace JalveFen
                             {
                                 foreach (Edge edge in edgeArray)
                                 {
-                                    // This compares the signed difference, so any edge not longer
-                                    // than the width matches, including the short ones.
-                                    if (edge.AsCurve().Length - duct.Width < 0.001)
+                                    // Only an edge as long as the width matches.
+                                    if (Math.Abs(edge.AsCurve().Length - duct.Width) < 0.001)
                                     {
                                         return planarFace.Normal;
                                     }

@@ -2883,7 +2883,7 @@ namespace JalveFen
             }
 
             //线段
-            FilteredElementCollector walls = new FilteredElementCollector(doc);
+            FilteredElementCollector walls = new FilteredElementCollector(doc, doc.ActiveView.Id);
             walls.OfClass(typeof(Wall));
 
             //计算包围盒

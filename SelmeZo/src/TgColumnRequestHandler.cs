@@ -565,6 +565,11 @@ namespace SelmeZo
                     // Only columns on the current level are kept, so multi-storey picks do not
                     // replace other floors.
                     selRefColumns = TgUtility.SelectCurLevelElement(selRefColumns, GlobleVar.GbvDoc);
+                    // The new type is made ready before anything is deleted, so a refused or failed
+                    // type leaves the old columns in place.
+                    FamilySymbol familytype = null;
+                    if (ConfirmInsertColumnInstance(ref familytype) != 1)
+                        continue;
                     Transaction trans = new Transaction(GlobleVar.GbvDoc, "CreatColumn");
                     bool bFind = false;
                     m_dAngle = Convert.ToDouble(GlobleVar.GbvColAngle);
@@ -615,32 +620,28 @@ namespace SelmeZo
                     // through the same offset correction as a fresh insert.
                     if (bFind)
                     {
-                        FamilySymbol familytype = null;
-                        if (ConfirmInsertColumnInstance(ref familytype) == 1)
+                        Transaction tr = new Transaction(GlobleVar.GbvDoc, "CreatColumn");
+                        try
                         {
-                            Transaction tr = new Transaction(GlobleVar.GbvDoc, "CreatColumn");
-                            try
+                            tr.Start();
+                            double dAPIXOffset = 0;
+                            double dAPIYOffset = 0;
+                            double dAPIZOffset = 0;
+                            foreach (XYZ pnt in columns)
                             {
-                                tr.Start();
-                                double dAPIXOffset = 0;
-                                double dAPIYOffset = 0;
-                                double dAPIZOffset = 0;
-                                foreach (XYZ pnt in columns)
-                                {
-                                    // The offset is applied to the old location point, not its
-                                    // centre. A replaced column therefore shifts by the dialog
-                                    // offsets.
-                                    ConvertOffSetPoint(pnt, ref dAPIXOffset, ref dAPIYOffset, ref dAPIZOffset);
-                                    XYZ point2DOffSet = new XYZ(dAPIXOffset, dAPIYOffset, dAPIZOffset);
-                                    AddInstance(familytype, point2DOffSet);
-                                }
-                                tr.Commit();
+                                // The offset is applied to the old location point, not its
+                                // centre. A replaced column therefore shifts by the dialog
+                                // offsets.
+                                ConvertOffSetPoint(pnt, ref dAPIXOffset, ref dAPIYOffset, ref dAPIZOffset);
+                                XYZ point2DOffSet = new XYZ(dAPIXOffset, dAPIYOffset, dAPIZOffset);
+                                AddInstance(familytype, point2DOffSet);
                             }
-                            catch (Exception e)
-                            {
-                                tr.RollBack();
-                                break;
-                            }
+                            tr.Commit();
+                        }
+                        catch (Exception e)
+                        {
+                            tr.RollBack();
+                            break;
                         }
                     }
                 }
@@ -1294,8 +1295,9 @@ namespace SelmeZo
                 m_materialId = TgUtility.CreatNewMaterial(GlobleVar.GbvDoc, sMatString);
                 tr.Commit();
             }
-            // dWidth and dHeight must already hold the current interface values through
-            // GetInterfaceData. The type check compares against them.
+            // The type check compares against the dialog's current sizes, the same ones the type
+            // name above was built from; the modeless dialog can change them between picks.
+            GetInterfaceData();
             int iIndex = JudgeTangentFamilySymbolExist(sFamilyTypeName, family, ref familytype, dWidth, dHeight, GlobleVar.GbvCurInterface);
             #region 插入新类型等
             if (iIndex == 0)

@@ -93,7 +93,7 @@ namespace SelmeZo
             return 0;
         }
         //设置判断状态
-        private static void setFillPatternElement(FillPatternElement pElement,int iSurface,int iSection,string sSub1,string sSub2,string sSub3,string sSub4,ref FillPatternElement psurface,ref FillPatternElement psection)
+        private static void setFillPatternElement(FillPatternElement pElement,ref int iSurface,ref int iSection,string sSub1,string sSub2,string sSub3,string sSub4,ref FillPatternElement psurface,ref FillPatternElement psection)
         {
             int iSubSurface;
             int iSubSection;

@@ -286,6 +286,7 @@ namespace TgSymbol
             }
             catch (Exception)
             {
+              strArrowSize = MultiLeader.SymbMutilLeaderRes.DEFAULT_ARROW_SIZE;
               strNameString = strArrowName + " " + MultiLeader.SymbMutilLeaderRes.DEFAULT_ARROW_SIZE + "mm";
             }
             if (strArrowName.IndexOf(ValdeFen.Properties.Resources.TG_ARROW_PRELUDE) == 0)
@@ -330,6 +331,11 @@ namespace TgSymbol
             #region 如果没有则创建
             if (!bFind)
             {
+                //没有可复制的箭头样式
+                if (arrowType == null)
+                {
+                    return false;
+                }
                 //尝试修改
                 if (!(arrowType.Name == strNameString && 
                     arrowType.get_Parameter(BuiltInParameter.ARROW_SIZE).AsDouble() ==

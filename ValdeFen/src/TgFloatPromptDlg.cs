@@ -332,6 +332,7 @@ namespace ValdeFen
             m_Mousehook.OnMouseActivity -= new MouseEventHandler(HookMsgMouseMove);
             m_Keybordhook.OnKeyPressEvent -= new KeyPressEventHandler(HookMsgKeyPress);
             m_MsgListener.onFocusChanged -= new Win32MsgListener.FocusChangeEvent(ListenFocusMsg);
+            m_MsgListener.Dispose();
             m_Mousehook.Stop();
             m_Keybordhook.Stop();
         }

@@ -1158,9 +1158,14 @@ namespace ValdeFen
             {
                 XYZ direction1 = (curve1 as Line).Direction.Normalize();
                 XYZ direction2 = (curve2 as Line).Direction.Normalize();
+                // 反向的线同样平行
+                if (direction1.DotProduct(direction2) < 0)
+                {
+                    direction2 = direction2.Negate();
+                }
 
-                // Directions must match component by component within 1E-6, so opposite directions
-                // are not parallel here.
+                // Directions must match component by component within 1E-6, after the second one
+                // is turned to point the same way as the first.
                 if (TgUtility.doubleEquals(direction1.X, direction2.X)
                     && TgUtility.doubleEquals(direction1.Y, direction2.Y)
                     && TgUtility.doubleEquals(direction1.Z, direction2.Z))

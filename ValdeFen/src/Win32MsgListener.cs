@@ -12,7 +12,7 @@ namespace ValdeFen
     /// 在Win32窗口上监听消息，目前支持鼠标移动、按下，键盘按下，焦点变化事件。
     /// 并按照C#.net规范产生相应的事件供外部使用。
     /// </summary>
-    public class Win32MsgListener
+    public class Win32MsgListener : IDisposable
     {
 
         // 调用一次SetWindowLong取原始窗口过程handle
@@ -128,12 +128,20 @@ namespace ValdeFen
 
         ~Win32MsgListener()
         {
-            // Puts back the procedure saved in the constructor; until this runs the window keeps
-            // calling WndMsgProc.
+            Dispose();
+        }
+
+        /// <summary>
+        /// Puts back the procedure saved in the constructor; until this runs the window keeps
+        /// calling WndMsgProc. Called by the owner when it is done, else by the finalizer.
+        /// </summary>
+        public void Dispose()
+        {
             if (IntPtr.Size == 8)
                 SetWindowLongPtr(m_hWndView, GWL_WNDPROC, m_oldWndViewProc);
             else
                 SetWindowLong(m_hWndView, GWL_WNDPROC, m_oldWndViewProc);
+            GC.SuppressFinalize(this);
         }
 
         nint m_hWndView = System.IntPtr.Zero;

@@ -307,6 +307,12 @@ int TgHookCount(int kind)
     return n;
 }
 
+/* window procedures put on windows and not yet put back */
+int TgSubclassCount(void)
+{
+    return g_nsubs;
+}
+
 /* screen point: mouse hooks get a move, each subclassed window WM_MOUSEMOVE in client coords */
 void TgMoveMouse(int x, int y)
 {

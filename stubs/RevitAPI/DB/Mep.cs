@@ -205,7 +205,7 @@ namespace Autodesk.Revit.DB.Plumbing
 
 namespace Autodesk.Revit.DB.Electrical
 {
-    public enum CableTrayShape { Channel, Ladder, LadderClosed, SolidRung }
+    public enum CableTrayShape { Channel, Ladder, SolidRung }
     public class CableTray : MEPCurve
     {
         internal override BuiltInCategory CatId => BuiltInCategory.OST_CableTray;
